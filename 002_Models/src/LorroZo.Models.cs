@@ -1,0 +1,622 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+
+internal sealed class BezierPath
+{
+    // Control points of the spline
+    private readonly List<Point> controlPoints;
+
+    // Number of spline segments
+    private int segmentCount;
+
+    public BezierPath()
+    {
+        controlPoints = new List<Point>();
+    }
+
+    /// <summary>Sets the given control points directly.</summary>
+    public void SetControlPoints(List<Point> kn)
+    {
+        controlPoints.Clear();
+        controlPoints.AddRange(kn);
+        segmentCount = (controlPoints.Count - 1) / 3;
+    }
+
+    /// <summary>Returns the control points of the spline.</summary>
+    /// <returns>list of point the knots</returns>
+    public List<Point> GetControlPoints()
+    {
+        return controlPoints;
+    }
+
+    /// <summary>Converts a poly line consting of 'points' to a list of splines knots.</summary>
+    /// <param name="points">knots of poly line</param>
+    /// <param name="extend">percentage to extend each line</param>
+    public void BuildOffsetPoints(List<Point> points, double extend)
+    {
+        controlPoints.Clear();
+        if (points.Count < 2)
+        {
+            return;
+        }
+
+        // calculate the control handle positions for the internal points
+        for (var i = 0; i < points.Count; i++)
+        {
+            Point v1, v2, v3;
+            Vector avgV;
+
+            if (i == 0)
+            {
+                // for the first point we only have one neighbour
+                v2 = points[i];
+                var offsetV = points[i + 1] - v2;
+                var right = v2 + (offsetV * extend);
+
+                // we need to add the knots twice form an endpoint
+                controlPoints.Add(v2);
+                controlPoints.Add(right);
+            }
+            else if (i == points.Count - 1)
+            {
+                // for the last point we only have one neighbour
+                v2 = points[i - 1];
+                v3 = points[i];
+                var offsetV = v3 - v2;
+                Point left = v3 - (offsetV * extend);
+
+                // we need to add the knots twice form an endpoint
+                controlPoints.Add(left);
+                controlPoints.Add(v3);
+            }
+            else
+            {
+                // in between we have two neighbours
+
+                // get the neigbourpoints and the position to comupte
+                v1 = points[i - 1];
+                v2 = points[i];
+                v3 = points[i + 1];
+
+                // this gives us the average tangent of the splines directions
+                avgV = v3 - v1;
+                avgV.Normalize();
+
+                // we set the left and right handles in a distance proportional to the distance to the neigbours
+                Point left = v2 - (avgV * extend) * (v2 - v1).Length;
+                Point right = v2 + (avgV * extend) * (v3 - v2).Length;
+
+                // we need to add the knots 3 times for a regular point
+                controlPoints.Add(left);
+                controlPoints.Add(v2);
+                controlPoints.Add(right);
+            }
+        }
+
+        // calculate segment count
+        segmentCount = (controlPoints.Count - 1) / 3;
+    }
+
+    /// <summary>Converts a poly line consting of 'points' to a list of splines knots.</summary>
+    /// <param name="points">knots of poly line</param>
+    /// <param name="extend">percentage to extend each line</param>
+    /// <param name="outright">spline right knots for given polyline</param>
+    /// <param name="outleft">spline left knots for given polyline</param>
+    public void SplitOffsetCurves(List<Point> points, double extend, out List<Point> outright, out List<Point> outleft)
+    {
+        outright = new List<Point>();
+        outleft = new List<Point>();
+        if (points.Count < 2)
+        {
+            return;
+        }
+
+        // calculate the control handle positions for the internal points
+        for (var i = 0; i < points.Count; i++)
+        {
+            Point v1, v2, v3;
+            Vector avgV;
+
+            if (i == 0)
+            {
+                // for the first point we only have one neighbour
+                v2 = points[i];
+                var offsetV = points[i + 1] - v2;
+                var right = v2 + (offsetV * extend);
+
+                outright.Add(right);
+            }
+            else if (i == points.Count - 1)
+            {
+                // for the last point we only have one neighbour
+                v2 = points[i - 1];
+                v3 = points[i];
+                var offsetV = v3 - v2;
+                Point left = v3 - (offsetV * extend);
+
+                outleft.Add(left);
+            }
+            else
+            {
+                // in between we have two neighbours
+
+                // get the neigbourpoints and the position to comupte
+                v1 = points[i - 1];
+                v2 = points[i];
+                v3 = points[i + 1];
+
+                // this gives us the average tangent of the splines directions
+                avgV = v3 - v1;
+                avgV.Normalize();
+
+                // we set the left and right handles in a distance proportional to the distance to the neigbours
+                Point left = v2 - (avgV * extend) * (v2 - v1).Length;
+                Point right = v2 + (avgV * extend) * (v3 - v2).Length;
+
+                outleft.Add(left);
+                outright.Add(right);
+            }
+        }
+    }
+
+    /// <summary>Converts a poly line consting of 'points' to a list of splines knots.</summary>
+    /// <param name="points">knots of poly line</param>
+    /// <param name="closefactor">distance factor for knots that are considerd to be close</param>
+    /// <param name="closef2">Factor at which points are considered to be too close together</param>
+    /// <param name="extend">percentage to extend each line</param>
+    public void SimplifyPath(List<Point> points, double closefactor, double closef2, double extend)
+    {
+        if (points.Count < 2)
+        {
+            return;
+        }
+
+        var buffer = new Stack<Point>();
+
+        double dist, distprev;
+
+        buffer.Push(points[0]);
+        var currentp = points[1];
+
+        // filter points that are too close
+        // reduces the number of control handles that need to be placed
+        // we always keep the last coordinate
+        for (var i = 2; i < points.Count; i++)
+        {
+            // we search for control handles that are too close
+            if ((currentp - points[i]).LengthSquared > closefactor)
+            {
+                 // we cut off all points that are too close to the previous closest one
+                if ((buffer.Peek() - points[i]).LengthSquared > closef2)
+                {
+                    // add only the closest point and move on
+                    buffer.Push(currentp);
+                }
+            }
+
+            // proceed
+            currentp = points[i];
+        }
+
+        // adjust the point before the end
+        var lastpoint = buffer.Pop();
+        Point prev = buffer.Peek();
+        var tang = prev - currentp;
+        tang.Normalize();
+
+        var v = currentp - lastpoint;
+        dist = v.Length;
+        distprev = (lastpoint - prev).Length;
+        lastpoint += tang * ((distprev - dist) / 2);
+        buffer.Push(lastpoint);
+        buffer.Push(currentp);
+
+        BuildOffsetPoints(new List<Point>(buffer), extend);
+    }
+
+    /// <summary>Calculates a position on the spline at 't'</summary>
+    /// <param name="knot">Which part of the spline to evaluate</param>
+    /// <param name="t">Parameter in the range [0..1]</param>
+    /// <returns></returns>
+    public Point GetPointOnSegment(int knot, double t)
+    {
+        var knotIndex = knot * 3;
+
+        var cp0 = controlPoints[knotIndex + 0];
+        var cp1 = controlPoints[knotIndex + 1];
+        var cp2 = controlPoints[knotIndex + 2];
+        var cp3 = controlPoints[knotIndex + 3];
+
+        return EvaluateBezier(t, cp0, cp1, cp2, cp3);
+    }
+
+    /// <summary>Generates a list of points on the spline of these spline defined by 'segments'</summary>
+    /// <remarks>One segment is a curce given by 4 points, so the extra points are not wasted</remarks>
+    /// <returns>list of points</returns>
+    public List<Point> SampleCurve()
+    {
+        var p = new List<Point>();
+        for (var segment = 0; segment < segmentCount; segment++)
+        {
+            if (segment == 0)
+            {
+                p.Add(this.GetPointOnSegment(segment, 0.0));
+            }
+
+            for (var step = 1; step <= 10; step++)
+            {
+                var t = step / 10.0;
+                p.Add(this.GetPointOnSegment(segment, t));
+            }
+        }
+
+        return p;
+    }
+
+    /// <summary>Generates a list of points on a number of spline given by the knot vector.</summary>
+    /// <returns>list of points</returns>
+    public List<Point> SampleControlPoints()
+    {
+        // generate poly lines
+        var p = new List<Point>();
+        for (var i = 0; i < controlPoints.Count - 3; i += 3)
+        {
+            var cp0 = controlPoints[i];
+            var cp1 = controlPoints[i + 1];
+            var cp2 = controlPoints[i + 2];
+            var cp3 = controlPoints[i + 3];
+
+            if (i == 0)
+            {
+                p.Add(EvaluateBezier(0.0, cp0, cp1, cp2, cp3));
+            }
+
+            for (int step = 1; step <= 10; step++)
+            {
+                var t = step / 10.0;
+                p.Add(EvaluateBezier(t, cp0, cp1, cp2, cp3));
+            }
+        }
+
+        return p;
+    }
+
+    /// <summary>Creates an adaptive polyline for the spline</summary>
+    public List<Point> GetPolyline()
+    {
+        var p = new List<Point>();
+
+        // create polyline for each segment
+        for (var segment = 0; segment < segmentCount; segment++)
+        {
+            var polyline = this.GetSegmentPolyline(segment);
+            if (segment != 0)
+            {
+                polyline.RemoveAt(0); // first equals last (clean)
+            }
+
+            p.AddRange(polyline);
+        }
+     
+        return p;
+    }
+    /// <summary>
+    /// This method computes adaptive polyline for 'ith' segment of the spline
+    /// </summary>
+    private List<Point> GetSegmentPolyline(int i)
+    {
+        var polyline = new List<Point>();
+
+        var one = this.GetPointOnSegment(i, 0.0);
+        var two = this.GetPointOnSegment(i, 1.0);
+        polyline.Add(one);
+        polyline.Add(two);
+
+        // generate interpolated points
+        Subdivide(i, 0.0, 1.0, polyline, 1);
+
+        return polyline;
+    }
+
+    private int Subdivide(int i, double one, double two, List<Point> polyline, int insertposition)
+    {
+        // compute to the middle and recourse
+        Point A = this.GetPointOnSegment(i, one);
+        Point B = this.GetPointOnSegment(i, two);
+        if ((A - B).LengthSquared < 0.01f)
+        {
+            return 0;
+        }
+
+        var middle = (one + two) / 2.0;
+        var M = this.GetPointOnSegment(i, middle);
+
+        var vectMA = A - M;
+        vectMA.Normalize();
+
+        var vectBM = B - M;
+        vectBM.Normalize();
+
+        // if segment is flexed add middle
+        var dotProduct = Vector.Multiply(vectMA, vectBM);
+        if (dotProduct > -0.99f || Math.Abs(middle - 0.5) < 0.0001f)
+        {
+            var addcount = 0;
+
+            // recourse left half
+            addcount += Subdivide(i, one, middle, polyline, insertposition);
+            polyline.Insert(insertposition + addcount, M);
+            addcount++; 
+
+            // recourse right half
+            addcount += Subdivide(i, middle, two, polyline, insertposition + addcount);
+
+            return addcount;
+        }
+
+        return 0;
+    }
+
+    /// <summary>Converts 4 points to the format used by the parametic function.</summary>
+    /// <param name="A">start control point</param>
+    /// <param name="B">first contol (A is responsible)</param>
+    /// <param name="C">second control point (D is responsible)</param>
+    /// <param name="D">end control point</param>
+    /// <returns></returns>
+    public static Vector[] GetCubicCoefficients(Point A, Point B, Point C, Point D)
+    {
+        var result = new Vector[4];
+        result[0] = new Vector(D.X - 3.0 * C.X + 3.0 * B.X - A.X, D.Y - 3.0 * C.Y + 3.0 * B.Y - A.Y);
+        result[1] = new Vector(3.0 * C.X - 6.0 * B.X + 3.0 * A.X, 3.0 * C.Y - 6.0 * B.Y + 3.0 * A.Y);
+        result[2] = new Vector(3.0 * B.X - 3.0 * A.X, 3.0 * B.Y - 3.0 * A.Y);
+        result[3] = new Vector(A.X, A.Y);
+        return result;
+    }
+
+    /// <summary>Evaluates a spline segment defined by 'A .. D' at the value 't'</summary>
+    /// <param name="t">value between 0 and 1</param>
+    /// <param name="A">start control point</param>
+    /// <param name="B">first contol (A is responsible)</param>
+    /// <param name="C">second control point (D is responsible)</param>
+    /// <param name="D">end control point</param>
+    /// <returns></returns>
+    public static Point EvaluateBezier(double t, Point A, Point B, Point C, Point D)
+    {
+        var v = GetCubicCoefficients(A, B, C, D);
+        return EvaluateCoefficients(t, v);
+
+    }
+    /// <summary>Evaluates a spline segment at the value 't'</summary>
+    /// <param name="t">value between 0 and 1</param>
+    /// <param name="v">converted points (Compute with GetCubicCoefficients(a, b, c, d))</param>
+    public static Point EvaluateCoefficients(double t, Vector[] v)
+    {
+        var t2 = t * t;
+        var t3 = t2 * t;
+
+        var x = v[0].X * t3 + v[1].X * t2 + v[2].X * t + v[3].X;
+        var y = v[0].Y * t3 + v[1].Y * t2 + v[2].Y * t + v[3].Y;
+        return new Point(x, y);
+    }
+
+    /// <summary>Computes the derivative of a spline segment at the value 't'</summary>
+    /// <param name="t">value between 0 and 1</param>
+    /// <param name="A">start control point</param>
+    /// <param name="B">first contol (A is responsible)</param>
+    /// <param name="C">second control point (D is responsible)</param>
+    /// <param name="D">end control point</param>
+    /// <returns></returns>
+    public static Vector GetBezierTangent(double t, Point A, Point B, Point C, Point D)
+    {
+        var v = GetCubicCoefficients(A, B, C, D);
+        return EvaluateTangentCoefficients(t, v);
+    }
+
+    /// <summary>Computes the derivative of a spline segment at the value 't'</summary>
+    /// <param name="t">value between 0 and 1</param>
+    /// <param name="v">converted points (Compute with GetCubicCoefficients(a, b, c, d))</param>
+    public static Vector EvaluateTangentCoefficients(double t, Vector[] v)
+    {
+        var t2 = t * t;
+
+        var x = (3.0 * v[0].X * t2) + (2.0 * v[1].X * t) + v[2].X;
+        var y = (3.0 * v[0].Y * t2) + (2.0 * v[1].Y * t) + v[2].Y;
+        return new Vector(x, y);
+    }
+}
+
+internal sealed class TrackSmoother
+{
+    public TrackSmoother()
+    {
+    }
+
+    internal static List<LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>> SmoothSamples(List<LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>> heights, int windowSize)
+    {
+        if (heights == null || heights.Count < 10)
+        {
+            return heights;
+        }
+
+        double prevSpeed = 0;
+
+        var filtered = new List<LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>>();
+        for (var i = 0; i < heights.Count; i++)
+        {
+            // collect the points in the window
+            var divisor = 0;
+            double sumOfHeights = 0;
+
+            for (var j = -windowSize; j <= windowSize; j++)
+            {
+                var index = i + j;
+                if (index >= 0 && index < heights.Count && heights[index].fr() > 0)
+                {
+                    var weight = windowSize - Math.Abs(j);  // Weight high for close points, low for far points
+                    sumOfHeights += weight * heights[index].fr();
+                    divisor += weight;
+                }
+            }
+
+            if (divisor <= windowSize && prevSpeed > 0)
+            {
+                var g = new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].gz(), prevSpeed);
+                filtered.Add(g);
+            }
+            else if (divisor > 0)
+            {
+                var filteredPoint = new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].gz(), sumOfHeights / divisor);
+                filtered.Add(filteredPoint);
+                prevSpeed = filteredPoint.fr();
+            }
+            else
+            {
+                filtered.Add(new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].gz(), heights[i].fr()));
+            }
+        }
+
+        return filtered;
+    }
+}
+
+internal sealed class TrackSimplifier
+{
+    public TrackSimplifier()
+    {
+    }
+
+    public static List<LorroZo.Core.Geo.GPSCoordinate> Simplify(
+        List<LorroZo.Core.Geo.GPSCoordinate> coordinates,
+        double epsilon)
+    {
+        if (coordinates == null || coordinates.Count == 0)
+        {
+            return new List<LorroZo.Core.Geo.GPSCoordinate>();
+        }
+
+        var offset = new LorroZo.Core.Geo.GPSCoordinate(coordinates[0].Latitude, coordinates[0].Longitude);
+        var points = new List<Point>();
+
+        // project the gps points into a plane
+        foreach (var item in coordinates)
+        {
+            points.Add(Project(offset, item.Latitude, item.Longitude));
+        }
+
+        // find the indexes to keep
+        var keepIndexes = FindKeepIndexes(points, epsilon);
+        keepIndexes.Sort();
+
+        // generate the list
+        var result = new List<LorroZo.Core.Geo.GPSCoordinate>();
+        foreach (var index in keepIndexes)
+        {
+            result.Add(coordinates[index]);
+        }
+
+        return result;
+    }
+
+    public static List<LorroZo.Models.TrackPoint> Simplify(List<LorroZo.Models.TrackPoint> coordinates, double epsilon)
+    {
+        if (coordinates == null || coordinates.Count == 0)
+        {
+            return new List<LorroZo.Models.TrackPoint>();
+        }
+
+        var offset = new LorroZo.Core.Geo.GPSCoordinate(coordinates[0].Latitude, coordinates[0].Longitude);
+        var points = new List<Point>();
+
+        // project the gps points into a plane
+        foreach (var item in coordinates)
+        {
+            points.Add(Project(offset, item.Latitude, item.Longitude));
+        }
+
+        // find the indexes to keep
+        var keepIndexes = FindKeepIndexes(points, epsilon);
+        keepIndexes.Sort();
+
+        // generate the list
+        var result = new List<LorroZo.Models.TrackPoint>();
+        foreach (var index in keepIndexes)
+        {
+            result.Add(coordinates[index]);
+        }
+
+        return result;
+    }
+
+    private static List<int> FindKeepIndexes(List<Point> points, double epsilon)
+    {
+        // return the indexes of the selected points
+        if (points == null || points.Count < 10)
+        {
+            return Enumerable.Range(0, points.Count).ToList();
+        }
+
+        // the first and last indexes are always kept
+        var indexFirst = 0;
+        var indexLast = points.Count - 1;
+        var result = new List<int>();
+        result.Add(indexFirst);
+        result.Add(indexLast);
+
+        SimplifyRange(points, indexFirst, indexLast, epsilon, ref result);
+        return result;
+    }
+
+    private static Point Project(LorroZo.Core.Geo.GPSCoordinate offset, double lat, double lng)
+    {
+        // convert
+        return new Point
+        {
+            X = LorroZo.Core.Geo.GPSCoordinate.distance_from_origin_x_metres(offset, lng),
+            Y = LorroZo.Core.Geo.GPSCoordinate.distance_from_origin_y_metres(offset, lat)
+        };
+    }
+
+    private static void SimplifyRange(List<Point> nodelist, int first, int last, double epsilon, ref List<int> result)
+    {
+        var dist = 0.0;
+        var index = 0;
+        for (var i = first; i < last; i++) // compute all points between first and last for the line from first to last
+        {
+            var dist2 = TrackSimplifier.TriangleHeight(nodelist[first], nodelist[last], nodelist[i]);
+            if (dist2 > dist)
+            {
+                dist = dist2;
+                index = i;
+            }
+        }
+
+        // continue the procedure recursively if error bound is violated
+        if (dist > epsilon && index != 0)
+        {
+            result.Add(index);
+            SimplifyRange(nodelist, first, index, epsilon, ref result);
+            SimplifyRange(nodelist, index, last, epsilon, ref result);
+        }
+    }
+
+    /// <summary>
+    /// computes the distance of the point p3
+    /// from the line given by p1 - p2
+    /// </summary>
+    public static double TriangleHeight(Point p1, Point p2, Point p3)
+    {
+        // handle the case where p1 = p2
+        if (p1 == p2)
+        {
+            return Math.Sqrt(((p1.X - p3.X) * (p1.X - p3.X)) + ((p1.Y - p3.Y) * (p1.Y - p3.Y)));
+        }
+
+        var trianglearea = Math.Abs(0.5 * ((p1.X * p2.Y) + (p2.X * p3.Y) + (p3.X * p1.Y) -
+                                         (p2.X * p1.Y) - (p3.X * p2.Y) - (p1.X * p3.Y)));
+        var liniearea = Math.Sqrt(((p1.X - p2.X) * (p1.X - p2.X)) + ((p1.Y - p2.Y) * (p1.Y - p2.Y)));
+        var result = trianglearea / liniearea * 2;
+        return result;
+    }
+}

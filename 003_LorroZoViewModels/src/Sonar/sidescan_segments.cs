@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using LorroZo.Core;
+using LorroZo.Core.Geo;
+using LorroZo.Core.Utils;
+using LorroZo.Models;
+using LorroZo.Models.Sonar;
+using LorroZo.Models.TrackUtils;
+
+namespace LorroZo.ViewModels.Sonar
+{
+
+
+    public class port_sidescan_segment : sidescan_segment
+    {
+
+        public port_sidescan_segment(int start_time, int end_time, double range, track_metrics track_metrics, bool slant_range_correct, int latency)
+            : base(start_time, end_time, range, ePortStarboard.Port, track_metrics, slant_range_correct, latency)
+        {
+        }
+
+        protected override void create_geometry(bool slant_range_correct)
+        {
+            //the geometry for a port segment is a quad made up of 4 gpscoordinates
+            this.geometry = new GPSCoordinate[4];
+
+            //work out the bearings relative to north and convert to radians
+            var startBearing = MathUtils.to_radians((this.track_metrics.bearing_at_time(start_time + latency_ms) - 90d));
+            var endBearing = MathUtils.to_radians((this.track_metrics.bearing_at_time(end_time + latency_ms) - 90d));
+
+            //now get the start ping and the end ping positions
+            var startPt = this.track_metrics.position_at_time(start_time + latency_ms, true);
+            var endPt = this.track_metrics.position_at_time(end_time + latency_ms, true);
+
+            //create the 4 portside points
+            this.geometry[0] = GPSCoordinate.position_at_distance_and_bearing(startPt, width_start_m(slant_range_correct), startBearing);
+            this.geometry[1] = GPSCoordinate.position_at_distance_and_bearing(endPt, width_end_m(slant_range_correct), endBearing);
+            this.geometry[2] = endPt;
+            this.geometry[3] = startPt;
+
+        }
+    }
+
+    public abstract class sidescan_segment
+    {
+        /// <summary>
+        /// Constructor. Takes start and end time, the lower limit or max range, and the port/starboard flag, along with the
+        /// track metrics and latency used to build the geometry.
+        /// </summary>
+        /// <param name="start_time"></param>
+        /// <param name="end_time"></param>
+        /// <param name="lower_limit"></param>
+        /// <param name="port_starboard"></param>
+        /// <param name="track_metrics"></param>
+        /// <param name="slant_range_correct"></param>
+        /// <param name="latency"></param>
+
+        public sidescan_segment(int start_time, int end_time, double lower_limit, ePortStarboard port_starboard, track_metrics track_metrics, bool slant_range_correct, int latency)
+        {
+            this.start_time = start_time;
+            this.end_time = end_time;
+            this.port_starboard = port_starboard;
+            this.lower_limit_metres = lower_limit;
+            this.track_metrics = track_metrics;
+            this.latency_ms = latency;
+
+            //now create the geometry for this segment.
+            create_geometry(slant_range_correct);
+            
+
+            //create the extent object here based on the geometry set
+            override_extent();
+        }
+
+        private void override_extent()
+        {
+            double minLat = double.MaxValue;
+            double minLon = double.MaxValue;
+            double maxLon = double.MinValue;
+            double maxLat = double.MinValue;
+
+            foreach(var point in this.geometry)
+            {
+                minLat = Math.Min(minLat, point.Latitude);
+                minLon = Math.Min(minLon, point.Longitude);
+
+                maxLat = Math.Max(maxLat, point.Latitude);
+                maxLon = Math.Max(maxLon, point.Longitude);
+            }
+            
+            this.extent = new GeographicExtent(minLon, minLat, maxLon, maxLat);
+        }
+
+
+        protected abstract void create_geometry(bool slant_range_correct);
+
+        public int start_time { get; private set; }
+        public int end_time { get; set; }
+        public ePortStarboard port_starboard { get; private set; }
+        public GPSCoordinate[] geometry { get; protected set; }
+        public GeographicExtent extent { get; protected set; }
+        public double lower_limit_metres { get; protected set; }
+        protected track_metrics track_metrics { get; private set; }
+        protected int latency_ms { get; private set; }
+        // Utilities for slant range correcting.
+        // The slant range (range from the sonar to the bottom) is converted to a horizontal
+        // component using the flat earth model.
+        // S^2 = H^2 + D^2
+        // S = slant range
+        // H = horizontal range
+        // D = depth
+        protected double width_start_m(bool slant_range_correct=true)
+        {
+            if (!slant_range_correct)
+            {
+                return this.lower_limit_metres;
+            }
+
+            var depth_m = Math.Min((this.track_metrics.depth_at_time(this.start_time) / 100d), this.lower_limit_metres);
+
+            return Math.Sqrt(this.lower_limit_metres * this.lower_limit_metres - depth_m * depth_m);
+        }
+
+        protected double width_end_m(bool slant_range_correct=true)
+        {
+            if (!slant_range_correct)
+            {
+                return this.lower_limit_metres;
+            }
+            var depth_m = Math.Min((this.track_metrics.depth_at_time(this.end_time) / 100d), this.lower_limit_metres);
+
+            return Math.Sqrt(this.lower_limit_metres * this.lower_limit_metres - depth_m * depth_m);
+        }
+    }
+
+    public class sidescan_segment_manager
+    {
+        public sidescan_segment_manager()
+        {
+            sidescan_segments = new List<sidescan_segment>();
+        }
+
+        public List<sidescan_segment> sidescan_segments { get; private set; }
+
+        public float max_range { get; private set; }
+
+        public void clear_sidescan_segments()
+        {
+            sidescan_segments.Clear();
+        }
+
+        /// <summary>
+        /// Splits the sonar file index entries into sidescan segments, starting a new segment whenever the heading changes
+        /// or a segment becomes too long, then sorts the segments by time and works out the max range.
+        /// </summary>
+        /// <param name="patch_entries"></param>
+        /// <param name="track_metrics"></param>
+        /// <param name="slant_range_correct"></param>
+        /// <param name="latency"></param>
+        public void add_sidescan_segments(List<SonarFileIndexEntry> patch_entries, track_metrics track_metrics, bool slant_range_correct, int latency)
+        {
+            // Now go through the slices!
+            // Includes heading correction
+            var time_offset = 0;
+            var lastAngle = 0d;
+            var segment_start_time = 0;
+
+            var time_offset_limit = 2000;
+
+
+            foreach (var sonar_file in patch_entries)
+            {
+                time_offset = sonar_file.time_offset_ms;
+                lastAngle = track_metrics.bearing_at_time(time_offset + latency);
+                segment_start_time = sonar_file.time_offset_ms;
+
+                //segments are checked in 100ms increments
+                for (var i = sonar_file.time_offset_ms; i < sonar_file.end_time; i += 100)
+                {
+                    var angle = track_metrics.bearing_at_time(i + latency);
+                    var angle_diff = Math.Abs(angle - lastAngle);
+                    if (angle_diff > 180)
+                        angle_diff = Math.Abs(angle_diff - 360);
+
+                    var time_diff = i - segment_start_time;
+
+                    //now check to see if the heading is roughly the same or the segment is too big to be contiguous. If not, add the segment to the
+                    //list and start a new one
+                    if (angle_diff > 2 || time_diff > time_offset_limit)
+                    {
+
+                        //however we seem to get weird zig-zag bad angles so we clamp it at a reasonable range
+                        //allowable limit for bad angles! Basically, we want to not skip a few slices every so often
+                        if (angle_diff < 25)
+                        {
+                            this.sidescan_segments.AddRange(this.create_sidescan_segment(segment_start_time, i, sonar_file, track_metrics, slant_range_correct, latency));
+                        }
+                        else //well, we didn't put in the slice so we need to skip it!
+                        {
+                            segment_start_time = i;
+                            lastAngle = angle;
+                            time_offset = i;
+                        }
+
+                        segment_start_time = i;
+                        lastAngle = angle;
+                        time_offset = i;
+                    }
+                }
+
+                if (segment_start_time != sonar_file.end_time)
+                {
+                    //do the remainder
+                    this.sidescan_segments.AddRange(this.create_sidescan_segment(segment_start_time, sonar_file.end_time, sonar_file, track_metrics, slant_range_correct, latency));
+                }
+            }
+
+            //to draw properly, we need to sort based on time
+            sidescan_segments.Sort((x, y) => x.start_time - y.start_time);
+
+            //find out the max range for this file
+            max_range = float.MinValue;
+            //also figure out hte max lower limit for this file
+            foreach (var segment in sidescan_segments)
+            {
+                max_range = Math.Max(max_range, (float)segment.lower_limit_metres);
+            }
+        }
+
+        private List<sidescan_segment> create_sidescan_segment(int start_time, int end_time, SonarFileIndexEntry entry, track_metrics track_metrics, bool slant_range_correct, int latency)
+        {
+            switch (entry.channel)
+            {
+                case eSonarType.port:
+                case eSonarType.port_secondary:
+                    return new List<sidescan_segment>() { new port_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency) };
+
+                case eSonarType.stbd:
+                case eSonarType.stbd_secondary:
+                    return new List<sidescan_segment>() { new stbd_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency) };
+
+                case eSonarType.conventional:
+                    return new List<sidescan_segment>() { new port_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency),
+                            new stbd_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency)};
+                default:
+                    throw new Exception("Unspecified sonar type!");
+            }
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace LorroZo.ViewModels
+{
+    public enum eSidescanDisplayMode { Earliest, Latest, Closest }
+}

@@ -1,0 +1,9 @@
+/*
+ * Reads a single depth value, as a double, from one native ping data record.
+ */
+using LorroZo.FileHandling;
+
+internal interface IDepthReader
+{
+    double ReadDepth(NativeImporters.ping_data ping);
+}

@@ -1,0 +1,52 @@
+/*
+ * Constant-buffer layout of a 64-byte matrix and sixteen 4-byte fields, 128 bytes in all, a
+ * multiple of 16.
+ */
+using SharpDX;
+
+public struct TransformConstants
+{
+	public Matrix Transform;
+
+	public float Reserved1;
+
+	public float Reserved2;
+
+	public float Reserved3;
+
+	public float Reserved4;
+
+	public float Reserved5;
+
+	public float Reserved6;
+
+	public float Reserved7;
+
+	public float Reserved8;
+
+	public float Reserved9;
+
+	public int Reserved10;
+
+	public int Reserved11;
+
+	public float Reserved12;
+
+	public int Reserved13;
+
+	public int Reserved14;
+
+	private int padding1;
+
+	private int padding2;
+
+	/// <summary>
+	/// Scales, then translates: scale 2,3 with offsets 10,20 maps (1,1) to (12,23). The matrix is
+	/// transposed for HLSL column-major order.
+	/// </summary>
+	internal void SetScaleTranslation(float x, float y, float left, float right)
+	{
+		Transform = Matrix.Scaling(x, y, 1f) * Matrix.Translation(left, right, 0f);
+		Transform.Transpose();
+	}
+}

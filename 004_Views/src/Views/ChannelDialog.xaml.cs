@@ -1,0 +1,19 @@
+/*
+ * A chromeless dialog window whose constructor only loads its XAML markup.
+ */
+using LorroZo.Core;
+using DevComponents.WPF.Controls;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+
+namespace Views
+{
+    public partial class ChannelDialog : ChromelessWindow
+    {
+        public ChannelDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}

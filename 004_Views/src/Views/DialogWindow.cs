@@ -1,0 +1,16 @@
+/*
+ * Code-behind for a chromeless dialog window built on DevComponents controls.
+ */
+using System.Windows;
+using DevComponents.WPF.Controls;
+
+namespace Views
+{
+    public sealed partial class DialogWindow : ChromelessWindow
+    {
+        public DialogWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
