@@ -452,28 +452,28 @@ internal sealed class TrackSmoother
             for (var j = -windowSize; j <= windowSize; j++)
             {
                 var index = i + j;
-                if (index >= 0 && index < heights.Count && heights[index].fr() > 0)
+                if (index >= 0 && index < heights.Count && heights[index].value > 0)
                 {
                     var weight = windowSize - Math.Abs(j);  // Weight high for close points, low for far points
-                    sumOfHeights += weight * heights[index].fr();
+                    sumOfHeights += weight * heights[index].value;
                     divisor += weight;
                 }
             }
 
             if (divisor <= windowSize && prevSpeed > 0)
             {
-                var g = new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].gz(), prevSpeed);
+                var g = new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].time_ms(), prevSpeed);
                 filtered.Add(g);
             }
             else if (divisor > 0)
             {
-                var filteredPoint = new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].gz(), sumOfHeights / divisor);
+                var filteredPoint = new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].time_ms(), sumOfHeights / divisor);
                 filtered.Add(filteredPoint);
-                prevSpeed = filteredPoint.fr();
+                prevSpeed = filteredPoint.value;
             }
             else
             {
-                filtered.Add(new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].gz(), heights[i].fr()));
+                filtered.Add(new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].time_ms(), heights[i].value));
             }
         }
 

@@ -122,10 +122,10 @@ namespace LorroZo.Models
             get
             {
                 StringBuilder stringBuilder = new StringBuilder();
-                stringBuilder.AppendLine(string.Format(ResourceTextLoader.ResolveString(-2009751137), Name));
+                stringBuilder.AppendLine(string.Format(ResourceStringLoader.GetString(-2009751137), Name));
                 foreach (KeyValuePair<eSonarChannel, TrackChannel> trackChannel in TrackChannels)
                 {
-                    stringBuilder.AppendLine(string.Format(ResourceTextLoader.ResolveString(-2009751163), trackChannel.Key, trackChannel.Value.Track_points.Count, trackChannel.Value.SonarFileIndexEntries.Count, trackChannel.Value.Headings.Count));
+                    stringBuilder.AppendLine(string.Format(ResourceStringLoader.GetString(-2009751163), trackChannel.Key, trackChannel.Value.Track_points.Count, trackChannel.Value.SonarFileIndexEntries.Count, trackChannel.Value.Headings.Count));
                 }
                 return stringBuilder.ToString();
             }

@@ -27,7 +27,7 @@ namespace LorroZo.Models
 
       public override string ToString()
       {
-         return $"{GPSCoordinateConverter.double_to_gps_string( GPSCoordinateConverter.eLatitudeLongitude.latitude, Latitude )}, {GPSCoordinateConverter.double_to_gps_string( GPSCoordinateConverter.eLatitudeLongitude.longitude, Longitude )}";
+         return $"{GPSCoordinateConverter.double_to_gps_string( GPSCoordinateConverter.eLatitudeLongitude.Latitude, Latitude )}, {GPSCoordinateConverter.double_to_gps_string( GPSCoordinateConverter.eLatitudeLongitude.Longitude, Longitude )}";
       }
 
       public double Latitude { get; set; }

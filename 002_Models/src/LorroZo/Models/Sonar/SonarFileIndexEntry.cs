@@ -200,7 +200,7 @@ namespace LorroZo.Models.Sonar
 
         public override string ToString()
         {
-            return string.Format(ResourceTextLoader.ResolveString(-2009751272), this.time_offset_ms, this.end_time, this.file_index, this.ping_length, this.header_length, this.upper_limit, this.lower_limit, this.end_index, this.num_pings, this.time_offset_ms, this.file_name, channel);
+            return string.Format(ResourceStringLoader.GetString(-2009751272), this.time_offset_ms, this.end_time, this.file_index, this.ping_length, this.header_length, this.upper_limit, this.lower_limit, this.end_index, this.num_pings, this.time_offset_ms, this.file_name, channel);
         }
 
         public SonarFileIndexEntry Clone()

@@ -93,7 +93,7 @@ namespace LorroZo.Models.TrackUtils
          //
          // Do a second smooth
          //
-         List<TrackPoint> very_smoothed_track = TrackSimplifier.SimplifyTrack( initially_smoothed_track, 1.5 );
+         List<TrackPoint> very_smoothed_track = TrackSimplifier.Simplify( initially_smoothed_track, 1.5 );
 
          List<Point> xys = new List<Point>();
          for ( int i = 0; i < very_smoothed_track.Count; i++ )

@@ -82,7 +82,7 @@ namespace LorroZo.Models.Waypoints
             s_lpo_lorrozo_to_string[eGPSOriginType.GPX].Add(eWaypointSymbolId.Wreck, "wreck");
             s_lpo_lorrozo_to_string[eGPSOriginType.GPX].Add(eWaypointSymbolId.Phone, "phone");
             s_lpo_lorrozo_to_string[eGPSOriginType.GPX].Add(eWaypointSymbolId.Restaurant, "restaurant");
-            s_lpo_lorrozo_to_string[eGPSOriginType.GPX].Add(eWaypointSymbolId.Mooring, ResourceTextLoader.ResolveString(-2009751329));
+            s_lpo_lorrozo_to_string[eGPSOriginType.GPX].Add(eWaypointSymbolId.Mooring, ResourceStringLoader.GetString(-2009751329));
             s_lpo_lorrozo_to_string[eGPSOriginType.GPX].Add(eWaypointSymbolId.Pier, "dock");
             s_lpo_lorrozo_to_string[eGPSOriginType.GPX].Add(eWaypointSymbolId.Ramp, "skiing");
             s_lpo_lorrozo_to_string[eGPSOriginType.GPX].Add(eWaypointSymbolId.Diamond, "scuba");
@@ -201,7 +201,7 @@ namespace LorroZo.Models.Waypoints
 	        s_lpo_lorrozo_to_number[eGPSOriginType.GPX].Add(eWaypointSymbolId.Ramp,	20);
 	        s_lpo_lorrozo_to_number[eGPSOriginType.GPX].Add(eWaypointSymbolId.Diamond,	22);
 	        s_lpo_lorrozo_to_number[eGPSOriginType.GPX].Add(eWaypointSymbolId.Flag,	23);
-	        s_lpo_lorrozo_to_number[eGPSOriginType.GPX].Add(eWaypointSymbolId.Water,	24);
+	        s_lpo_lorrozo_to_number[eGPSOriginType.GPX].Add(eWaypointSymbolId.Water,	26);
 	        s_lpo_lorrozo_to_number[eGPSOriginType.GPX].Add(eWaypointSymbolId.Tree,	27);
 	        s_lpo_lorrozo_to_number[eGPSOriginType.GPX].Add(eWaypointSymbolId.Recording,	28);
 	        s_lpo_lorrozo_to_number[eGPSOriginType.GPX].Add(eWaypointSymbolId.Camera,	29);
