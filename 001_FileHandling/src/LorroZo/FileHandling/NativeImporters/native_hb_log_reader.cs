@@ -25,7 +25,7 @@ namespace LorroZo.FileHandling.NativeImporters
             for (int i = bottom; i < ping.ping_length; i++)
             {
                 //ignore invalid sidescan values
-                if (ping.ping_bytes[i] > -1)
+                if (ping.ping_bytes[i] > 0)
                     add_sample(_returns_by_distance, ping.ping_bytes[i], ping.depth_m_for_index(i - bottom));
             }
         }

@@ -138,7 +138,7 @@ namespace LorroZo.FileHandling.NativeImporters
                 sidescan_auto_gain auto_gain = null;
                 if (converter.auto_gain_importer != null)
                     auto_gain = converter.auto_gain_importer.create_sidescan_auto_gain();
-                allChannels[kvp.Key.display_channel_for_channel()] = new TrackChannel(TransducerOffsetUtils.ApplyTransducerOffsets(converter.stats_state.GetPositions(), options, changes_for_track), converter.file_state.get_raw(), changes_for_track, converter.settings_state.GetTrackTimes(), auto_gain, options);
+                allChannels[kvp.Key.display_channel_for_channel()] = new TrackChannel(converter.stats_state.GetPositions(), converter.file_state.get_raw(), changes_for_track, converter.settings_state.GetTrackTimes(), auto_gain, options);
             }
 
             return new Track("imported data", DateTimeOffset.Now, TimeZoneInfo.Local, allChannels);
@@ -159,6 +159,29 @@ namespace LorroZo.FileHandling.NativeImporters
                 settings_state = new ChannelSettingsState(options);
                 auto_gain_importer = sidescan_auto_gain_factory.create_sidescan_auto_gain(channel);
                 this.filename = filename;
+            }
+
+            internal ChannelFileState file_state { get { return _file_state; } set { _file_state = value; } }
+
+            internal ChannelStatsState stats_state { get { return _stats_state; } set { _stats_state = value; } }
+
+            internal ChannelSettingsState settings_state { get { return _settings_state; } set { _settings_state = value; } }
+
+            internal sidescan_auto_gain_importer auto_gain_importer { get { return _auto_gain_importer; } set { _auto_gain_importer = value; } }
+
+            internal string filename { get { return _filename; } set { _filename = value; } }
+
+            internal void import_ping_data(ping_data ping)
+            {
+                file_state.add_ping(ping);
+                stats_state.add_ping(ping);
+                settings_state.add_ping(ping);
+                auto_gain_importer?.process_ping(ping);
+            }
+
+            internal void complete()
+            {
+                auto_gain_importer?.completed();
             }
         }
     }

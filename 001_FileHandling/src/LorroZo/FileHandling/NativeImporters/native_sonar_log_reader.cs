@@ -18,6 +18,14 @@ namespace LorroZo.FileHandling.NativeImporters
         public abstract ping_data get_ping(System.IO.BinaryReader reader);
         public abstract int getPrimaryChannel();
         public abstract IEnumerator<ping_data> GetEnumerator();
+
+        /// <summary>
+        /// Called when the whole log has been read.
+        /// </summary>
+        protected void close()
+        {
+            Progress = 100.0;
+        }
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();

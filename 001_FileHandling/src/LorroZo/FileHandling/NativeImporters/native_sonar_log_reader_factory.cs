@@ -27,9 +27,17 @@ namespace LorroZo.FileHandling.NativeImporters
             }
             else if (ext == ".rsd")
             {
-                return new native_rsd_log_reader(full_filename);
+                return new native_rsd_log_reader(full_filename, false);
             }
             return null;
+        }
+
+        /// <summary>
+        /// Whether a file of a recording folder is a sonar log that a reader opens.
+        /// </summary>
+        public static bool is_recorded_log_file(string full_filename)
+        {
+            return Path.GetExtension(full_filename).ToLower() == ".dat";
         }
     }
 }

@@ -10,10 +10,9 @@ namespace LorroZo.FileHandling.NativeImporters
             {
                 case eSonarType.RawSideStructure:
                     return new sl2_auto_gain_importer(10);
-                case eSonarType.HumminBird83KHz:
-                case eSonarType.HumminBird200KHz:
-                case eSonarType.HumminBird455KHz:
-                case eSonarType.HumminBird800KHz:
+                case eSonarType.HumminbirdSideScan:
+                case eSonarType.HumminbirdLSI:
+                case eSonarType.HumminbirdMSI:
                     return new hb_auto_gain_importer(10);
                 default:
                     return null;

@@ -66,7 +66,7 @@ namespace LorroZo.FileHandling.NativeImporters
         protected void add_sample(int[][] returns_by_distance, byte sample, double adjusted_depth)
         {
             var depth_bin = bin_index_for_depth(adjusted_depth);
-            width_bins = Math.Max(depth_bin, width_bins);
+            width_bins = Math.Max(depth_bin + 1, width_bins);
             returns_by_distance[depth_bin][sample]++;
         }
 

@@ -92,7 +92,7 @@ namespace LorroZo.Models.Sonar
             var position = (float)depth / (float)width_bin_size;
             var fraction = position - (int)position;
             var index = bin_index_for_depth(depth);
-            var next_index = Math.Min(width_bins - 1, index + 1);
+            var next_index = Math.Max(0, Math.Min(width_bins - 1, index + 1));
             var lower_value = sample_bins[index].get_normalized_value(raw_value);
             var upper_value = sample_bins[next_index].get_normalized_value(raw_value);
             if (sample_bins[next_index].band_normalized_values != null)
