@@ -95,3 +95,101 @@ internal static class SonarLogs
         return path;
     }
 }
+
+internal static class OtherSonarLogs
+{
+    private static byte[] BigEndian(int value) => BitConverter.GetBytes(value).Reverse().ToArray();
+
+    /// <summary>
+    /// A Humminbird recording record (big-endian): time, easting/northing of 10 E and 60 N (moving north a step
+    /// at a time), heading, speed, depth in tenths of a metre, then the samples.
+    /// </summary>
+    internal static byte[] HbRecord(SonarLogs.Ping ping)
+    {
+        var bytes = new List<byte> { 0xC0, 0xDE, 0xAB, 0x21, 0x80 };
+        bytes.AddRange(BigEndian(1));
+        bytes.Add(0x81); bytes.AddRange(BigEndian(ping.Time));
+        bytes.Add(0x82); bytes.AddRange(BigEndian(0x0010FC97));
+        bytes.Add(0x83); bytes.AddRange(BigEndian(0x007F9B6D + 20 * ping.Step));
+        bytes.AddRange(new byte[] { 0x84, 0, 1, 0, 0, 0x85, 0, 1, 0, 0, 0x87 });
+        bytes.AddRange(BigEndian((int)(ping.DepthFt * 10)));
+        bytes.AddRange(new byte[] { 0x50, 0, 0x51, 0, 0x92, 0, 0, 0, 0, 0x53, 0, 0x54, 0, 0x95, 0, 0, 0, 0, 0x56, 0, 0x57, 0, 0xA0 });
+        bytes.AddRange(BigEndian(ping.Samples.Length));
+        bytes.Add(0x21);
+        bytes.AddRange(ping.Samples);
+        return bytes.ToArray();
+    }
+
+    /// <summary>
+    /// A .hb file and, in the folder of the same name beside it, one recorded log for each named channel.
+    /// DepthFt holds the depth in metres here.
+    /// </summary>
+    internal static string Hb(Dictionary<string, List<SonarLogs.Ping>> logs)
+    {
+        string hb = SonarLogs.TempPath("R00001.hb");
+        string folder = Path.Combine(Path.GetDirectoryName(hb), "R00001");
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(hb, new byte[0]);
+        foreach (var log in logs)
+            File.WriteAllBytes(Path.Combine(folder, "R00001" + log.Key + ".dat"), log.Value.SelectMany(HbRecord).ToArray());
+        return hb;
+    }
+
+    private static byte[] VarUInt(long value)
+    {
+        var bytes = new List<byte>();
+        do
+        {
+            byte b = (byte)(value & 0x7F);
+            value >>= 7;
+            bytes.Add(value != 0 ? (byte)(b | 0x80) : b);
+        } while (value != 0);
+        return bytes.ToArray();
+    }
+
+    private static byte[] Field(int id, byte[] value)
+    {
+        var bytes = new List<byte>();
+        bytes.AddRange(value.Length <= 6 ? VarUInt(id << 3 | value.Length) : VarUInt(id << 3 | 7).Concat(VarUInt(value.Length)));
+        bytes.AddRange(value);
+        return bytes.ToArray();
+    }
+
+    private static byte[] Field(int id, uint value) => Field(id, BitConverter.GetBytes(value));
+
+    private static byte[] Struct(params byte[][] fields) => VarUInt(fields.Length).Concat(fields.SelectMany(f => f)).ToArray();
+
+    private static uint Zigzag(int value) => (uint)((value << 1) ^ (value >> 31));
+
+    /// <summary>
+    /// A Garmin rsd log: a header naming the channels and where their records start, its CRC-32, then one
+    /// record per ping. DepthFt holds the depth and LowerFt the range, in metres here.
+    /// </summary>
+    internal static string Rsd(List<SonarLogs.Ping> pings, uint magic = 0xD9264B7C, bool good_check = true)
+    {
+        byte[] Header(uint data_offset) => Struct(
+            Field(0, magic),
+            Field(2, 0u),
+            Field(5, Struct(Field(3, data_offset))),
+            Field(6, VarUInt(2).Concat(Struct(Field(0, 1u), Field(1, data_offset))).Concat(Struct(Field(0, 2u), Field(1, data_offset))).ToArray()));
+        int header_length = Header(0).Length;
+        var bytes = new List<byte>(Header((uint)header_length + 4));
+        bytes.AddRange(BitConverter.GetBytes(LorroZo.FileHandling.NativeImporters.RsdFieldReader.crc32(bytes.ToArray()) + (good_check ? 0u : 1u)));
+        foreach (var ping in pings)
+        {
+            byte[] data = Struct(
+                Field(0, (uint)ping.Channel),
+                Field(1, Zigzag((int)(ping.DepthFt * 1000))),
+                Field(4, Zigzag((int)(ping.LowerFt * 1000))),
+                Field(7, (uint)ping.Samples.Length),
+                Field(9, (uint)(int)((60 + ping.Step * 0.0001) / 360 * 4294967296.0)),
+                Field(10, (uint)(int)(10 / 360.0 * 4294967296.0))).Concat(ping.Samples).ToArray();
+            byte[] header = Struct(Field(0, 0xB7E9DA86u), Field(4, (uint)data.Length), Field(5, (uint)ping.Time));
+            bytes.AddRange(header);
+            bytes.AddRange(BitConverter.GetBytes(LorroZo.FileHandling.NativeImporters.RsdFieldReader.crc32(header)));
+            bytes.AddRange(data);
+            bytes.AddRange(new byte[12]);
+        }
+        return SonarLogs.Write(bytes, ".rsd");
+    }
+}

@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace LorroZo.FileHandling.NativeImporters
 {
@@ -33,11 +35,18 @@ namespace LorroZo.FileHandling.NativeImporters
         public HeaderField[] Fields { get; }
 
         /// <summary>
-        /// Hands the value to the callback, whose type takes one long.
+        /// Hands the value to the callback, whose type takes one long; what the callback throws is thrown on.
         /// </summary>
         public void invoke(long value)
         {
-            _callback?.DynamicInvoke(value);
+            try
+            {
+                _callback?.DynamicInvoke(value);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
         }
     }
 }

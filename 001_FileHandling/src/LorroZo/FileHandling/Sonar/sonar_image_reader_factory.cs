@@ -7,7 +7,7 @@ namespace LorroZo.FileHandling.Sonar
     {
         /// <summary>
         /// The image reader that draws pings of the channel from the loader's log. Asking for one side of a
-        /// composite side-scan log draws that half of each composite ping.
+        /// composite side-scan log draws that half of each composite ping. Garmin logs have no image reader (null).
         /// </summary>
         public static sonar_image_reader create_sonar_reader(SonarFileImageLoader loader, eSonarType channel, bool for_sonar_viewer)
         {
@@ -25,6 +25,14 @@ namespace LorroZo.FileHandling.Sonar
                 case eSonarType.RawDownStructure:
                 case eSonarType.LowranceSteerable:
                     return Path.GetExtension(loader.Filename).ToLower() == ".slg" ? new slg_image_reader(loader, channel) : (sonar_image_reader)new sl2_2d_image_reader(loader, channel);
+                case eSonarType.HumminbirdSideScan:
+                    return new hb_sidescan_image_reader(loader, channel);
+                case eSonarType.HumminbirdDown:
+                case eSonarType.HumminbirdDownSI:
+                case eSonarType.HumminbirdLSI:
+                case eSonarType.HumminbirdMSI:
+                case eSonarType.NA:
+                    return for_sonar_viewer ? new hb_sonar_viewer_image_reader(loader, channel) : (sonar_image_reader)new hb_2d_image_reader(loader, channel);
                 default:
                     return null;
             }
