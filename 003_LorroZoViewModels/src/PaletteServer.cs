@@ -241,7 +241,7 @@ namespace LorroZo.ViewModels
 
         public Palette palette_for_identifier(string identifier, eSonarChannel channel)
         {
-            Palette pal = Palettes.FirstOrDefault(p => p.Name == identifier);
+            Palette pal = Palettes.FirstOrDefault(p => p.Identifier == identifier);
 
             if (pal == null)
                 pal = _channel_dict[channel];

@@ -5,7 +5,7 @@ using LorroZo.Core;
 using LorroZo.Models;
 using LorroZo.Models.Sonar;
 using LorroZo.ViewModels.Sonar;
-using static LorroZo.FileHandling.Utils;
+using LorroZo.FileHandling.Utils;
 
 namespace LorroZo.ViewModels
 {

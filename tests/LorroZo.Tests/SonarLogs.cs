@@ -23,7 +23,7 @@ internal static class SonarLogs
     internal sealed class Ping
     {
         public int Channel, Time, Step;
-        public float DepthFt = 10, LowerFt = 20, Heading;
+        public float DepthFt = 10, LowerFt = 20;
         public byte[] Samples;
     }
 
@@ -35,9 +35,9 @@ internal static class SonarLogs
         return Enumerable.Range(0, count).SelectMany(i => channels.Select(c => new Ping { Channel = c, Time = i * 1000, Step = i, Samples = Samples(8, 10 * i + c) })).ToList();
     }
 
-    // offsets: header length, frame size, channel, packet size, lower limit, depth, longitude, latitude, heading, time
-    private static readonly int[] sl2 = { 144, 28, 32, 34, 44, 64, 108, 112, 128, 140 };
-    private static readonly int[] sl3 = { 168, 8, 12, 44, 24, 48, 92, 96, 112, 124 };
+    // offsets: header length, frame size, channel, packet size, lower limit, depth, longitude, latitude, time
+    private static readonly int[] sl2 = { 144, 28, 32, 34, 44, 64, 108, 112, 140 };
+    private static readonly int[] sl3 = { 168, 8, 12, 44, 24, 48, 92, 96, 124 };
 
     internal static string Sl2(IEnumerable<Ping> pings, string extension = ".sl2", int cut = 0)
     {
@@ -54,8 +54,7 @@ internal static class SonarLogs
             put(at[5], BitConverter.GetBytes(ping.DepthFt));
             put(at[6], BitConverter.GetBytes(LowranceX));
             put(at[7], BitConverter.GetBytes(LowranceY + 40 * ping.Step));
-            put(at[8], BitConverter.GetBytes(ping.Heading));
-            put(at[9], BitConverter.GetBytes(ping.Time));
+            put(at[8], BitConverter.GetBytes(ping.Time));
             put(at[0], ping.Samples);
             bytes.AddRange(frame);
         }

@@ -97,6 +97,7 @@ namespace LorroZo.ViewModels.Sonar
         public int start_time { get; private set; }
         public int end_time { get; set; }
         public ePortStarboard port_starboard { get; private set; }
+        public SonarFileIndexEntry index_entry { get; set; }
         public GPSCoordinate[] geometry { get; protected set; }
         public GeographicExtent extent { get; protected set; }
         public double lower_limit_metres { get; protected set; }
@@ -231,17 +232,16 @@ namespace LorroZo.ViewModels.Sonar
         {
             switch (entry.channel)
             {
-                case eSonarType.port:
-                case eSonarType.port_secondary:
-                    return new List<sidescan_segment>() { new port_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency) };
+                case eSonarType.LowrancePortSideScan:
+                    return new List<sidescan_segment>() { new port_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency) { index_entry = entry } };
 
-                case eSonarType.stbd:
-                case eSonarType.stbd_secondary:
-                    return new List<sidescan_segment>() { new stbd_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency) };
+                case eSonarType.LowranceStbdSideScan:
+                    return new List<sidescan_segment>() { new stbd_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency) { index_entry = entry } };
 
-                case eSonarType.conventional:
-                    return new List<sidescan_segment>() { new port_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency),
-                            new stbd_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency)};
+                case eSonarType.RawSideStructure:
+                case eSonarType.HumminbirdSideScan:
+                    return new List<sidescan_segment>() { new port_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency) { index_entry = entry },
+                            new stbd_sidescan_segment(start_time, end_time, entry.lower_limit, track_metrics, slant_range_correct, latency) { index_entry = entry } };
                 default:
                     throw new Exception("Unspecified sonar type!");
             }

@@ -133,32 +133,31 @@ namespace LorroZo.ViewModels.Sonar {
             sorted_entries.Sort();
 
             for ( i = 0; i < sorted_entries.Count; i++ ) {
-                index_entry = index_entries[ i ];
+                index_entry = sorted_entries[ i ];
                 switch ( index_entry.channel ) {
-                    case eSonarType.combined_sonar: {
-                        sidescan_texture_array.Add( get_reader( eSonarType.combined_port_intensity, eSonarType.combined_sonar, index_entry.file_name )
+                    case eSonarType.RawSideStructure:
+                    case eSonarType.HumminbirdSideScan: {
+                        sidescan_texture_array.Add( get_reader( eSonarType.LowrancePortSideScan, index_entry.channel, index_entry.file_name )
                         .read_bytes_for_segment( index_entry, patch_width, texture_patch_height ) );
-                        add_port_starboard_and_index( ePortStarboard.port, index_entry, texture_array_index++ );
+                        add_port_starboard_and_index( ePortStarboard.Port, index_entry, texture_array_index++ );
 
-                        sidescan_texture_array.Add( get_reader( eSonarType.combined_stbd_intensity, eSonarType.combined_sonar, index_entry.file_name )
+                        sidescan_texture_array.Add( get_reader( eSonarType.LowranceStbdSideScan, index_entry.channel, index_entry.file_name )
                             .read_bytes_for_segment( index_entry, patch_width, texture_patch_height ) );
-                        add_port_starboard_and_index( ePortStarboard.starboard, index_entry, texture_array_index++ );
-
-                        break;
-                    }
-                    case eSonarType.port_intensity:
-                    case eSonarType.hi_resolution_port_intensity: {
-                        sidescan_texture_array.Add( get_reader( index_entry.channel, index_entry.channel, index_entry.file_name )
-                            .read_bytes_for_segment( index_entry, patch_width, texture_patch_height ) );
-                        add_port_starboard_and_index( ePortStarboard.port, index_entry, texture_array_index++ );
+                        add_port_starboard_and_index( ePortStarboard.Starboard, index_entry, texture_array_index++ );
 
                         break;
                     }
-                    case eSonarType.stbd_intensity:
-                    case eSonarType.hi_resolution_stbd_intensity: {
+                    case eSonarType.LowrancePortSideScan: {
                         sidescan_texture_array.Add( get_reader( index_entry.channel, index_entry.channel, index_entry.file_name )
                             .read_bytes_for_segment( index_entry, patch_width, texture_patch_height ) );
-                        add_port_starboard_and_index( ePortStarboard.starboard, index_entry, texture_array_index++ );
+                        add_port_starboard_and_index( ePortStarboard.Port, index_entry, texture_array_index++ );
+
+                        break;
+                    }
+                    case eSonarType.LowranceStbdSideScan: {
+                        sidescan_texture_array.Add( get_reader( index_entry.channel, index_entry.channel, index_entry.file_name )
+                            .read_bytes_for_segment( index_entry, patch_width, texture_patch_height ) );
+                        add_port_starboard_and_index( ePortStarboard.Starboard, index_entry, texture_array_index++ );
 
                         break;
                     }

@@ -19,7 +19,7 @@ namespace LorroZo.ViewModels.Sonar
         /// <param name="end_time"></param>
 
         public stbd_sidescan_segment( int start_time, int end_time, double range, track_metrics track_metrics, bool slant_range_correct, int latency) :
-            base( start_time, end_time, range, ePortStarboard.starboard, track_metrics, slant_range_correct, latency )
+            base( start_time, end_time, range, ePortStarboard.Starboard, track_metrics, slant_range_correct, latency )
         {
 
         }
@@ -28,8 +28,8 @@ namespace LorroZo.ViewModels.Sonar
             geometry = new GPSCoordinate[ 4 ];
             double bearing0 = track_metrics.bearing_at_time( start_time + latency_ms ) + 90;
             double bearing1 = track_metrics.bearing_at_time( end_time + latency_ms ) + 90;
-            GPSCoordinate position0 = track_metrics.position_at_time( start_time + latency_ms, include_ins_offset: true );
-            GPSCoordinate position1 = track_metrics.position_at_time( end_time + latency_ms, include_ins_offset: true );
+            GPSCoordinate position0 = track_metrics.position_at_time( start_time + latency_ms, apply_transducer_offset: true );
+            GPSCoordinate position1 = track_metrics.position_at_time( end_time + latency_ms, apply_transducer_offset: true );
             geometry[ 0 ] = GPSCoordinate.position_at_distance_and_bearing( position0, width_start_m( slant_range_correct ), bearing0.to_radians() );
             geometry[ 1 ] = GPSCoordinate.position_at_distance_and_bearing( position1, width_end_m( slant_range_correct ), bearing1.to_radians() );
             geometry[ 2 ] = position1;

@@ -1,3 +1,5 @@
+using System;
+
 namespace LorroZo.Models
 {
     /// <summary>
@@ -20,5 +22,14 @@ namespace LorroZo.Models
         public double MaxLongitude { get; set; }
 
         public double MaxLatitude { get; set; }
+
+        /// <summary>
+        /// The smallest extent holding both.
+        /// </summary>
+        public GeographicExtent Union(GeographicExtent other)
+        {
+            return new GeographicExtent(Math.Min(MinLongitude, other.MinLongitude), Math.Min(MinLatitude, other.MinLatitude),
+                                        Math.Max(MaxLongitude, other.MaxLongitude), Math.Max(MaxLatitude, other.MaxLatitude));
+        }
     }
 }

@@ -7,11 +7,14 @@ namespace LorroZo.FileHandling.Sonar
     {
         /// <summary>
         /// The image reader that draws pings of the channel from the loader's log. Asking for one side of a
-        /// composite side-scan log draws that half of each composite ping. Garmin logs have no image reader (null).
+        /// composite side-scan log draws that half of each composite ping; either side of a Humminbird side-scan log
+        /// draws its side-scan image. Garmin logs have no image reader (null).
         /// </summary>
         public static sonar_image_reader create_sonar_reader(SonarFileImageLoader loader, eSonarType channel, bool for_sonar_viewer)
         {
             bool from_composite = loader.Channel == eSonarType.RawSideStructure;
+            if (loader.Channel == eSonarType.HumminbirdSideScan)
+                return new hb_sidescan_image_reader(loader, loader.Channel);
             switch (channel)
             {
                 case eSonarType.RawSideStructure:

@@ -34,6 +34,12 @@ namespace LorroZo.Core.Geo
             longitude = MathUtils.to_degrees(lon2);
         }
 
+        public static GPSCoordinate position_at_distance_and_bearing(GPSCoordinate from, double metres, double bearing_rad)
+        {
+            position_at_distance_and_bearing(from, metres, bearing_rad, out double latitude, out double longitude);
+            return new GPSCoordinate(latitude, longitude);
+        }
+
         /// <summary>
         /// Initial bearing in degrees, 0 to 360 clockwise from north.
         /// </summary>

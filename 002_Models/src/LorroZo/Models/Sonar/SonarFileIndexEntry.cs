@@ -198,6 +198,14 @@ namespace LorroZo.Models.Sonar
             return this.time_offset_ms.CompareTo((obj as SonarFileIndexEntry).time_offset_ms);
         }
 
+        /// <summary>
+        /// Whether both index the same pings of the same log.
+        /// </summary>
+        public bool is_equal(SonarFileIndexEntry other)
+        {
+            return other != null && file_name == other.file_name && channel == other.channel && time_offset_ms == other.time_offset_ms && file_index == other.file_index;
+        }
+
         public override string ToString()
         {
             return string.Format(ResourceStringLoader.GetString(-2009751272), this.time_offset_ms, this.end_time, this.file_index, this.ping_length, this.header_length, this.upper_limit, this.lower_limit, this.end_index, this.num_pings, this.time_offset_ms, this.file_name, channel);
