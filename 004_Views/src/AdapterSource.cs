@@ -29,7 +29,7 @@ public static partial class AdapterSource
         // appearing later are not reflected.
         if (adapterCount == -1)
         {
-            using (Factory factory = new Factory())
+            using (Factory factory = new Factory1())
             {
                 adapterCount = factory.GetAdapterCount();
             }

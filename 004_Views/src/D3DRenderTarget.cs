@@ -24,11 +24,11 @@ public sealed class D3DRenderTarget : Direct3DRenderer
 
 	private ResourceOptionFlags renderTargetOptionFlags = ResourceOptionFlags.Shared;
 
-	protected Device Device;
+	internal Device Device;
 
 	protected Texture2D ColorTexture;
 
-	protected RenderTargetView RenderTargetView;
+	internal RenderTargetView RenderTargetView;
 
 	protected Texture2D StagingTexture;
 
@@ -119,6 +119,11 @@ public sealed class D3DRenderTarget : Direct3DRenderer
 
 	public bool IsDisposed => Device == null;
 
+	/// <summary>
+	/// The picture the target shows: the resolved copy when multisampled.
+	/// </summary>
+	public Texture2D RenderTarget => multisampled ? resolveTexture : ColorTexture;
+
 	public override void SetTargetBitmap(DirectXImageSource target)
 	{
 		// A multisampled texture cannot be shown directly, so in that mode the image source gets
@@ -128,7 +133,7 @@ public sealed class D3DRenderTarget : Direct3DRenderer
 
 	public void ApplyRenderTargets()
 	{
-		Device.ImmediateContext.Rasterizer.SetViewports(new global::SharpDX.ViewportF(0f, 0f, width, height, 0f, 1f));
+		Device.ImmediateContext.Rasterizer.SetViewport(new global::SharpDX.ViewportF(0f, 0f, width, height, 0f, 1f));
 		Device.ImmediateContext.OutputMerger.SetTargets(DepthStencilView, RenderTargetView);
 	}
 

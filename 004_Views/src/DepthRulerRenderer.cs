@@ -21,23 +21,23 @@ public sealed class DepthRulerRenderer : AxisRenderBase
     {
     }
 
-    public override void RenderRuler()
+    public override void OnRender()
     {
         double interval, rulerTop, depth;
 
-        if (lastHeight != Plot.RenderSize.Height
-            || lastWidth != Plot.RenderSize.Width
-            || lastLowerLimit != Plot.LowerLimit
-            || lastUpperLimit != Plot.UpperLimit
-            || lastDepthDisplaySetting != Views.TrackWorkspace.Instance.DepthDisplaySetting)
+        if (LastHeight != Plot.RenderSize.Height
+            || LastWidth != Plot.RenderSize.Width
+            || LastLowerLimit != Plot.LowerLimit
+            || LastUpperLimit != Plot.UpperLimit
+            || LastDepthSetting != Views.TrackWorkspace.Instance.DepthDisplaySetting)
         {
             // The cache is updated before the size check, so an undrawable state is not retried
             // until something changes again.
-            lastDepthDisplaySetting = Views.TrackWorkspace.Instance.DepthDisplaySetting;
-            lastWidth = Plot.RenderSize.Width;
-            lastHeight = Plot.RenderSize.Height;
-            lastLowerLimit = Plot.LowerLimit;
-            lastUpperLimit = Plot.UpperLimit;
+            LastDepthSetting = Views.TrackWorkspace.Instance.DepthDisplaySetting;
+            LastWidth = Plot.RenderSize.Width;
+            LastHeight = Plot.RenderSize.Height;
+            LastLowerLimit = Plot.LowerLimit;
+            LastUpperLimit = Plot.UpperLimit;
 
             // A zero width or a non-positive depth span draws nothing.
             if (Plot.RenderSize.Width != 0d && Plot.LowerLimit - Plot.UpperLimit > 0d)
@@ -46,14 +46,13 @@ public sealed class DepthRulerRenderer : AxisRenderBase
 
                 // The raw interval aims at one tick per 20 pixels: a display span of 100 on a
                 // 1000-pixel width gives 100/1000*20 = 2 before rounding.
-                interval = AxisRenderBase.NiceInterval(
-                    AxisRenderBase.RoundInterval(AxisRenderBase.ToDisplayDepth(lastLowerLimit - lastUpperLimit) / lastWidth * 20d));
+                interval = FromDisplayUnits(RoundToNiceStep(ToDisplayUnits(LastLowerLimit - LastUpperLimit) / LastWidth * 20d));
 
                 double labelInterval = 5d * interval;
                 rulerTop = Plot.RenderSize.Height - 35d;
 
-                Rect rulerArea = new Rect(0d, rulerTop, lastWidth, 35d);
-                drawingContext.DrawRectangle(AxisRenderBase.RulerBackground, null, rulerArea);
+                Rect rulerArea = new Rect(0d, rulerTop, LastWidth, 35d);
+                drawingContext.DrawRectangle(BackgroundBrush, null, rulerArea);
 
                 double tolerance = 0.0001;
                 // The first tick is the next multiple of interval after UpperLimit: upper 3.7 with
@@ -70,12 +69,12 @@ public sealed class DepthRulerRenderer : AxisRenderBase
                     // label spacing 10.
                     if (Math.Abs((Math.Abs(depth) + 1e-05) % labelInterval) < tolerance)
                     {
-                        drawingContext.DrawLine(AxisRenderBase.MajorTickPen, new Point(tickX, rulerTop), new Point(tickX, rulerTop + 7d));
+                        drawingContext.DrawLine(MajorTickPen, new Point(tickX, rulerTop), new Point(tickX, rulerTop + 7d));
 
                         FormattedText label = new FormattedText(
                             string.Format(
                                 ResourceStringLoader.GetString(535848986),
-                                AxisRenderBase.ToDisplayDepth((int)((Math.Abs(depth) + 1e-05) / interval) * interval)),
+                                ToDisplayUnits((int)((Math.Abs(depth) + 1e-05) / interval) * interval)),
                             CultureInfo.GetCultureInfo(ResourceStringLoader.GetString(535849918)),
                             FlowDirection.LeftToRight,
                             new Typeface(
@@ -93,7 +92,7 @@ public sealed class DepthRulerRenderer : AxisRenderBase
                     }
                     else
                     {
-                        drawingContext.DrawLine(AxisRenderBase.MinorTickPen, new Point(tickX, rulerTop), new Point(tickX, rulerTop + 5d));
+                        drawingContext.DrawLine(MinorTickPen, new Point(tickX, rulerTop), new Point(tickX, rulerTop + 5d));
                     }
 
                     depth += interval;

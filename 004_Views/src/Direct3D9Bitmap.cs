@@ -15,7 +15,7 @@ public sealed class Direct3D9Bitmap : Direct3DRenderer
 {
 	//Direct3D interfaces for DX9.
 	protected Direct3DEx Direct3D;
-	protected DeviceEx Device;
+	internal DeviceEx Device;
 
 	private Texture mRenderTarget;
 
@@ -74,6 +74,16 @@ public sealed class Direct3D9Bitmap : Direct3DRenderer
 	/// Becomes true once ReleaseResources(true) has replaced Device with null.
 	/// </summary>
 	public bool IsDisposed { get { return this.Device == null; } }
+
+	public Texture RenderTarget { get { return this.mRenderTarget; } }
+
+	/// <summary>
+	/// The shared Direct3D 9 device renders nothing of its own, so it has no picture to give.
+	/// </summary>
+	public override System.Windows.Media.Imaging.WriteableBitmap GetTargetBitmap()
+	{
+		throw new NotSupportedException();
+	}
 
 	public override void SetTargetBitmap(DirectXImageSource target)
 	{

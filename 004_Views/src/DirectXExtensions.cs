@@ -74,6 +74,28 @@ public static class DirectXExtensions
         }
     }
 
+    /// <summary>
+    /// The texture's picture (B8G8R8A8), read back through a staging copy.
+    /// </summary>
+    public static System.Windows.Media.Imaging.WriteableBitmap ToWriteableBitmap(SharpDX.Direct3D11.Texture2D texture)
+    {
+        using (SharpDX.Direct3D11.Texture2D staging = texture.CreateStagingCopy())
+        {
+            int width = staging.Description.Width, height = staging.Description.Height;
+            var bitmap = new System.Windows.Media.Imaging.WriteableBitmap(width, height, 96, 96, System.Windows.Media.PixelFormats.Bgra32, null);
+            SharpDX.DataBox data = staging.Device.ImmediateContext.MapSubresource(staging, 0, SharpDX.Direct3D11.MapMode.Read, SharpDX.Direct3D11.MapFlags.None);
+            try
+            {
+                bitmap.WritePixels(new System.Windows.Int32Rect(0, 0, width, height), data.DataPointer, data.RowPitch * height, data.RowPitch);
+            }
+            finally
+            {
+                staging.Device.ImmediateContext.UnmapSubresource(staging, 0);
+            }
+            return bitmap;
+        }
+    }
+
     private static SharpDX.Direct3D11.Texture2D CreateStagingCopy(this SharpDX.Direct3D11.Texture2D texture)
     {
         // The copy has staging usage with CPU read access and no bind flags, so the CPU can map

@@ -5,12 +5,12 @@ public static partial class DxgiAdapterSource
 {
     private static IEnumerable<Adapter> EnumerateAdapters()
     {
-        using (var factory = new Factory())
+        using (var factory = new Factory1())
         {
-            int adapterCount = GetDXGIAdapterCount();
+            int adapterCount = AdapterSource.GetAdapterCount();
             for (int adapterIndx = 0; adapterIndx < adapterCount; ++adapterIndx)
             {
-                yield return ComCaster.Cast<Adapter>(factory.GetAdapter(adapterIndx));
+                yield return factory.GetAdapter(adapterIndx);
             }
         }
     }

@@ -205,7 +205,7 @@ public sealed partial class FileDbObjectCache : ObjectCache
         DateTime expires = DateTime.MaxValue;
 
         if (policy.AbsoluteExpiration != InfiniteAbsoluteExpiration)
-            expires = policy.AbsoluteExpiration.DateTime;
+            expires = policy.AbsoluteExpiration.UtcDateTime;
         else if (policy.SlidingExpiration != NoSlidingExpiration)
             expires = DateTime.UtcNow + policy.SlidingExpiration;
 

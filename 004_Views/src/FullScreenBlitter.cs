@@ -52,7 +52,7 @@ internal sealed class FullScreenBlitter : IDisposable
     /// </summary>
     private void Initialize()
     {
-        string shader = ShaderSourceReader.ShaderSourceLoader.Load(ResourceStringLoader.GetString(535849634));
+        string shader = Views.ShaderSourceLoader.Load(ResourceStringLoader.GetString(535849634));
         // bytecode
 
         using (var vertexShaderByteCode = ShaderBytecode.Compile(shader, ResourceStringLoader.GetString(535852432), ResourceStringLoader.GetString(535852441), ShaderFlags.None, EffectFlags.None, ResourceStringLoader.GetString(535852426)))

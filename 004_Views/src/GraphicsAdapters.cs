@@ -5,12 +5,12 @@ public static class GraphicsAdapters
 {
     public static IEnumerable<Adapter> EnumerateAdapters()
     {
-        using (var factory = new Factory())
+        using (var factory = new Factory1())
         {
             var count = factory.GetAdapterCount();
             for (int i = 0; i < count; i++)
             {
-                yield return DisposeTracker.ToDispose(factory.GetAdapter(i));
+                yield return factory.GetAdapter(i);
             }
         }
     }

@@ -5,5 +5,5 @@ using LorroZo.FileHandling;
 
 internal interface IDepthReader
 {
-    double ReadDepth(NativeImporters.ping_data ping);
+    double ReadDepth(LorroZo.FileHandling.NativeImporters.ping_data ping);
 }

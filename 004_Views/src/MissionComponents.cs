@@ -574,7 +574,7 @@ public sealed class WeakCollectionEventManager<T> : WeakEventManager where T : I
     /// </summary>
     protected override void StartListening(object source)
     {
-        ((ObservableList<T>)source).ItemPropertyChanged += new ItemEventHandler(OnItemChanged);
+        ((ObservableList<T>)source).ItemChanged += new ItemEventHandler(OnItemChanged);
     }
 
     /// <summary>
@@ -582,7 +582,7 @@ public sealed class WeakCollectionEventManager<T> : WeakEventManager where T : I
     /// </summary>
     protected override void StopListening(object source)
     {
-        ((ObservableList<T>)source).ItemPropertyChanged -= new ItemEventHandler(OnItemChanged);
+        ((ObservableList<T>)source).ItemChanged -= new ItemEventHandler(OnItemChanged);
     }
 
     /// <summary>
@@ -657,7 +657,7 @@ public sealed class SidescanLayer : ObservableBase, IVisualComponentNotifier, IG
         Brightness = settings.SonarSettings.Brightness;
         SelectedPalette =
             PaletteServer.Instance.palette_for_identifier(settings.SonarSettings.PaletteIdentifier,
-                eSonarChannel.sonarSideScan);
+                eSonarChannel.SportSidescan);
         AGInfluence = settings.SonarSettings.AutoGain;
         SlantRangeCorrect = settings.SlantRangeCorrect;
         DisplayMode = settings.SidescanDisplayMode;

@@ -56,6 +56,11 @@ public sealed class RulerVisual : ObservableBase, IVisualComponentNotifier, IGeo
   }
 
 
+  /// <summary>
+  /// The layer supplies no extent.
+  /// </summary>
+  public LorroZo.Models.GeographicExtent Extent => null;
+
   public int VisualComponentCount
   {
     get

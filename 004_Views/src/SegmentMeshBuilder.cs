@@ -33,7 +33,7 @@ internal sealed class SegmentMeshBuilder
 
       List<PositionFrame> blockVertices;
       List<uint> blockIndices;
-      if (block.Side == ePortStarboard.port)
+      if (block.Side == ePortStarboard.Port)
       {
         BuildAlternatingMesh(block, out blockVertices, out blockIndices, ref portFlipped, grid);
       }
@@ -94,7 +94,7 @@ internal sealed class SegmentMeshBuilder
       ToGridFrame(topLeft, grid)
     };
 
-    if (block.Side == ePortStarboard.port)
+    if (block.Side == ePortStarboard.Port)
     {
       indices = new List<uint> { 0, 3, 4, 0, 4, 1, 1, 4, 5, 1, 5, 2, 2, 5, 6 };
     }
@@ -126,7 +126,7 @@ internal sealed class SegmentMeshBuilder
       ToGridFrame(topLeft, grid)
     };
 
-    if (block.Side == ePortStarboard.port)
+    if (block.Side == ePortStarboard.Port)
     {
       indices = new List<uint> { 0, 4, 1, 1, 4, 5, 1, 5, 2, 2, 5, 6, 2, 6, 3 };
     }

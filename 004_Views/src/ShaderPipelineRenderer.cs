@@ -61,7 +61,7 @@ internal sealed class ShaderPipelineRenderer : IDeviceResource
 			transform = new SpriteTransform { WorldMatrix = Matrix.Identity };
 			// The same shader source is compiled twice, once for the vertex stage and once for the
 			// pixel stage, with entry points and profiles taken from the resource table.
-			string source = Views.ShaderSourceLoader.LoadShaderSource(ResourceStringLoader.GetString(535849578));
+			string source = Views.ShaderSourceLoader.Load(ResourceStringLoader.GetString(535849578));
 			using (CompilationResult vertexResult = ShaderBytecode.Compile(source, ResourceStringLoader.GetString(535852432), ResourceStringLoader.GetString(535852441), ShaderFlags.None, EffectFlags.None, ResourceStringLoader.GetString(535852426)))
 			{
 				vertexShader = new VertexShader(this.device, vertexResult);

@@ -1,6 +1,6 @@
 /*
  * Builds the sonar image mesh for the time window ending at the viewer position and spanning
- * Width_ms before it. Each index entry whose end_time falls in the window is split at its
+ * Width_ms before it. Each index entry that overlaps the window is split at its
  * ping_times into quads. A quad's x comes from ping times and its y from the entry's upper and
  * lower limits, both mapped to -1..1 over the index's time and range extents. Texture extents come
  * from extentProvider, and all quads are built by QuadMeshBuilder and uploaded to meshBuffer in
@@ -48,9 +48,9 @@ internal sealed class SonarImageLayer : SonarRenderBase
         int index;
         foreach (var entry in sonarIndex.SonarFileIndexEntries.Where((x) =>
             {
-                // Only end_time is tested, so an entry that starts before the window but ends
-                // inside it is drawn, while one ending after the position is skipped.
-                return x.end_time >= lowerTime && x.end_time <= uppperTime;
+                // Every entry that overlaps the window is drawn, the one under way at the position
+                // included.
+                return x.end_time >= lowerTime && x.time_offset_ms <= uppperTime;
             }))
         {
             int blockIndex = 0;
@@ -102,7 +102,7 @@ internal sealed class SonarImageLayer : SonarRenderBase
         List<uint> indices;
         // The whole window is rebuilt and uploaded on every call.
         QuadMeshBuilder.BuildQuads(blockList, out vertices, out indices);
-        meshBuffer.Update(vertices.ToArray(), indices.ToArray());
+        meshBuffer.UploadGeometry(vertices.ToArray(), indices.ToArray());
     }
 
     private float PositionToWorld(int x)

@@ -23,7 +23,7 @@ public sealed class SonarImportOptionsViewModel : ObservableBase
 		// Directions follow the sign of the stored offsets, with zero counting as Fore and
 		// Starboard. Because these assignments go through the setters, the offsets are rewritten
 		// unchanged and the options are saved.
-		TransducerForwardAft = ((importOptions.TransducerForeAftCM < 0f) ? LorroZo.Models.eForwardAft.Aft : LorroZo.Models.eForwardAft.Fore);
+		TransducerForwardAft = ((importOptions.TransducerForeAftCM < 0f) ? LorroZo.Models.eForwardAft.Aft : LorroZo.Models.eForwardAft.Forward);
 		TransducerPortStarboard = ((importOptions.TransducerPortStarboardCM < 0f) ? LorroZo.Models.ePortStarboard.Port : LorroZo.Models.ePortStarboard.Starboard);
 		x.PropertyChanged += OnWorkspacePropertyChanged;
 	}
@@ -54,17 +54,17 @@ public sealed class SonarImportOptionsViewModel : ObservableBase
 	{
 		get
 		{
-			return importOptions.HeadingSource == LorroZo.Models.eHeadingsSource.Heading_Log_File;
+			return importOptions.HeadingSource == LorroZo.Models.eHeadingsSource.LogFile;
 		}
 		set
 		{
 			if (value)
 			{
-				importOptions.HeadingSource = LorroZo.Models.eHeadingsSource.Heading_Log_File;
+				importOptions.HeadingSource = LorroZo.Models.eHeadingsSource.LogFile;
 			}
 			else
 			{
-				importOptions.HeadingSource = LorroZo.Models.eHeadingsSource.From_Sonar_XTF;
+				importOptions.HeadingSource = LorroZo.Models.eHeadingsSource.Heading;
 			}
 		}
 	}
@@ -193,7 +193,7 @@ public sealed class SonarImportOptionsViewModel : ObservableBase
 		{
 			if (!(importOptions.TransducerForeAftCM < 0f))
 			{
-				return LorroZo.Models.eForwardAft.Fore;
+				return LorroZo.Models.eForwardAft.Forward;
 			}
 			return LorroZo.Models.eForwardAft.Aft;
 		}

@@ -21,4 +21,10 @@ public abstract partial class SonarPlotBase
 
 	public abstract double SpanBetween(Point point1, Point point2);
 
+	public abstract double PointToValue(Point screenPt);
+
+	public abstract GPSCoordinate WorldCoordinatesAt(Point screenPt);
+
+	protected abstract AxisRenderBase CreateAxis();
+
 }

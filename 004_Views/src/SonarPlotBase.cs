@@ -905,7 +905,7 @@ public abstract partial class SonarPlotBase
 
 		// The items come from the waypoint collection view model for the given GPS position; null
 		// leaves the menu empty. A new menu replaces the old one on every call.
-		IEnumerable<object> items = TrackWorkspace.Instance.WaypointCollectionViewModel.GetItems_ContextMenu(contextMenu, gpsPos);
+		IEnumerable<object> items = TrackWorkspace.Instance.WaypointCollectionViewModel.BuildContextMenuItems(contextMenu, gpsPos);
 		if (items != null)
 		{
 			foreach (object item in items)
@@ -963,7 +963,7 @@ public abstract partial class SonarPlotBase
 			case MapTool.DropPin:
 				{
 					GPSCoordinate position = WorldCoordinatesAt(e.GetPosition(this));
-					TrackWorkspace.Instance.WaypointCollectionViewModel.AddWaypoint(position.Latitude, position.Longitude);
+					TrackWorkspace.Instance.WaypointCollectionViewModel.AddWaypointAt(position.Latitude, position.Longitude);
 				}
 				break;
 			case MapTool.Zoom:

@@ -178,7 +178,6 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
     /// Reads a shader source embedded in this assembly as text; an unknown resource name makes
     /// GetManifestResourceStream return null and the StreamReader constructor throw.
     /// </summary>
-    private static string ReadShaderSource(string resourceName) => new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName)).ReadToEnd();
 
     protected override void AttachHandlers()
     {
@@ -202,7 +201,7 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
         DeviceContext immediateContext = device.ImmediateContext;
         // The same source text is compiled twice, once with the vertex entry point and once with
         // pixelShaderEntryPoint.
-        string source = SonarRenderer.ReadShaderSource(ResourceStringLoader.GetString(535852503));
+        string source = Views.ShaderSourceLoader.Load(ResourceStringLoader.GetString(535852503));
         using (CompilationResult byteCode1 = ShaderBytecode.Compile(source, ResourceStringLoader.GetString(535852432), ResourceStringLoader.GetString(535852441), new ShaderFlags(), new EffectFlags(), ResourceStringLoader.GetString(535852426)))
         {
             this.vertexShader = new VertexShader(device, (byte[])byteCode1, (ClassLinkage)null);

@@ -89,7 +89,7 @@ internal sealed class SonarShaderRenderer : IDeviceResource
 
         // Both shader stages are compiled from this one source with the same final profile
         // argument.
-        var shaderCode = ShaderSourceReader.ShaderSourceLoader.LoadSource(ResourceStringLoader.GetString(535849698));
+        var shaderCode = Views.ShaderSourceLoader.Load(ResourceStringLoader.GetString(535849698));
 
         // Compile Vertex and Pixel shaders
         using (var vertexShaderByteCode = ShaderBytecode.Compile(shaderCode, ResourceStringLoader.GetString(535852432), ResourceStringLoader.GetString(535852441), ShaderFlags.None, EffectFlags.None, ResourceStringLoader.GetString(535852426)))

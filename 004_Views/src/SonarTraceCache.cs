@@ -69,19 +69,20 @@ internal sealed class SonarTraceCache
   {
     switch (file.channel)
     {
-      case eSonarType.port_hb_low:
-      case eSonarType.port_hb_high:
-      case eSonarType.starboard_hb_low:
-      case eSonarType.starboard_hb_high:
-      case eSonarType.starboard_side_scan:
-      case eSonarType.port_side_scan:
+      case eSonarType.HumminbirdDown:
+      case eSonarType.HumminbirdDownSI:
+      case eSonarType.HumminbirdLSI:
+      case eSonarType.HumminbirdMSI:
+      case eSonarType.HumminbirdSideScan:
         return new native_hb_log_reader(file.file_name, 1500);
-      case eSonarType.left:
-      case eSonarType.right:
-      case eSonarType.down:
-      case eSonarType.multi_log_header:
+      case eSonarType.LowrancePortSideScan:
+      case eSonarType.LowranceStbdSideScan:
+      case eSonarType.LowrancePrimary:
+      case eSonarType.LowranceSecondary:
         return new native_sl2_log_reader(file.file_index);
-      case eSonarType.strata:
+      case eSonarType.RawDownStructure:
+        if (Path.GetExtension(file.file_name).ToLower() != ".slg")
+          return new native_sl2_log_reader(file.file_index);
         return new native_slg_log_reader(file.file_name, 0);
       default:
         return null;

@@ -139,19 +139,6 @@ public sealed class SonarViewModel : ObservableBase
             catch (Exception)
             {
             }
-            SonarChannelList = new SonarChannelDropTarget(tmpChannel);
-            foreach (ChannelVisibility v1 in SonarChannelList.Channels)
-            {
-                // Seeds the displayed collection from each channel's stored visibility, which also
-                // subscribes to Width_ms changes for the visible ones.
-                SetChannelDisplayed(v1.Channel, v1.Visible);
-            }
-            SonarChannelList.Channels.ItemChanged += new ItemEventHandler(_SonarViewer_CollectionChanged);
-            // Refreshes the readouts at the current position; the 1000 ms test passes on this
-            // first call because of the int.MinValue start.
-            _SonarViewer_PropertyChanged(false);
-            m_displaySettingsListener = new WeakEventForwarder<EventArgs>(DisplaySettings_Changed);
-            DisplaySettingsChangedManager.AddListener(m_displaySettingsListener);
         }
         // The first visible channel at construction, or null when none is visible.
         m_SplashForeground = SonarChannelViewModels.FirstOrDefault(m => m.Visible);
@@ -168,6 +155,19 @@ public sealed class SonarViewModel : ObservableBase
                 MinTime = Math.Min(MinTime, v.MinTimeMS);
             }
         }
+        SonarChannelList = new SonarChannelDropTarget(tmpChannel);
+        foreach (ChannelVisibility v1 in SonarChannelList.Channels)
+        {
+            // Seeds the displayed collection from each channel's stored visibility, which also
+            // subscribes to Width_ms changes for the visible ones.
+            SetChannelDisplayed(v1.Channel, v1.Visible);
+        }
+        SonarChannelList.Channels.ItemChanged += new ItemEventHandler(_SonarViewer_CollectionChanged);
+        // Refreshes the readouts at the current position; the 1000 ms test passes on this
+        // first call because of the int.MinValue start.
+        _SonarViewer_PropertyChanged(false);
+        m_displaySettingsListener = new WeakEventForwarder<EventArgs>(DisplaySettings_Changed);
+        DisplaySettingsChangedManager.AddListener(m_displaySettingsListener);
     }
 
     public Track Track
@@ -635,12 +635,12 @@ public sealed class SonarViewModel : ObservableBase
             // A NaN heading shows as "--"; course is always formatted.
             HeadingString = double.IsNaN(heading) ? "--" : String.Format(@"{0:F1}°", heading);
             CourseString = String.Format(@"{0:F1}°", course);
-            RaisePropertyChanged("Latitude");
-            RaisePropertyChanged("Longitude");
-            RaisePropertyChanged("Speed");
-            RaisePropertyChanged("Depth");
-            RaisePropertyChanged("Heading");
-            RaisePropertyChanged("Course");
+            RaisePropertyChanged("LatitudeString");
+            RaisePropertyChanged("LongitudeString");
+            RaisePropertyChanged("SpeedString");
+            RaisePropertyChanged("DepthString");
+            RaisePropertyChanged("HeadingString");
+            RaisePropertyChanged("CourseString");
         }
     }
 

@@ -444,6 +444,15 @@ public sealed class UndoRedoManager : ObservableBase
     }
 
     /// <summary>
+    /// Records an action that has already been done, so that it can be undone.
+    /// </summary>
+    public void Push(IUndoAction c)
+    {
+        this.UndoStack.Push(c);
+        this.RedoStack.Clear();
+    }
+
+    /// <summary>
     /// Undoing with an empty stack does nothing. Otherwise the top action is reversed and becomes
     /// the first action to redo.
     /// </summary>
@@ -825,6 +834,14 @@ public static partial class CoroutineScheduler
         /// Set once a task has completed at least one step.
         /// </summary>
         internal bool started;
+
+        /// <summary>
+        /// Runs the task's completion action, if it has one.
+        /// </summary>
+        internal void OnCompleted()
+        {
+            completion?.Invoke();
+        }
 
         /// <summary>
         /// Compares tasks, giving preference to the one that is due first.

@@ -327,6 +327,22 @@ internal sealed partial class TileRenderer : IDisposable
                 textures.Add(new TileTexture(renderTarget, Math.Min(512, sliceCount - 512 * block), width, height));
             }
         }
+        private void SetWidth(int value) => width = value;
+
+        private void SetHeight(int value) => height = value;
+
+        private void SetThreshold(float value) => threshold = value;
+
+        internal int GetWidth() => width;
+
+        internal int GetHeight() => height;
+
+        internal float GetThreshold() => threshold;
+
+        internal ShaderResourceView GetShaderView(int block) => textures[block].ShaderView;
+
+        internal SharpDX.Direct3D11.Texture2D GetTexture(int block) => textures[block].Texture;
+
         public void Dispose()
         {
             foreach (TileTexture texture in textures)

@@ -107,6 +107,11 @@ internal sealed partial class TrialViewModel : ViewModelBase
         public static readonly TrialViewModel.CommandCache Instance = new TrialViewModel.CommandCache();
 
         public static Action<object> BuyCommandAction;
+
+        public void ExecuteBuy(object parameter)
+        {
+            ProcessEx.OpenUrl(LorroZo.Resources.STR_UpgradeURL);
+        }
     }
 
     private sealed partial class LicenseActivationContext
@@ -118,5 +123,16 @@ internal sealed partial class TrialViewModel : ViewModelBase
         public TrialViewModel Owner;
 
         public Process ActivationProcess;
+
+        /// <summary>
+        /// Runs on a pool thread when the activation program ends: asks the licence service to activate,
+        /// then refreshes the trial screen's bindings.
+        /// </summary>
+        public void OnActivationProcessExited(object sender, EventArgs e)
+        {
+            LicenseService.Instance().Activate();
+            Owner.DaysLeft = (int)LicenseService.DaysRemaining();
+            Owner.RaisePropertiesChanged();
+        }
     }
 }

@@ -9,12 +9,12 @@ public sealed class ViewCamera : CameraBase
     {
     }
 
-    public override void __n4ceda1773169ed8e5b79cd55(
+    public override void SetView(
       Vector3 position,
       Vector3 target,
       Vector3 up)
     {
-        base.__n4ceda1773169ed8e5b79cd55(position, target, up);
+        base.SetView(position, target, up);
         this.Orientation = Quaternion.Identity;
     }
 }

@@ -147,7 +147,7 @@ namespace Views
         {
             if (channelSource == null)
                 return;
-            foreach (ChannelViewModelBase channel in channelSource.Channels)
+            foreach (ChannelVisibility channel in channelSource.Channels)
                 if (channel != null && channel.Available)
                 {
                     // A repeated Channel value overwrites the earlier view. The brush mirrors the
@@ -159,7 +159,7 @@ namespace Views
         /// Maps 0 to left-top, 2 to left-bottom, 1 to right-top and 3 to right-bottom. The inner
         /// grids have one column, hence column 0 throughout.
         /// </summary>
-        private void PlaceChannel(ChannelViewModelBase channel, int position)
+        private void PlaceChannel(ChannelVisibility channel, int position)
         {
             var view = GetChannelViews()[channel.Channel];
             switch (position)

@@ -9,14 +9,14 @@ namespace Views
 {
     public sealed partial class SlidingContentView : UserControl
     {
-        SlidingPanelController _panel_controller;
+        SlidingHoverController _panel_controller;
 
         public SlidingContentView()
         {
             InitializeComponent();
             // Must come after InitializeComponent, since contentBorder and slidingContent are only
             // set once the markup loads.
-            _panel_controller = new SlidingPanelController(contentBorder, slidingContent, SlidingContentControlState.Closed);
+            _panel_controller = new SlidingHoverController(contentBorder, slidingContent, SlidingContentControlState.Closed);
         }
     }
 }

@@ -436,7 +436,7 @@ namespace Views
                     {
                         _perFileSettings.SonarChannelSettings.Add(new SonarChannelSettings
                         {
-                            Channel = eSonarChannel.Sidescan,
+                            Channel = eSonarChannel.SportSidescan,
                             Brightness = -0.5f
                         });
                     }

@@ -11,6 +11,14 @@ namespace LorroZo.Core
         DportSidescan,
         DstbdSidescan,
         SportSidescan,
-        multichannel
+        multichannel,
+        // a CHIRP down-looking and a CHIRP scanning channel, shown fused as one
+        ChirpDownward,
+        ChirpScan,
+        SocketChirp,
+        // slots of the channel panel's layout
+        Port,
+        Starboard,
+        Bathymetry
     }
 }

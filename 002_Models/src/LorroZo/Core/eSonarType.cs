@@ -27,6 +27,13 @@ namespace LorroZo.Core
         GarminDownCHIRP,
 
         NA = 100,
-        Unsupported
+        Unsupported,
+
+        // how the sonar renderer draws a channel
+        SidescanAutoGain = 200,
+        BackscatterOnly,
+        BackscatterOnlyAutoGain,
+        Scanline,
+        ScanlineAutoGain
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using LorroZo.Core.Geo;
 
 namespace LorroZo.Models
 {
@@ -7,6 +8,10 @@ namespace LorroZo.Models
     /// </summary>
     public class GeographicExtent
     {
+        public GeographicExtent()
+        {
+        }
+
         public GeographicExtent(double minLongitude, double minLatitude, double maxLongitude, double maxLatitude)
         {
             MinLongitude = minLongitude;
@@ -22,6 +27,28 @@ namespace LorroZo.Models
         public double MaxLongitude { get; set; }
 
         public double MaxLatitude { get; set; }
+
+        public GPSCoordinate Center => new GPSCoordinate((MinLatitude + MaxLatitude) / 2, (MinLongitude + MaxLongitude) / 2);
+
+        /// <summary>
+        /// Degrees of longitude
+        /// </summary>
+        public double Width => MaxLongitude - MinLongitude;
+
+        /// <summary>
+        /// Degrees of latitude
+        /// </summary>
+        public double Height => MaxLatitude - MinLatitude;
+
+        public bool Contains(GPSCoordinate coordinate)
+        {
+            return Contains(coordinate.Latitude, coordinate.Longitude);
+        }
+
+        public bool Contains(double latitude, double longitude)
+        {
+            return latitude >= MinLatitude && latitude <= MaxLatitude && longitude >= MinLongitude && longitude <= MaxLongitude;
+        }
 
         /// <summary>
         /// The smallest extent holding both.

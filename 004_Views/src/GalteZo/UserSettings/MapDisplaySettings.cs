@@ -14,14 +14,14 @@ namespace GalteZo.UserSettings
         public MapDisplaySettings()
         {
             SlantRangeCorrect = true;
-            SidescanDisplayMode = eSidescanDisplayMode.Intensity;
+            SidescanDisplayMode = eSidescanDisplayMode.Closest;
             LimitSwath = false;
 
             // Defaults to channel B with the palette server's default sidescan palette, so
             // building an instance reads PaletteServer.Instance.
             SonarSettings = new SonarChannelSettings()
             {
-                Channel = eSonarChannel.B,
+                Channel = eSonarChannel.SportSidescan,
                 PaletteIdentifier = PaletteServer.Instance.DefaultSSSonarPalette.Identifier
             };
         }

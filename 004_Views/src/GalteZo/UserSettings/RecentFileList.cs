@@ -10,8 +10,6 @@ using System.Xml.Serialization;
 
 namespace GalteZo.UserSettings
 {
-    public enum eFileType { Unknown, LorroZo, SeeBed, Navtrek, Jsf, Other};
-
     [Serializable]
     public class RecentFileDetails{
 

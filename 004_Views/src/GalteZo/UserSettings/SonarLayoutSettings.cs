@@ -21,7 +21,7 @@ namespace GalteZo.UserSettings
         public SonarLayoutSettings()
         {
             this.SonarChannelLayoutSettings.Add(new SonarChannelLayoutSettings { Channel = eSonarChannel.Port, Index = 0, Visibile = true });
-            this.SonarChannelLayoutSettings.Add(new SonarChannelLayoutSettings { Channel = eSonarChannel.DownScan, Index = 1, Visibile = true });
+            this.SonarChannelLayoutSettings.Add(new SonarChannelLayoutSettings { Channel = eSonarChannel.Downscan, Index = 1, Visibile = true });
             this.SonarChannelLayoutSettings.Add(new SonarChannelLayoutSettings { Channel = eSonarChannel.Starboard, Index = 2, Visibile = true });
             this.SonarChannelLayoutSettings.Add(new SonarChannelLayoutSettings { Channel = eSonarChannel.Bathymetry, Index = 3, Visibile = true });
         }

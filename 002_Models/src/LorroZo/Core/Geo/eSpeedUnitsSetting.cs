@@ -1,0 +1,9 @@
+namespace LorroZo.Core.Geo
+{
+    public enum eSpeedUnitsSetting
+    {
+        Knots,
+        KilometresPerHour,
+        MilesPerHour
+    }
+}

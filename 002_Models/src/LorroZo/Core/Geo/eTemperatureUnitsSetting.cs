@@ -1,0 +1,8 @@
+namespace LorroZo.Core.Geo
+{
+    public enum eTemperatureUnitsSetting
+    {
+        Centigrade,
+        Fahrenheit
+    }
+}

@@ -1,0 +1,46 @@
+/*
+ * Weak event manager that tells its listeners when an ObservableList is emptied (a reset), without the list
+ * keeping them alive.
+ */
+using System.Collections.Specialized;
+using System.Windows;
+
+public sealed class CollectionEventHelper<T> : WeakEventManager
+{
+    private static CollectionEventHelper<T> GetManager()
+    {
+        var manager = (CollectionEventHelper<T>)GetCurrentManager(typeof(CollectionEventHelper<T>));
+        if (manager == null)
+        {
+            manager = new CollectionEventHelper<T>();
+            SetCurrentManager(typeof(CollectionEventHelper<T>), manager);
+        }
+        return manager;
+    }
+
+    public static void AddListener(ObservableList<T> source, IWeakEventListener listener)
+    {
+        GetManager().ProtectedAddListener(source, listener);
+    }
+
+    public static void RemoveListener(ObservableList<T> source, IWeakEventListener listener)
+    {
+        GetManager().ProtectedRemoveListener(source, listener);
+    }
+
+    protected override void StartListening(object source)
+    {
+        ((ObservableList<T>)source).CollectionChanged += OnCollectionChanged;
+    }
+
+    protected override void StopListening(object source)
+    {
+        ((ObservableList<T>)source).CollectionChanged -= OnCollectionChanged;
+    }
+
+    private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+    {
+        if (e.Action == NotifyCollectionChangedAction.Reset)
+            DeliverEvent(sender, e);
+    }
+}

@@ -1,0 +1,12 @@
+/*
+ * The content of the waypoint dialog window.
+ */
+using System.Windows.Controls;
+
+public sealed partial class ContentHostView : UserControl
+{
+    public ContentHostView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,6 @@
+/*
+ * Options of an extent layer (ExtentVisualProvider).
+ */
+public sealed class ExtentLayerOptions
+{
+}

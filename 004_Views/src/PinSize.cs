@@ -1,0 +1,8 @@
+/*
+ * Size of the waypoint pins on the map.
+ */
+public enum PinSize
+{
+    Small,
+    Large
+}

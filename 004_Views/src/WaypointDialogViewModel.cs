@@ -1,0 +1,27 @@
+/*
+ * The add-waypoint dialog: name and position of a new waypoint; OK adds it to the layer.
+ */
+using System.Windows.Input;
+
+public sealed class WaypointDialogViewModel : ViewModelBase
+{
+    private readonly WaypointLayer2 _layer;
+
+    public WaypointDialogViewModel(WaypointViewModel waypoint, WaypointLayer2 layer)
+    {
+        Waypoint = waypoint;
+        _layer = layer;
+    }
+
+    public string Title { get; set; }
+
+    public WaypointViewModel Waypoint { get; }
+
+    public ICommand OkCommand => new RelayCommand(x =>
+    {
+        _layer.AddWaypoint(Waypoint.Model, false);
+        RequestClose();
+    });
+
+    public ICommand CancelCommand => new RelayCommand(x => RequestClose());
+}

@@ -1,0 +1,22 @@
+/*
+ * The waypoint manager: the layer's waypoints, with delete and delete all.
+ */
+using System.Windows.Input;
+
+public sealed class WaypointManagerViewModel : ViewModelBase
+{
+    public WaypointManagerViewModel(WaypointLayer2 layer)
+    {
+        Layer = layer;
+    }
+
+    public WaypointLayer2 Layer { get; }
+
+    public ObservableList<WaypointViewModel> Waypoints => Layer.Waypoints;
+
+    public ICommand DeleteCommand => Layer.DeleteWaypointCommand;
+
+    public ICommand DeleteAllCommand => new RelayCommand(x => Layer.ClearWaypoints(), x => Layer.Waypoints.Count > 0);
+
+    public ICommand CloseCommand => new RelayCommand(x => RequestClose());
+}
