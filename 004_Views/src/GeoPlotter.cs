@@ -1,11 +1,13 @@
 /*
- * The map: draws a layer's visuals (the track and its mosaic, the boat), the map elements of the
- * survey items (waypoint pins) and a position pin through one MapProjector. The mouse pans (drag),
+ * The map: draws the web map tiles of the visible extent, a layer's visuals (the track and its mosaic,
+ * the boat), the map elements of the survey items (waypoint pins) and a position pin through one
+ * MapProjector. Tiles come through TileProvider2 and a MapTileLoader that keeps them in a tile cache. The mouse pans (drag),
  * zooms (wheel), selects, hovers and drags pins, drops pins in the drop-pin tool, and opens the
  * context menu that the ContextMenuGenerator builds for the clicked position.
  */
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -21,6 +23,11 @@ public sealed class GeoPlotter : FrameworkElement
     private readonly List<MercatorVisualBase> _components = new List<MercatorVisualBase>();
     private readonly List<SidescanVisual> _surveyItems = new List<SidescanVisual>();
     private readonly DrawingVisual _pin = new DrawingVisual();
+    private readonly DrawingVisual _tileLayer = new DrawingVisual();
+    private readonly Dictionary<string, TileBrush> _tiles = new Dictionary<string, TileBrush>();
+    private List<TileBrush> _shownTiles = new List<TileBrush>();
+    private TileProvider2 _tileProvider;
+    private Rect _tilesFor;
     private GPSCoordinate _pinPosition;
     private bool _shown, _zoomed;
     private Point? _panFrom;
@@ -114,6 +121,8 @@ public sealed class GeoPlotter : FrameworkElement
             _zoomed = true;
         }
         _children.Clear();
+        DrawTiles();
+        _children.Add(_tileLayer);
         foreach (MercatorVisualBase component in _components)
         {
             component.Draw(_projector);
@@ -131,6 +140,44 @@ public sealed class GeoPlotter : FrameworkElement
                 dc.DrawEllipse(Brushes.OrangeRed, new Pen(Brushes.White, 2), at.Value, 6, 6);
         }
         _children.Add(_pin);
+    }
+
+    /// <summary>
+    /// Asks for the tiles of the visible extent when the view has changed, and draws each tile's
+    /// brush over the tile's extent.
+    /// </summary>
+    private void DrawTiles()
+    {
+        if (_tileProvider == null)
+        {
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GalteZo");
+            _tileProvider = new TileProvider2(new MapTileLoader(new MapQuestOsmTileSource(), new FileDbObjectCache("tiles", folder)));
+        }
+        var extent = _projector.GetVisibleExtent();
+        var view = new Rect(extent.MinLongitude, extent.MinLatitude, extent.Width, extent.Height);
+        if (view != _tilesFor && extent.Width > 0)
+        {
+            _tilesFor = view;
+            _shownTiles = new List<TileBrush>();
+            foreach (MapTile tile in _tileProvider.GetTiles(extent, _projector.RenderSize))
+            {
+                if (!_tiles.TryGetValue(tile.Uri.ToString(), out TileBrush brush))
+                    _tiles[tile.Uri.ToString()] = brush = new TileBrush(tile);
+                _shownTiles.Add(brush);
+            }
+            _tileProvider.RequestTiles(_shownTiles.Select(b => b.Tile).ToList());
+        }
+        using (DrawingContext dc = _tileLayer.RenderOpen())
+        {
+            foreach (TileBrush brush in _shownTiles)
+            {
+                var tileExtent = brush.Tile.Extent;
+                Point? topLeft = _projector.GeoToScreen(tileExtent.MinLongitude, tileExtent.MaxLatitude);
+                Point? bottomRight = _projector.GeoToScreen(tileExtent.MaxLongitude, tileExtent.MinLatitude);
+                if (topLeft != null && bottomRight != null)
+                    dc.DrawRectangle(brush.GetBrush(), null, new Rect(topLeft.Value, bottomRight.Value));
+            }
+        }
     }
 
     protected override int VisualChildrenCount => _children.Count;

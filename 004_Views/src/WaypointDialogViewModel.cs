@@ -22,6 +22,4 @@ public sealed class WaypointDialogViewModel : ViewModelBase
         _layer.AddWaypoint(Waypoint.Model, false);
         RequestClose();
     });
-
-    public ICommand CancelCommand => new RelayCommand(x => RequestClose());
 }

@@ -17,6 +17,4 @@ public sealed class WaypointManagerViewModel : ViewModelBase
     public ICommand DeleteCommand => Layer.DeleteWaypointCommand;
 
     public ICommand DeleteAllCommand => new RelayCommand(x => Layer.ClearWaypoints(), x => Layer.Waypoints.Count > 0);
-
-    public ICommand CloseCommand => new RelayCommand(x => RequestClose());
 }

@@ -14,6 +14,11 @@ namespace Views
         public ChannelDialog()
         {
             InitializeComponent();
+            DataContextChanged += (sender, e) =>
+            {
+                if (e.NewValue is ViewModelBase viewModel)
+                    viewModel.CloseRequested += (s, a) => Close();
+            };
         }
     }
 }

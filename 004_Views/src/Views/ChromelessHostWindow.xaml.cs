@@ -10,6 +10,11 @@ namespace Views
         public ChromelessHostWindow()
         {
             InitializeComponent();
+            DataContextChanged += (sender, e) =>
+            {
+                if (e.NewValue is ViewModelBase viewModel)
+                    viewModel.CloseRequested += (s, a) => Close();
+            };
         }
     }
 }

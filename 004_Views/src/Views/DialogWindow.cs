@@ -12,5 +12,10 @@ namespace Views
         {
             InitializeComponent();
         }
+
+        private void OnContinue(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }
