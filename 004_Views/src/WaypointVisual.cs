@@ -42,6 +42,7 @@ public sealed class WaypointVisual : Asset
     set
     {
       waypointViewModel = value;
+      Model = value;
     }
   }
 

@@ -728,19 +728,27 @@ namespace Views
         }
 
         /// <summary>
-        /// Passes straight through to app settings; this setter and the speed setter raise no
-        /// notification.
+        /// Passes straight through to app settings; each unit setter tells the display-settings
+        /// listeners (plots and readouts) to redraw in the new units.
         /// </summary>
         public eGPSDisplaySetting GPSDisplaySetting
         {
             get { return AppSettings.GPSDisplaySetting; }
-            set { AppSettings.GPSDisplaySetting = value; }
+            set
+            {
+                AppSettings.GPSDisplaySetting = value;
+                RaiseDisplaySettingsChanged();
+            }
         }
 
         public eSpeedUnitsSetting SpeedDisplaySetting
         {
             get { return AppSettings.SpeedDisplaySetting; }
-            set { AppSettings.SpeedDisplaySetting = value; }
+            set
+            {
+                AppSettings.SpeedDisplaySetting = value;
+                RaiseDisplaySettingsChanged();
+            }
         }
 
         public eDepthUnitsSetting DepthDisplaySetting
@@ -751,6 +759,7 @@ namespace Views
                 // Raises the same notification that LanguageSetting raises.
                 AppSettings.DepthDisplaySetting = value;
                 RaisePropertyChanged(ResourceStringLoader.GetString(535854865));
+                RaiseDisplaySettingsChanged();
             }
         }
 
