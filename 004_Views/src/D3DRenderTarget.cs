@@ -1,7 +1,8 @@
 /*
  * Owns a Direct3D 11 device and the textures a frame is drawn into, and hands the displayable
- * texture to a DirectXImageSource. ApplyRenderTargets binds the views and a full-size viewport
- * before drawing. OnOverlayRender flushes and, when multisampled, resolves the frame into a
+ * texture to a DirectXImageSource. OnSizeChanged (from Reset) builds the textures and views of the
+ * new size. ApplyRenderTargets binds the views and a full-size viewport before drawing, which
+ * OnPrepareRender does for every frame. OnOverlayRender flushes and, when multisampled, resolves the frame into a
  * single-sampled texture. ReleaseResources disposes everything and leaves Device null, which
  * IsDisposed reports.
  */
@@ -129,6 +130,64 @@ public sealed class D3DRenderTarget : Direct3DRenderer
 		// A multisampled texture cannot be shown directly, so in that mode the image source gets
 		// the resolved copy.
 		target.SetTexture((multisampled ? resolveTexture : ColorTexture));
+	}
+
+	/// <summary>
+	/// Builds the targets of the new size and binds them: the B8G8R8A8 colour texture (multisampled
+	/// when asked, and then a single-sampled copy to resolve into), created with RenderTargetOptionFlags
+	/// so that Direct3D 9 can open the one shown, and a depth buffer.
+	/// </summary>
+	public override void OnSizeChanged(int width, int height)
+	{
+		this.width = width;
+		this.height = height;
+		SampleDescription samples = new SampleDescription(multisampled ? 4 : 1, 0);
+		Direct3DRenderer.DisposeAndReplace(ref RenderTargetView, null);
+		Direct3DRenderer.DisposeAndReplace(ref DepthStencilView, null);
+		Direct3DRenderer.DisposeAndReplace(ref ColorTexture, new Texture2D(Device, ColorDescription(samples, multisampled ? ResourceOptionFlags.None : RenderTargetOptionFlags)));
+		RenderTargetView = new RenderTargetView(Device, ColorTexture);
+		if (multisampled)
+		{
+			Direct3DRenderer.DisposeAndReplace(ref resolveTexture, new Texture2D(Device, ColorDescription(new SampleDescription(1, 0), RenderTargetOptionFlags)));
+		}
+		using (Texture2D depth = new Texture2D(Device, new Texture2DDescription
+		{
+			Width = width,
+			Height = height,
+			MipLevels = 1,
+			ArraySize = 1,
+			Format = Format.D24_UNorm_S8_UInt,
+			SampleDescription = samples,
+			BindFlags = BindFlags.DepthStencil
+		}))
+		{
+			DepthStencilView = new DepthStencilView(Device, depth);
+		}
+		ApplyRenderTargets();
+	}
+
+	private Texture2DDescription ColorDescription(SampleDescription samples, ResourceOptionFlags options)
+	{
+		return new Texture2DDescription
+		{
+			Width = width,
+			Height = height,
+			MipLevels = 1,
+			ArraySize = 1,
+			Format = Format.B8G8R8A8_UNorm,
+			SampleDescription = samples,
+			BindFlags = BindFlags.RenderTarget | BindFlags.ShaderResource,
+			OptionFlags = options
+		};
+	}
+
+	/// <summary>
+	/// Every frame draws into the bound targets from a cleared depth buffer.
+	/// </summary>
+	public override void OnPrepareRender(FrameEventArgs args)
+	{
+		ApplyRenderTargets();
+		Device.ImmediateContext.ClearDepthStencilView(DepthStencilView, DepthStencilClearFlags.Depth, 1f, 0);
 	}
 
 	public void ApplyRenderTargets()

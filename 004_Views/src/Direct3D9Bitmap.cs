@@ -1,8 +1,8 @@
 /*
  * Creates a Direct3D 9Ex hardware device for a WPF image host and passes its render target texture
- * to a DirectXImageSource. All device setup happens in the parameterless constructor, which is the
- * only usable one. ReleaseResources disposes the device and then the Direct3DEx object it was
- * created from. IsDisposed tracks whether Device is still set.
+ * to a DirectXImageSource; Reset makes that texture at the render size. All device setup happens in
+ * the parameterless constructor, which is the only usable one. ReleaseResources disposes the
+ * texture, the device and then the Direct3DEx object they were created from. IsDisposed tracks whether Device is still set.
  */
 using SharpDX.Direct3D9;
 using System.Runtime.InteropServices;
@@ -63,8 +63,9 @@ public sealed class Direct3D9Bitmap : Direct3DRenderer
 	{
 		if (disposing)
 		{
-			// The device goes first because it was created from Direct3D; nothing is released when
-			// disposing is false.
+			// The target and then the device go first because they were created from Direct3D;
+			// nothing is released when disposing is false.
+			DisposeAndReplace(ref this.mRenderTarget, null);
 			DisposeAndReplace(ref this.Device, null);
 			DisposeAndReplace(ref this.Direct3D, null);
 		}
@@ -76,6 +77,16 @@ public sealed class Direct3D9Bitmap : Direct3DRenderer
 	public bool IsDisposed { get { return this.Device == null; } }
 
 	public Texture RenderTarget { get { return this.mRenderTarget; } }
+
+	/// <summary>
+	/// The target is a render-target texture of the new size in the default pool, which
+	/// SetTargetBitmap shows.
+	/// </summary>
+	public override void OnSizeChanged(int width, int height)
+	{
+		IntPtr sharedHandle = IntPtr.Zero;
+		DisposeAndReplace(ref this.mRenderTarget, new Texture(this.Device, width, height, 1, Usage.RenderTarget, Format.A8R8G8B8, Pool.Default, ref sharedHandle));
+	}
 
 	/// <summary>
 	/// The shared Direct3D 9 device renders nothing of its own, so it has no picture to give.
