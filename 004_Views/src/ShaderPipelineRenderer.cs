@@ -82,7 +82,7 @@ internal sealed class ShaderPipelineRenderer : IDeviceResource
 			}
 			// These buffers have no CPU access and are filled with UpdateSubresource.
 			transformBuffer = new Buffer(this.device, Utilities.SizeOf<TransformConstants>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
-			viewSizeBuffer = new Buffer(this.device, Utilities.SizeOf<Bounds3D>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
+			viewSizeBuffer = new Buffer(this.device, Utilities.SizeOf<Size2D>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
 			CreateCircleBuffers();
 		}
 		catch (Exception ex)

@@ -205,18 +205,16 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
         using (CompilationResult byteCode1 = ShaderBytecode.Compile(source, ResourceStringLoader.GetString(535852432), ResourceStringLoader.GetString(535852441), new ShaderFlags(), new EffectFlags(), ResourceStringLoader.GetString(535852426)))
         {
             this.vertexShader = new VertexShader(device, (byte[])byteCode1, (ClassLinkage)null);
-            // Each vertex is read as one 48-byte record: a float4 at offset 0, a float3 at 16, a
-            // float2 at 28, a float at 36 and two uints at 40 and 44. The last five elements share
-            // one semantic name and are told apart by index 0 to 4. UploadVertices uses
-            // sizeof(PositionFrame) as the stride, so PositionFrame must keep exactly this layout.
-            this.inputLayout = new InputLayout(device, (byte[])ShaderSignature.GetInputSignature((byte[])byteCode1), new InputElement[6]
+            // Each vertex is read as one 40-byte PositionFrame: a float4 at offset 0, a float3 at
+            // 16, a float2 at 28 and a float at 36. The last three elements share one semantic name
+            // and are told apart by index 0 to 2. UploadVertices uses sizeof(PositionFrame) as the
+            // stride, so PositionFrame must keep exactly this layout.
+            this.inputLayout = new InputLayout(device, (byte[])ShaderSignature.GetInputSignature((byte[])byteCode1), new InputElement[4]
             {
                 new InputElement(ResourceStringLoader.GetString(535852476), 0, SharpDX.DXGI.Format.R32G32B32A32_Float, 0, 0),
                 new InputElement(ResourceStringLoader.GetString(535852463), 0, SharpDX.DXGI.Format.R32G32B32_Float, 16, 0),
                 new InputElement(ResourceStringLoader.GetString(535852463), 1, SharpDX.DXGI.Format.R32G32_Float, 28, 0),
-                new InputElement(ResourceStringLoader.GetString(535852463), 2, SharpDX.DXGI.Format.R32_Float, 36, 0),
-                new InputElement(ResourceStringLoader.GetString(535852463), 3, SharpDX.DXGI.Format.R32_UInt, 40, 0),
-                new InputElement(ResourceStringLoader.GetString(535852463), 4, SharpDX.DXGI.Format.R32_UInt, 44, 0)
+                new InputElement(ResourceStringLoader.GetString(535852463), 2, SharpDX.DXGI.Format.R32_Float, 36, 0)
             });
         }
         using (CompilationResult byteCode2 = ShaderBytecode.Compile(source, this.pixelShaderEntryPoint, ResourceStringLoader.GetString(535852382), new ShaderFlags(), new EffectFlags(), ResourceStringLoader.GetString(535852426)))

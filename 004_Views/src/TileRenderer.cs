@@ -374,8 +374,14 @@ internal sealed partial class TileRenderer : IDisposable
                 ArraySize = arraySize,
                 SampleDescription = new SampleDescription(1, 0)
             });
-            // Uses the default view description, so this view spans every slice of the array.
-            ShaderView = new ShaderResourceView(renderTarget.Device, Texture);
+            // An array view over every slice, even of a one-slice texture (whose default view would be
+            // a plain 2D one), as the sonar shaders read a Texture2DArray.
+            ShaderView = new ShaderResourceView(renderTarget.Device, Texture, new ShaderResourceViewDescription
+            {
+                Dimension = SharpDX.Direct3D.ShaderResourceViewDimension.Texture2DArray,
+                Format = SharpDX.DXGI.Format.R8_UNorm,
+                Texture2DArray = new ShaderResourceViewDescription.Texture2DArrayResource { MipLevels = 1, ArraySize = arraySize }
+            });
         }
         public void Dispose()
         {
