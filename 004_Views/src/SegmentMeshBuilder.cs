@@ -2,8 +2,8 @@
  * Turns side-scan ping blocks into one triangle list for drawing. Blocks are sorted, and each
  * becomes a cell of 7 vertices and 5 triangles whose indices are shifted by the number of vertices
  * already emitted, so they point into the shared vertex list. Port and starboard each alternate
- * between two cell layouts. The index position where each new grid block begins is recorded and
- * handed to the grid.
+ * between two cell layouts. The index position where each grid block begins (one without cells
+ * included) is recorded and handed to the grid.
  */
 using System.Collections.Generic;
 using LorroZo.Models;
@@ -17,17 +17,15 @@ internal sealed class SegmentMeshBuilder
     bool portFlipped = false;
     bool starboardFlipped = false;
     List<int> blockOffsets = new List<int>();
-    int currentBlock = -1;
 
     List<SonarPingBlock> sorted = new List<SonarPingBlock>(blocks);
     sorted.Sort();
     foreach (SonarPingBlock block in sorted)
     {
-      // The sort is expected to group blocks by grid block index; an offset is recorded for the
-      // first block and whenever the index changes.
-      if (blockOffsets.Count == 0 || grid.GetBlockIndex((float)block.BlockIndex) != currentBlock)
+      // The sort groups blocks by grid block index. Each grid block up to this one starts here, so
+      // the offsets stay one per grid block, and a grid block without cells gets an empty range.
+      while (blockOffsets.Count <= grid.GetBlockIndex((float)block.BlockIndex))
       {
-        currentBlock = grid.GetBlockIndex((float)block.BlockIndex);
         blockOffsets.Add(indices.Count);
       }
 
@@ -50,9 +48,14 @@ internal sealed class SegmentMeshBuilder
       }
       vertices.AddRange(blockVertices);
     }
-    // The final count closes the last range, so there is one more offset than grid blocks: grid
-    // indices 0, 0, 1 give offsets 0, 30, 45.
-    blockOffsets.Add(indices.Count);
+    // The final count closes the last range and any empty grid blocks after it, so there is one
+    // more offset than grid blocks: grid indices 0, 0, 2 of a 3-block grid give offsets 0, 30, 30,
+    // 45.
+    do
+    {
+      blockOffsets.Add(indices.Count);
+    }
+    while (blockOffsets.Count <= grid.GetBlockCount());
     grid.SetBlockOffsets(blockOffsets);
   }
 

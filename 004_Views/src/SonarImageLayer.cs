@@ -3,8 +3,8 @@
  * Width_ms before it. Each index entry that overlaps the window is split at its
  * ping_times into quads. A quad's x comes from ping times and its y from the entry's upper and
  * lower limits, both mapped to -1..1 over the index's time and range extents. Texture extents come
- * from extentProvider, and all quads are built by QuadMeshBuilder and uploaded to meshBuffer in
- * one Update.
+ * from extentProvider, and all quads are built by SegmentMeshBuilder (which records where each
+ * block of the tile grid starts) and uploaded to meshBuffer in one UploadGeometry.
  */
 using System;
 using System.Linq;
@@ -101,7 +101,7 @@ internal sealed class SonarImageLayer : SonarRenderBase
         List<PositionFrame> vertices;
         List<uint> indices;
         // The whole window is rebuilt and uploaded on every call.
-        QuadMeshBuilder.BuildQuads(blockList, out vertices, out indices);
+        SegmentMeshBuilder.BuildMesh(blockList, out vertices, out indices, tileGrid);
         meshBuffer.UploadGeometry(vertices.ToArray(), indices.ToArray());
     }
 

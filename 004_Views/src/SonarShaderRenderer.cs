@@ -45,6 +45,7 @@ internal sealed class SonarShaderRenderer : IDeviceResource
     private Texture2D _sonarIntensity;
     private ShaderResourceView _sonarIntensityTextureView;
     private SamplerState _sonarIntensitySampler;
+    private RasterizerState _rasterizer;
     private Device _device;
     /// <summary>
     /// Built on the first ProcessPings call and kept afterwards. It holds the per-block tile
@@ -120,6 +121,9 @@ internal sealed class SonarShaderRenderer : IDeviceResource
 
         _dataBuffer2 = new Buffer(_device, Utilities.SizeOf<Bounds3D>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
 
+        // Both windings are drawn: the mesh builders turn the cells of each side differently.
+        _rasterizer = new RasterizerState(_device, new RasterizerStateDescription { FillMode = FillMode.Solid, CullMode = CullMode.None, IsDepthClipEnabled = true });
+
     }
 
     /// <summary>
@@ -143,6 +147,7 @@ internal sealed class SonarShaderRenderer : IDeviceResource
         Direct3DRenderer.DisposeAndReplace(ref this._sonarIntensity, null);
         Direct3DRenderer.DisposeAndReplace(ref this._dataBuffer2, null);
         Direct3DRenderer.DisposeAndReplace(ref this._dataBuffer, null);
+        Direct3DRenderer.DisposeAndReplace(ref this._rasterizer, null);
         Direct3DRenderer.DisposeAndReplace(ref this._pixelShader, null);
         Direct3DRenderer.DisposeAndReplace(ref this._layout, null);
         Direct3DRenderer.DisposeAndReplace(ref this._vertexShader, null);
@@ -168,11 +173,15 @@ internal sealed class SonarShaderRenderer : IDeviceResource
     /// </summary>
     public void Initialize()
     {
-        // The full pipeline state is bound on every call, so it does not depend on state left from
-        // earlier draws.
+        // Nothing is drawn until the tiles and the geometry are there (a window without pings has no
+        // geometry). The full pipeline state is bound on every call, so it does not depend on state
+        // left from earlier draws.
+        if (_dBuffer == null || _vertices == null)
+            return;
         DeviceContext context = _device.ImmediateContext;
         context.InputAssembler.InputLayout = _layout;
         context.InputAssembler.PrimitiveTopology = PrimitiveTopology.TriangleList;
+        context.Rasterizer.State = _rasterizer;
         context.VertexShader.Set(_vertexShader);
         context.PixelShader.Set(_pixelShader);
         context.VertexShader.SetConstantBuffer(0, _dataBuffer);
@@ -278,12 +287,15 @@ internal sealed class SonarShaderRenderer : IDeviceResource
         DisposableHelper.DisposeIfNotNull(ref _vertices);
         DisposableHelper.DisposeIfNotNull(ref _indices);
 
+        // An empty array would give a zero-byte buffer, which Direct3D 11 rejects, so it leaves no
+        // buffers and nothing is drawn.
+        if (vertices.Length == 0)
+            return;
         // Instantiate Vertex buiffer from vertex data
         this._vertices = new Buffer(_device, new BufferDescription(vertices.Length * Utilities.SizeOf<PositionFrame>(), ResourceUsage.Dynamic, BindFlags.VertexBuffer,
                                     CpuAccessFlags.Write, ResourceOptionFlags.None, Utilities.SizeOf<PositionFrame>()));
         DataStream ds;
         // WriteDiscard on the new dynamic buffer; vertices are written one by one in array order.
-        // An empty array gives a zero-byte buffer, which Direct3D 11 rejects.
         _device.ImmediateContext.MapSubresource(this._vertices, MapMode.WriteDiscard, MapFlags.None, out ds);
         foreach (var vertex in vertices)
         {
@@ -334,6 +346,16 @@ internal sealed class SonarShaderRenderer : IDeviceResource
                 MipLodBias = 0
             });
         }
+    }
+
+    /// <summary>
+    /// The auto gain's lookup table, row after row: 256 normalised values for each range band.
+    /// </summary>
+    internal void UploadGainTable(sidescan_auto_gain gain)
+    {
+        var table = new float[gain.normalized_value_lookup_table.Length];
+        System.Buffer.BlockCopy(gain.normalized_value_lookup_table, 0, table, 0, table.Length * sizeof(float));
+        UploadGainTable(table);
     }
 
     internal void UploadPalette(Color[] decaySpectrum)
@@ -416,10 +438,10 @@ internal sealed class SonarShaderRenderer : IDeviceResource
             this._sobel = new FullScreenBlitter(_bm);
         }
 
-        // Line i goes into block GetBlockIndex(i) at GetOffsetInBlock(i). With auto gain it passes
-        // through the blitter into texture 0 of that block, flagged when noise reduction is x2.
-        // Otherwise it is copied in directly. Mip levels are regenerated for that spot in both
-        // cases.
+        // Line i goes into block GetBlockIndex(i) at GetOffsetInBlock(i). With useAutogain (the
+        // callers pass their noise-reduction switch) it passes through the blitter, which smooths it,
+        // into texture 0 of that block, flagged when noise reduction is x2. Otherwise it is copied in
+        // directly. Mip levels are regenerated for that spot in both cases.
         for (int i = 0; i < imageLines.Count; i++)
         {
             var index = _hitPoints.GetBlockIndex(i);
