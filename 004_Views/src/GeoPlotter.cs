@@ -49,8 +49,6 @@ public sealed class GeoPlotter : FrameworkElement
 
     public AssetSelectionManager SelectionManager { get; } = new AssetSelectionManager();
 
-    public MapProjector Projector => _projector;
-
     /// <summary>
     /// A pin was dropped at a position (drop-pin tool).
     /// </summary>
