@@ -13,7 +13,6 @@ using System.Runtime;
 using System.Windows.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Threading;
 
 
 internal sealed class ExternalLauncher {

@@ -32,7 +32,7 @@ public class MapElement : MercatorVisualBase
     /// <summary>
     /// The asset under the point (longitude as X, latitude as Y), or null.
     /// </summary>
-    public virtual Asset HitTest(Point location)
+    public new virtual Asset HitTest(Point location)
     {
         return Asset;
     }
