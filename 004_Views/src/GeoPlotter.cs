@@ -1,8 +1,9 @@
 /*
  * The map: draws the web map tiles of the visible extent, a layer's visuals (the track and its mosaic,
  * the boat), the map elements of the survey items (waypoint pins) and a position pin through one
- * MapProjector. Tiles come through TileProvider2 and a MapTileLoader that keeps them in a tile cache. The mouse pans (drag),
- * zooms (wheel), selects, hovers and drags pins, drops pins in the drop-pin tool, and opens the
+ * MapProjector. Tiles come through one TileProvider2 for the whole program and a MapTileLoader that keeps them in a tile cache.
+ * The mouse pans (drag), zooms (wheel), selects, hovers and drags pins, drops pins in the drop-pin tool, measures with the
+ * ruler tool (a RulerVisual layer), and opens the
  * context menu that the ContextMenuGenerator builds for the clicked position.
  */
 using System;
@@ -26,7 +27,9 @@ public sealed class GeoPlotter : FrameworkElement
     private readonly DrawingVisual _tileLayer = new DrawingVisual();
     private readonly Dictionary<string, TileBrush> _tiles = new Dictionary<string, TileBrush>();
     private List<TileBrush> _shownTiles = new List<TileBrush>();
-    private TileProvider2 _tileProvider;
+    private static TileProvider2 _tileProvider;
+    private readonly RulerVisual _ruler = new RulerVisual();
+    private Point? _rulerFrom;
     private Rect _tilesFor;
     private GPSCoordinate _pinPosition;
     private bool _shown, _zoomed;
@@ -42,6 +45,8 @@ public sealed class GeoPlotter : FrameworkElement
         Focusable = true;
         layer.VisualComponentsChangedEvent += OnComponentsChanged;
         layer.VisualComponentItemChangedEvent += (sender, e) => Redraw();
+        _ruler.VisualComponentsChangedEvent += OnComponentsChanged;
+        _ruler.VisualComponentItemChangedEvent += (sender, e) => Redraw();
         Loaded += OnLoaded;
     }
 
@@ -228,6 +233,11 @@ public sealed class GeoPlotter : FrameworkElement
         {
             GeoPlotterVisualPinDropped?.Invoke(this, new LoadInfo(geo.Value.Y, geo.Value.X));
         }
+        else if (TrackWorkspace.Instance.VisualPlotterMouseMode == MapTool.Ruler && geo != null)
+        {
+            _rulerFrom = geo;
+            _ruler.UpdateEndpoints(geo, null);
+        }
         else
         {
             SelectionManager.SelectAsset(null, false);
@@ -248,6 +258,10 @@ public sealed class GeoPlotter : FrameworkElement
         {
             _dragged.OnDragMoved(new Point(geo.Value.X - _dragStart.X, geo.Value.Y - _dragStart.Y));
             Redraw();
+        }
+        else if (_rulerFrom != null && geo != null)
+        {
+            _ruler.UpdateEndpoints(_rulerFrom, geo);
         }
         else if (_panFrom != null)
         {
@@ -279,6 +293,7 @@ public sealed class GeoPlotter : FrameworkElement
             _dragged = null;
         }
         _panFrom = null;
+        _rulerFrom = null;
         ReleaseMouseCapture();
         Redraw();
     }
