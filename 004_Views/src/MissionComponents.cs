@@ -606,6 +606,10 @@ public sealed class SidescanLayer : ObservableBase, IVisualComponentNotifier, IG
     /// Holds the SidescanVisual that carries the waypoint plotter, added to VisualProvider at 100.
     /// </summary>
     private SidescanVisual _waypointManager;
+    /// <summary>
+    /// Kept for as long as the map lives: the waypoint collection holds its pin layer only weakly.
+    /// </summary>
+    private WaypointLayer _waypointLayer;
     private SidescanVisualItem _trackVisual;
     private BoatMarker _boat;
     private bool _showBoatPosition;
@@ -632,8 +636,8 @@ public sealed class SidescanLayer : ObservableBase, IVisualComponentNotifier, IG
         VisualProvider = new GeoPlotter(this);
         VisualProvider.ContextMenuGenerator = new SealedForwarder(this, VisualProvider.SelectionManager);
         _waypointManager = new SidescanVisual();
-        _waypointManager.AddWaypointCollectionPlotter(100,
-            new WaypointLayer(TrackWorkspace.Instance.WaypointCollectionViewModel));
+        _waypointLayer = new WaypointLayer(TrackWorkspace.Instance.WaypointCollectionViewModel);
+        _waypointManager.AddWaypointCollectionPlotter(100, _waypointLayer);
         VisualProvider.AddSurveyItemPlottable(100, _waypointManager);
 
         VisualProvider.GeoPlotterVisualPinDropped += TrackWorkspace.Instance.WaypointCollectionViewModel.OnMapClicked;

@@ -13,8 +13,8 @@ public class ObservableList<T> : IList<T>, INotifyCollectionChanged
     public event NotifyCollectionChangedEventHandler CollectionChanged;
 
     /// <summary>
-    /// A held item changed a property: the sender is the item, and the arguments carry it and the
-    /// property's name.
+    /// A held item changed a property: the sender is the list, and the arguments carry the item and
+    /// the property's name.
     /// </summary>
     public event ItemEventHandler ItemChanged;
 
@@ -96,6 +96,6 @@ public class ObservableList<T> : IList<T>, INotifyCollectionChanged
 
     private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-        ItemChanged?.Invoke(sender, new ValueChangedEventArgs(sender, e.PropertyName));
+        ItemChanged?.Invoke(this, new ValueChangedEventArgs(sender, e.PropertyName));
     }
 }

@@ -28,6 +28,7 @@ public sealed class SidescanVisual
             Add(asset, priority);
         layer.VisualAssets.CollectionChanged += (sender, e) => OnAssetsChanged(layer, priority, e);
         layer.VisualAssetCollectionAssetChanged += OnAssetChanged;
+        layer.PropertyChanged += (sender, e) => Changed?.Invoke(this, EventArgs.Empty);
     }
 
     private void OnAssetsChanged(WaypointLayer layer, int priority, NotifyCollectionChangedEventArgs e)

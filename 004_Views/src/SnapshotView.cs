@@ -16,7 +16,8 @@ public sealed class SnapshotView : ContentControl
         Foreground = Brushes.White,
         Padding = new Thickness(6),
         HorizontalAlignment = HorizontalAlignment.Left,
-        VerticalAlignment = VerticalAlignment.Bottom
+        // At the top: the snapshot leaves out the view's bottom 40 rows.
+        VerticalAlignment = VerticalAlignment.Top
     };
 
     private object _content;

@@ -919,6 +919,9 @@ internal sealed class WaypointLayer : AssetLayerBase
             RaisePropertyChanged("Extent");
             return;
         }
+        // The display options are passed on as well, so the map draws the pins again at once.
+        if (e.PropertyName == "ShowWaypoints" || e.PropertyName == "ShowLabels" || e.PropertyName == "PinSize")
+            RaisePropertyChanged(e.PropertyName);
     }
 
     void onWaypointsReset(object sender, EventArgs e)
@@ -947,9 +950,9 @@ internal sealed class WaypointLayer : AssetLayerBase
 
     void onWaypointViewModelAssetChanged(object sender, ValueChangedEventArgs e)
     {
-        // The visual is found by comparing each model with the sender; changes from waypoints
+        // The visual is found by comparing each model with the changed item; changes from waypoints
         // without a visual, or with no subscriber, are ignored.
-        var search = VisualAssets.FirstOrDefault(i => i.Model == sender);
+        var search = VisualAssets.FirstOrDefault(i => i.Model == e.GetValue());
         if (search != null && VisualAssetCollectionAssetChanged != null)
             VisualAssetCollectionAssetChanged(this, search);
     }
