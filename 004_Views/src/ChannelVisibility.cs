@@ -1,6 +1,7 @@
 /*
  * A slot of the sonar channel panel: which channel it holds, whether it is shown, and the channel's
- * view model when the track has that channel. The last shown channel cannot be hidden.
+ * view model when the track has that channel. A slot without a channel starts hidden; the last shown
+ * channel cannot be hidden.
  */
 using System.ComponentModel;
 using System.Windows.Media;
@@ -9,7 +10,7 @@ using LorroZo.Core;
 public class ChannelVisibility : INotifyPropertyChanged
 {
     private readonly SonarChannelSource _source;
-    private bool _visible = true;
+    private bool _visible;
     private Brush _background;
 
     public ChannelVisibility(eSonarChannel channel, SonarChannelSource source, SonarChannelViewModel viewModel)
@@ -17,6 +18,7 @@ public class ChannelVisibility : INotifyPropertyChanged
         Channel = channel;
         _source = source;
         ChannelViewModel = viewModel;
+        _visible = viewModel != null;
     }
 
     public event PropertyChangedEventHandler PropertyChanged;

@@ -130,6 +130,7 @@ public sealed partial class MainWindow : Window, IMainWindow
         {
             Channels.DataContext = channels;
             ChannelList.DataContext = channels;
+            Playback.DataContext = workspace.SonarViewerViewModel;
         }
         LoadPanel.Visibility = workspace.ShowSettings ? Visibility.Visible : Visibility.Collapsed;
         Progress.Visibility = workspace.ShowProgress ? Visibility.Visible : Visibility.Collapsed;

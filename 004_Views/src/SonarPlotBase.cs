@@ -111,6 +111,8 @@ public abstract partial class SonarPlotBase
 		// if another handler already marked the event handled.
 		AddHandler(Mouse.MouseDownEvent, new MouseButtonEventHandler(OnMiddleMouseButtonDown), true);
 		AddHandler(Mouse.MouseUpEvent, new MouseButtonEventHandler(OnMouseMiddleButtonUp), true);
+		// The plot takes the keyboard focus, so that HandleKeyboard receives keys.
+		Focusable = true;
 		KeyDown += HandleKeyboard;
 		_weakInpcListener = new WeakEventForwarder<PropertyChangedEventArgs>(OnDevicePropertyChanged);
 		PropertyChangedEventManager.AddListener(TrackWorkspace.Instance, _weakInpcListener, string.Empty);
