@@ -2,7 +2,8 @@
  * The program. At start it upgrades the stored settings, sets the interface language and checks the
  * licence: while the licence service says the program is not activated, the trial screen shows, and
  * the program goes on to the main window only when the user continues with trial days left or after
- * activating. At exit the loaded track's settings are kept.
+ * activating. Then the helper beside the program may start a follow-up, which ends this run. At exit
+ * the loaded track's settings are kept.
  */
 using System.Windows;
 using Views;
@@ -24,6 +25,12 @@ public partial class App : Application
                 Shutdown();
                 return;
             }
+        }
+
+        if (ExternalLauncher.LaunchInstaller())
+        {
+            Shutdown();
+            return;
         }
 
         MainWindow = new MainWindow();

@@ -86,8 +86,10 @@ public sealed partial class MainWindow : Window, IMainWindow
     {
         InitializeComponent();
         DataContext = Views.TrackWorkspace.Instance;
-        LicencePanel.DataContext = new LicenseViewModel();
+        LicenseViewModel licence = new LicenseViewModel();
+        LicencePanel.DataContext = licence;
         Views.TrackWorkspace.Instance.PropertyChanged += (sender, e) => QueueRefresh();
+        licence.PropertyChanged += (sender, e) => QueueRefresh();
         GalteZo.UserSettings.ApplicationWindowState state = AppSettings.GetWindowState();
         if (state != null)
         {
@@ -140,5 +142,9 @@ public sealed partial class MainWindow : Window, IMainWindow
         MouseLongitude.Text = workspace.MouseLongitudeString;
         TrackNameText.Text = workspace.TrackName;
         ApplicationLog.Text = workspace.ApplicationLog;
+        // The licence panel's bindings read the licence state again.
+        object licence = LicencePanel.DataContext;
+        LicencePanel.DataContext = null;
+        LicencePanel.DataContext = licence;
     }
 }

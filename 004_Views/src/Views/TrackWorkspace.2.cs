@@ -3,6 +3,7 @@
  * back on the UI thread, and the commands that need no workspace of their own.
  */
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
@@ -86,7 +87,8 @@ namespace Views
                     return;
                 }
                 Owner._track = _track;
-                Owner._perFileSettings = null;
+                // A log seen before gets the display kept for it; another starts from the defaults.
+                Owner._perFileSettings = AppSettings.GetPerFileSettings().FileSettings.FirstOrDefault(s => s.FileName == FilePath.ToLower());
                 Owner.TrackViewModel = _trackViewModel;
                 Owner.TrackDisplay = new SidescanLayer(_trackViewModel);
                 Owner.SonarViewerViewModel = new SonarViewModel(_track, Owner.TrackDisplay);

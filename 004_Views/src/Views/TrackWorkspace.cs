@@ -413,7 +413,8 @@ namespace Views
         }
 
         /// <summary>
-        /// Creates the settings once and then always returns the cached object. For a track with
+        /// Creates the settings once and then always returns the cached object. The defaults hold
+        /// each channel's settings as a new channel view has them. For a track with
         /// the last sonar extension listed in OpenFile that also has sidescan data, it starts both
         /// the map sonar brightness and the sidescan channel brightness at -0.5. It adds a sidescan
         /// channel entry when none exists.
@@ -423,6 +424,12 @@ namespace Views
             if (_perFileSettings == null)
             {
                 _perFileSettings = new PerFileSettings();
+                foreach (SonarChannelViewModel channel in SonarViewerViewModel.SonarChannelViewModels)
+                {
+                    var defaults = new SonarChannelSettings { Channel = channel.Channel };
+                    SonarChannelViewModel.Create(channel.Channel, channel.TrackChannel, SonarViewerViewModel).Update(defaults);
+                    _perFileSettings.SonarChannelSettings.Add(defaults);
+                }
                 // The short-circuit && reads TrackViewModel only after the extension has matched.
                 if (Path.GetExtension(TrackName).ToLower() == ResourceStringLoader.GetString(535854832) && TrackViewModel.SidescanMosaicViewModel.HasSidescan)
                 {
@@ -464,15 +471,18 @@ namespace Views
 
         /// <summary>
         /// The reverse of ApplyPerFileSettings: it reads the current map and channel settings back
-        /// into the cached object. If reading the map settings throws, the channel settings are not
-        /// captured either.
+        /// into the stored per-file settings under the file name, and saves them. If reading the map
+        /// settings throws, the channel settings are not captured either.
         /// </summary>
         internal void CaptureDisplaySettings(string fileName)
         {
             try
             {
-                GetPerFileSettings().MapDisplaySettings = TrackDisplay.CaptureDisplaySettings();
-                GetPerFileSettings().SonarChannelSettings = SonarViewerViewModel.GetChannelSettings();
+                PerFileSettingsCollection stored = AppSettings.GetPerFileSettings();
+                PerFileSettings settings = stored.GetFileSettings(fileName);
+                settings.MapDisplaySettings = TrackDisplay.CaptureDisplaySettings();
+                settings.SonarChannelSettings = SonarViewerViewModel.GetChannelSettings();
+                AppSettings.SetPerFileSettings(stored);
             }
             catch (Exception)
             {
