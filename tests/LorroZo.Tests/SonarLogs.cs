@@ -170,16 +170,16 @@ internal static class OtherSonarLogs
             Field(0, magic),
             Field(2, 0u),
             Field(5, Struct(Field(3, data_offset))),
-            Field(6, VarUInt(2).Concat(Struct(Field(0, 1u), Field(1, data_offset))).Concat(Struct(Field(0, 2u), Field(1, data_offset))).ToArray()));
+            Field(6, VarUInt(2).Concat(Struct(Field(0, new byte[] { 1, 1, 1 }), Field(1, data_offset))).Concat(Struct(Field(0, new byte[] { 1, 1, 2 }), Field(1, data_offset))).ToArray()));
         int header_length = Header(0).Length;
         var bytes = new List<byte>(Header((uint)header_length + 4));
         bytes.AddRange(BitConverter.GetBytes(LorroZo.FileHandling.NativeImporters.RsdFieldReader.crc32(bytes.ToArray()) + (good_check ? 0u : 1u)));
         foreach (var ping in pings)
         {
             byte[] data = Struct(
-                Field(0, (uint)ping.Channel),
-                Field(1, Zigzag((int)(ping.DepthFt * 1000))),
-                Field(4, Zigzag((int)(ping.LowerFt * 1000))),
+                Field(0, VarUInt(ping.Channel)),
+                Field(1, VarUInt(Zigzag((int)(ping.DepthFt * 1000)))),
+                Field(4, VarUInt(Zigzag((int)(ping.LowerFt * 1000)))),
                 Field(7, (uint)ping.Samples.Length),
                 Field(9, (uint)(int)((60 + ping.Step * 0.0001) / 360 * 4294967296.0)),
                 Field(10, (uint)(int)(10 / 360.0 * 4294967296.0))).Concat(ping.Samples).ToArray();

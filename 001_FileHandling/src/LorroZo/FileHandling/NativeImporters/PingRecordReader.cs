@@ -8,8 +8,8 @@ namespace LorroZo.FileHandling.NativeImporters
     /// <summary>
     /// Reads one record of a Garmin rsd log, valid or not, and leaves the reader after it. A record is a header
     /// structure (0 magic, 4 data size, 5 time ms) and its CRC-32, the data (a ping structure: 0 channel id,
-    /// 1 depth mm, 4 range mm, both zigzag encoded, 7 sample count, 9 and 10 latitude and longitude in
-    /// 2^32 parts of a circle; then the samples) and a 12-byte trailer.
+    /// 1 depth mm, 4 range mm, all three variable-length integers, the last two zigzag encoded, 7 sample count, 9 and
+    /// 10 latitude and longitude in 2^32 parts of a circle; then the samples) and a 12-byte trailer.
     /// </summary>
     internal sealed class PingRecordReader
     {
@@ -36,8 +36,9 @@ namespace LorroZo.FileHandling.NativeImporters
                 long data_start = stream.Position;
                 if (_magic == record_magic && (!verify || RsdFieldReader.find(reader, _packet_start, header_end, crc)))
                 {
-                    RsdFieldReader.find(reader, new[] { field(v => _channel_id = v), field(v => _depth_mm = v), null, null, field(v => _range_mm = v), null, null,
-                                                        field(v => _sample_count = v), null, field(v => { _latitude = v; _has_position = true; }), field(v => _longitude = v) });
+                    RsdFieldReader.find(reader, new[] { field(v => _channel_id = v, FieldKind.VarInt), field(v => _depth_mm = v, FieldKind.VarInt), null, null,
+                                                        field(v => _range_mm = v, FieldKind.VarInt), null, null, field(v => _sample_count = v), null,
+                                                        field(v => { _latitude = v; _has_position = true; }), field(v => _longitude = v) });
                     _full_header_length = (int)(stream.Position - _packet_start);
                     _samples = reader.ReadBytes((int)Math.Max(0, Math.Min(_sample_count, data_start + _data_size - stream.Position)));
                     _channel = channelTypes.TryGetValue((int)_channel_id, out eSonarType type) ? type : eSonarType.Unsupported;
@@ -52,9 +53,9 @@ namespace LorroZo.FileHandling.NativeImporters
             }
         }
 
-        private static HeaderField field(Action<long> callback)
+        private static HeaderField field(Action<long> callback, FieldKind kind = FieldKind.Int32)
         {
-            return new HeaderField(null, FieldKind.Int32, callback);
+            return new HeaderField(null, kind, callback);
         }
 
         private static long zigzag(long value)

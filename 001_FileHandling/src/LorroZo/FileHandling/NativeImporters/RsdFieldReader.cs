@@ -6,7 +6,7 @@ namespace LorroZo.FileHandling.NativeImporters
     /// <summary>
     /// Reads the structures of a Garmin rsd log. A structure is a field count followed by its fields; each field
     /// is a key (id shifted left 3, ored with a length of 0 to 6, or 7 when a length follows) and that many
-    /// little-endian bytes. Counts, keys and lengths are variable-length unsigned integers, 7 bits a byte.
+    /// bytes, read as its kind says. Counts, keys and lengths are variable-length unsigned integers, 7 bits a byte.
     /// </summary>
     internal static class RsdFieldReader
     {
@@ -37,6 +37,16 @@ namespace LorroZo.FileHandling.NativeImporters
                 else if (field != null && field.Fields != null)
                 {
                     find(reader, field.Fields);
+                }
+                else if (field != null && field.Kind == FieldKind.Int16)
+                {
+                    read_varuint(reader);
+                    read_varuint(reader);
+                    field.invoke(read_varuint(reader));
+                }
+                else if (field != null && field.Kind == FieldKind.VarInt)
+                {
+                    field.invoke(read_varuint(reader));
                 }
                 else if (field != null)
                 {
