@@ -82,6 +82,7 @@ public class HumminbirdGarminImportTests
         Assert.Equal(eSonarType.GarminDown, entry.channel);
         Assert.Equal(20, entry.lower_limit, 6);
         Assert.Equal(12, entry.num_pings);
+        Assert.Equal(16, entry.ping_length); // 8 samples of 16 bits
     }
 
     [Fact]

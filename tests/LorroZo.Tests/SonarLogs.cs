@@ -169,8 +169,9 @@ internal static class OtherSonarLogs
         byte[] Header(uint data_offset) => Struct(
             Field(0, magic),
             Field(2, 0u),
-            Field(5, Struct(Field(3, data_offset))),
-            Field(6, VarUInt(2).Concat(Struct(Field(0, new byte[] { 1, 1, 1 }), Field(1, data_offset))).Concat(Struct(Field(0, new byte[] { 1, 1, 2 }), Field(1, data_offset))).ToArray()));
+            Field(5, Struct(Field(3, BitConverter.GetBytes((ulong)data_offset)))),
+            Field(6, VarUInt(2).Concat(Struct(Field(0, new byte[] { 1, 1, 1 }), Field(1, BitConverter.GetBytes((ulong)data_offset))))
+                               .Concat(Struct(Field(0, new byte[] { 1, 1, 2 }), Field(1, BitConverter.GetBytes((ulong)data_offset)))).ToArray()));
         int header_length = Header(0).Length;
         var bytes = new List<byte>(Header((uint)header_length + 4));
         bytes.AddRange(BitConverter.GetBytes(LorroZo.FileHandling.NativeImporters.RsdFieldReader.crc32(bytes.ToArray()) + (good_check ? 0u : 1u)));
@@ -182,8 +183,8 @@ internal static class OtherSonarLogs
                 Field(4, VarUInt(Zigzag((int)(ping.LowerFt * 1000)))),
                 Field(7, (uint)ping.Samples.Length),
                 Field(9, (uint)(int)((60 + ping.Step * 0.0001) / 360 * 4294967296.0)),
-                Field(10, (uint)(int)(10 / 360.0 * 4294967296.0))).Concat(ping.Samples).ToArray();
-            byte[] header = Struct(Field(0, 0xB7E9DA86u), Field(4, (uint)data.Length), Field(5, (uint)ping.Time));
+                Field(10, (uint)(int)(10 / 360.0 * 4294967296.0))).Concat(ping.Samples.SelectMany(s => BitConverter.GetBytes((ushort)s))).ToArray();
+            byte[] header = Struct(Field(0, 0xB7E9DA86u), Field(4, BitConverter.GetBytes((ushort)data.Length)), Field(5, (uint)ping.Time));
             bytes.AddRange(header);
             bytes.AddRange(BitConverter.GetBytes(LorroZo.FileHandling.NativeImporters.RsdFieldReader.crc32(header)));
             bytes.AddRange(data);

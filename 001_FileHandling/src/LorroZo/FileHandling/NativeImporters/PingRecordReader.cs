@@ -9,7 +9,8 @@ namespace LorroZo.FileHandling.NativeImporters
     /// Reads one record of a Garmin rsd log, valid or not, and leaves the reader after it. A record is a header
     /// structure (0 magic, 4 data size, 5 time ms) and its CRC-32, the data (a ping structure: 0 channel id,
     /// 1 depth mm, 4 range mm, all three variable-length integers, the last two zigzag encoded, 7 sample count, 9 and
-    /// 10 latitude and longitude in 2^32 parts of a circle; then the samples) and a 12-byte trailer.
+    /// 10 latitude and longitude in 2^32 parts of a circle; then the samples, 16-bit little-endian values) and a
+    /// 12-byte trailer.
     /// </summary>
     internal sealed class PingRecordReader
     {
@@ -40,9 +41,9 @@ namespace LorroZo.FileHandling.NativeImporters
                                                         field(v => _range_mm = v, FieldKind.VarInt), null, null, field(v => _sample_count = v), null,
                                                         field(v => { _latitude = v; _has_position = true; }), field(v => _longitude = v) });
                     _full_header_length = (int)(stream.Position - _packet_start);
-                    _samples = reader.ReadBytes((int)Math.Max(0, Math.Min(_sample_count, data_start + _data_size - stream.Position)));
+                    _samples = reader.ReadBytes((int)Math.Max(0, Math.Min(2 * _sample_count, data_start + _data_size - stream.Position)));
                     _channel = channelTypes.TryGetValue((int)_channel_id, out eSonarType type) ? type : eSonarType.Unsupported;
-                    _valid = _samples.Length == _sample_count;
+                    _valid = _samples.Length == 2 * _sample_count;
                 }
                 stream.Seek(Math.Min(data_start + _data_size + trailer_length, stream.Length), SeekOrigin.Begin);
             }
