@@ -81,6 +81,7 @@ internal sealed class ExternalLauncher {
 public sealed partial class MainWindow : Window, IMainWindow
 {
     private bool _refreshQueued;
+    private bool _licenceChanged;
 
     public MainWindow()
     {
@@ -89,7 +90,11 @@ public sealed partial class MainWindow : Window, IMainWindow
         LicenseViewModel licence = new LicenseViewModel();
         LicencePanel.DataContext = licence;
         Views.TrackWorkspace.Instance.PropertyChanged += (sender, e) => QueueRefresh();
-        licence.PropertyChanged += (sender, e) => QueueRefresh();
+        licence.PropertyChanged += (sender, e) =>
+        {
+            _licenceChanged = true;
+            QueueRefresh();
+        };
         GalteZo.UserSettings.ApplicationWindowState state = AppSettings.GetWindowState();
         if (state != null)
         {
@@ -142,9 +147,13 @@ public sealed partial class MainWindow : Window, IMainWindow
         MouseLongitude.Text = workspace.MouseLongitudeString;
         TrackNameText.Text = workspace.TrackName;
         ApplicationLog.Text = workspace.ApplicationLog;
-        // The licence panel's bindings read the licence state again.
-        object licence = LicencePanel.DataContext;
-        LicencePanel.DataContext = null;
-        LicencePanel.DataContext = licence;
+        if (_licenceChanged)
+        {
+            // The licence panel's bindings read the licence state again.
+            _licenceChanged = false;
+            object licence = LicencePanel.DataContext;
+            LicencePanel.DataContext = null;
+            LicencePanel.DataContext = licence;
+        }
     }
 }
