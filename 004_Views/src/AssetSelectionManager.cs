@@ -79,6 +79,7 @@ public sealed class AssetSelectionManager : ObservableBase
             if (this.SelectedAsset != null)
             {
                 this.SelectedAsset.SetSelected(false);
+                this.SelectedAsset = null;
                 if (asset.SetSelected(true))
                 {
                     this.SelectedAsset = asset;

@@ -354,7 +354,7 @@ public abstract class CameraBase
     protected virtual void Roll(float angle)
     {
         angle *= GetRollSpeed();
-        Matrix rotation = Matrix.RotationZ(angle);
+        Matrix rotation = Matrix.RotationAxis(Vector3.Normalize(GetTarget() - GetPosition()), angle);
         SetUp(GraphicsExtensions.TransformDirection(rotation, GetUp()));
         UpdateViewMatrix();
     }

@@ -35,7 +35,7 @@ internal sealed class CircleMeshBuilder
         indices.Add((uint)vertices.Count - 1);
 
         // create the faces for the remaining ones
-        for (int j = vertices.Count - 1; j > 0; j--)
+        for (int j = vertices.Count - 1; j > 1; j--)
         {
             indices.Add(0);
             indices.Add((uint)j);

@@ -198,13 +198,13 @@ public sealed class D3DRenderTarget : Direct3DRenderer
 
 	public override void OnOverlayRender(FrameEventArgs args)
 	{
-		// Flushing submits the queued commands before the image source reads the texture. The
-		// resolve then copies subresource 0 into the single-sampled B8G8R8A8 texture.
-		Device.ImmediateContext.Flush();
+		// The resolve copies subresource 0 into the single-sampled B8G8R8A8 texture. Flushing then
+		// submits the queued commands before the image source reads the texture.
 		if (multisampled)
 		{
 			Device.ImmediateContext.ResolveSubresource(ColorTexture, 0, resolveTexture, 0, SharpDX.DXGI.Format.B8G8R8A8_UNorm);
 		}
+		Device.ImmediateContext.Flush();
 	}
 
 	public override global::System.Windows.Media.Imaging.WriteableBitmap GetTargetBitmap()

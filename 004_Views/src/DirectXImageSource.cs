@@ -39,7 +39,10 @@ public sealed class DirectXImageSource : D3DImage, IDisposable
         if (disposing)
         {
             if (this.texture != null && (IntPtr)((CppObject)this.texture.Device).NativePointer == ((CppObject)sharedDevice.Device).NativePointer)
+            {
                 this.texture.Dispose();
+                this.texture = null;
+            }
             this.SetTexture((Texture9)null);
             GC.SuppressFinalize((object)this);
         }

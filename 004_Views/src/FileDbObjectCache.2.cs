@@ -182,7 +182,7 @@ public sealed partial class FileDbObjectCache : ObjectCache
                 DateTime expiration = DateTime.MaxValue;
                 if (policy.AbsoluteExpiration != ObjectCache.InfiniteAbsoluteExpiration)
                 {
-                    expiration = policy.AbsoluteExpiration.DateTime;
+                    expiration = policy.AbsoluteExpiration.UtcDateTime;
                 }
                 else if (policy.SlidingExpiration != ObjectCache.NoSlidingExpiration)
                 {

@@ -39,6 +39,7 @@ internal sealed class ExternalLauncher {
         // The exit code is read as unsigned, so the second accepted value matches a negative
         // signed exit code.
         uint num1 = ((uint)(process.ExitCode));
+        process.Dispose();
         if ((num1 == 0) 
                     || (num1 == 3758096417)) {
             if ((ShowStartupDialog() == true)) {
@@ -69,6 +70,7 @@ internal sealed class ExternalLauncher {
         process.StartInfo = processStartInfo;
         // The follow-up process is not waited for, so the call returns as soon as it starts.
         process.Start();
+        process.Dispose();
     }
 }
 

@@ -20,7 +20,7 @@ public sealed class MouseDragTracker
     this.monitored_element = monitored_element;
     this.curr_location = Mouse.GetPosition(monitored_element);
     this.old_location = this.curr_location;
-    // This DispatcherTimer constructor starts the timer at once.
+    // This DispatcherTimer constructor starts the timer at once; Stop ends it when the drag does.
     this.timer = new DispatcherTimer(TimeSpan.FromMilliseconds(20), DispatcherPriority.Normal, this.timerTick, monitored_element.Dispatcher);
   }
 
@@ -28,6 +28,11 @@ public sealed class MouseDragTracker
   {
     this.old_location = this.curr_location;
     this.curr_location = Mouse.GetPosition(this.monitored_element);
+  }
+
+  internal void Stop()
+  {
+    this.timer.Stop();
   }
 
   internal Vector GetMouseDelta()

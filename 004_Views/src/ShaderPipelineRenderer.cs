@@ -150,7 +150,7 @@ internal sealed class ShaderPipelineRenderer : IDeviceResource
 	/// </summary>
 	internal void SetInstances(QuadVertex2[] instances)
 	{
-		instanceBuffer = Buffer.Create(device, BindFlags.VertexBuffer, instances, 0, ResourceUsage.Default, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
+		Direct3DRenderer.DisposeAndReplace(ref instanceBuffer, Buffer.Create(device, BindFlags.VertexBuffer, instances, 0, ResourceUsage.Default, CpuAccessFlags.None, ResourceOptionFlags.None, 0));
 		instanceCount = instances.Length;
 	}
 
@@ -175,6 +175,8 @@ internal sealed class ShaderPipelineRenderer : IDeviceResource
 	internal void SetColorRamp(Color[] colors)
 	{
 		DisposableHelper.DisposeIfNotNull(ref colorRampView);
+		DisposableHelper.DisposeIfNotNull(ref colorRampTexture);
+		DisposableHelper.DisposeIfNotNull(ref sampler);
 		DataStream stream = new DataStream(colors.Length * 4, true, true);
 		foreach (Color color in colors)
 		{
@@ -194,6 +196,7 @@ internal sealed class ShaderPipelineRenderer : IDeviceResource
 			OptionFlags = ResourceOptionFlags.None,
 			ArraySize = 1
 		}, new DataStream[] { stream });
+		stream.Dispose();
 		colorRampView = new ShaderResourceView(device, colorRampTexture);
 		// Clamp addressing makes lookups below 0 or above 1 return the first or last colour, and
 		// linear filtering blends neighbouring entries.

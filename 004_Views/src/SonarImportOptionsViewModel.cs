@@ -66,6 +66,7 @@ public sealed class SonarImportOptionsViewModel : ObservableBase
 			{
 				importOptions.HeadingSource = LorroZo.Models.eHeadingsSource.Heading;
 			}
+			SaveOptions();
 		}
 	}
 

@@ -73,6 +73,7 @@ public abstract partial class SonarPlotBase
 	private DoubleTapDetector _doubleTap;
 	private TouchHoldGesture _touchHold;
 	private AxisRenderBase _axis;
+	private LayerVisualBase _imageLayer;
 	private ObservableCollection<LayerVisualBase> _layers;
 	/// <summary>
 	/// Drag anchor in data coordinates (time, value) for middle-button or Move-mode panning; a
@@ -384,8 +385,9 @@ public abstract partial class SonarPlotBase
 	}
 
 	/// <summary>
-	/// Runs on each DataContext change. A context that is not a SonarChannelViewModel clears the
-	/// view model and stops there. Otherwise the control takes the time axis from it, hands itself
+	/// Runs on each DataContext change. The previous view model's handlers and image layer are
+	/// removed first. A context that is not a SonarChannelViewModel clears the view model and
+	/// stops there. Otherwise the control takes the time axis from it, hands itself
 	/// and its size to the view model, and subscribes to both change events. It then copies the
 	/// current values, because the events only report later changes. Finally it adds the image
 	/// layer and then the axis; the axis is added later, so it sits higher in the child order and
@@ -394,6 +396,12 @@ public abstract partial class SonarPlotBase
 	private void OnSourcePropertyChanged(object sender, DependencyPropertyChangedEventArgs e)
 	{
 		// Update the view model if the data context has changed
+		if (GetViewModel() != null)
+		{
+			GetViewModel().PropertyChanged -= HandleViewModelChanged;
+			GetTimeAxis().PropertyChanged -= HandleTimeAxisChanged;
+			GetLayers().Remove(_imageLayer);
+		}
 
 		SetViewModel(DataContext as SonarChannelViewModel);
 		if (GetViewModel() == null)
@@ -419,11 +427,11 @@ public abstract partial class SonarPlotBase
 		// SonarImageLayer.
 		if (GetViewModel().Channel == eSonarChannel.multichannel)
 		{
-			GetLayers().Add(new ThreeChannelPlot(this, GetViewModel()));
+			GetLayers().Add(_imageLayer = new ThreeChannelPlot(this, GetViewModel()));
 		}
 		else
 		{
-			GetLayers().Add(new SonarImageLayer(this, GetViewModel()));
+			GetLayers().Add(_imageLayer = new SonarImageLayer(this, GetViewModel()));
 		}
 
 		ShowAxis();
@@ -799,22 +807,23 @@ public abstract partial class SonarPlotBase
 	/// </summary>
 	protected virtual void HandleLeftButtonUp(object sender, MouseButtonEventArgs e)
 	{
-		// Runs for every left release: it releases capture and resumes playback whatever mode
-		// started the press.
+		// Runs for every left release: it releases capture, stops the pan tracker and resumes
+		// playback whatever mode started the press.
 		ReleaseMouseCapture();
 		_lastDragPoint = null;
+		panGesture?.Stop();
 		GetTimeAxis().ResumePlaybackAfterScroll();
 
 		var position = new Point(PointToTime(e.GetPosition(this)), PointToValue(e.GetPosition(this)));
 
 		if (_MeasurementLayer != null && GetLayers().Contains(_MeasurementLayer))
 		{
-			// A zoom happens only if the drag moved on both axes. The two corners are ordered and
-			// clamped: time to the time axis range, the top to at least MinUpperLimit and the
-			// bottom to at most MaxLowerLimit.
+			// The selection goes at release. A zoom happens only if the drag moved on both axes.
+			// The two corners are ordered and clamped: time to the time axis range, the top to at
+			// least MinUpperLimit and the bottom to at most MaxLowerLimit.
+			GetLayers().Remove(_MeasurementLayer);
 			if (position.X != _beginDrag.Value.X && position.Y != _beginDrag.Value.Y)
 			{
-				GetLayers().Remove(_MeasurementLayer);
 				GetViewModel().AutoFit = false;
 				double clampedX = Math.Max(GetTimeAxis().MinTimePosition, Math.Min(position.X, _beginDrag.Value.X));
 				double clampedY1 = Math.Max(GetViewModel().MinUpperLimit, Math.Min(position.Y, _beginDrag.Value.Y));

@@ -120,7 +120,7 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
         using (DataStream dataStream = new DataStream(values.Length * 4, true, true))
         {
             dataStream.WriteRange<float>(values);
-            this.paletteTexture = new Texture1D(this.GetTarget().Device, new Texture1DDescription()
+            Direct3DRenderer.DisposeAndReplace(ref this.paletteTexture, new Texture1D(this.GetTarget().Device, new Texture1DDescription()
             {
                 Width = values.Length,
                 MipLevels = 1,
@@ -130,13 +130,13 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
                 CpuAccessFlags = CpuAccessFlags.None,
                 OptionFlags = ResourceOptionFlags.None,
                 ArraySize = 1
-            }, new DataStream[] { dataStream });
+            }, new DataStream[] { dataStream }));
         }
         // OnFrameRendered binds this view and sampler to pixel shader slot 2; clamped linear
         // filtering blends neighbouring palette entries and repeats the end entries for
         // coordinates outside 0 to 1.
-        this.paletteView = new ShaderResourceView(this.GetTarget().Device, this.paletteTexture);
-        this.paletteSampler = new SamplerState(this.GetTarget().Device, new SamplerStateDescription()
+        Direct3DRenderer.DisposeAndReplace(ref this.paletteView, new ShaderResourceView(this.GetTarget().Device, this.paletteTexture));
+        Direct3DRenderer.DisposeAndReplace(ref this.paletteSampler, new SamplerState(this.GetTarget().Device, new SamplerStateDescription()
         {
             AddressU = TextureAddressMode.Clamp,
             AddressV = TextureAddressMode.Clamp,
@@ -148,7 +148,7 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
             MaximumLod = float.MaxValue,
             MinimumLod = 0.0f,
             MipLodBias = 0.0f
-        });
+        }));
     }
 
     /// <summary>
@@ -297,7 +297,7 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
             dataStream.Dispose();
         }
         this.colorMapView = new ShaderResourceView(this.GetTarget().Device, this.colorMapTexture);
-        this.colorMapSampler = new SamplerState(this.GetTarget().Device, new SamplerStateDescription()
+        Direct3DRenderer.DisposeAndReplace(ref this.colorMapSampler, new SamplerState(this.GetTarget().Device, new SamplerStateDescription()
         {
             AddressU = TextureAddressMode.Clamp,
             AddressV = TextureAddressMode.Clamp,
@@ -309,7 +309,7 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
             MaximumLod = float.MaxValue,
             MinimumLod = 0.0f,
             MipLodBias = 0.0f
-        });
+        }));
     }
 
     /// <summary>

@@ -316,7 +316,7 @@ internal sealed class SonarShaderRenderer : IDeviceResource
         using (var stream = new DataStream(ss.Length * 4, true, true))
         {
             stream.WriteRange(ss);
-            this._Spectrum = new Texture1D(this._device, new Texture1DDescription
+            Direct3DRenderer.DisposeAndReplace(ref this._Spectrum, new Texture1D(this._device, new Texture1DDescription
             {
                 Width = ss.Length,
                 MipLevels = 1,
@@ -326,13 +326,13 @@ internal sealed class SonarShaderRenderer : IDeviceResource
                 CpuAccessFlags = CpuAccessFlags.None,
                 OptionFlags = ResourceOptionFlags.None,
                 ArraySize = 1
-            }, new[] { stream });
+            }, new[] { stream }));
 
             // Create Texture Resource View
-            this._SpectrumView = new ShaderResourceView(this._device, this._Spectrum);
+            Direct3DRenderer.DisposeAndReplace(ref this._SpectrumView, new ShaderResourceView(this._device, this._Spectrum));
             // Linear filtering blends neighbouring gain entries, and clamping repeats the end
             // values outside the range.
-            this._spectrumSampler = new SamplerState(this._device, new SamplerStateDescription
+            Direct3DRenderer.DisposeAndReplace(ref this._spectrumSampler, new SamplerState(this._device, new SamplerStateDescription
             {
                 AddressU = TextureAddressMode.Clamp,
                 AddressV = TextureAddressMode.Clamp,
@@ -344,7 +344,7 @@ internal sealed class SonarShaderRenderer : IDeviceResource
                 MaximumLod = float.MaxValue,
                 MinimumLod = 0,
                 MipLodBias = 0
-            });
+            }));
         }
     }
 

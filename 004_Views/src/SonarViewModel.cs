@@ -412,8 +412,8 @@ public sealed class SonarViewModel : ObservableBase
             RaisePropertyChanged("ScrollbarPosition");
             if (m_sidescanLayer != null)
             {
-                // The sidescan layer receives the requested value, not the clamped one.
-                m_sidescanLayer.SetSonarTime(value);
+                // The sidescan layer receives the clamped value that is stored.
+                m_sidescanLayer.SetSonarTime(m_FakeScrollBarValue);
             }
         }
     }

@@ -373,14 +373,14 @@ public sealed class PerFileSettingsCollection
 
     /// <summary>
     /// Returns the entry used as the template for new files, adding a new entry to the list when
-    /// the lookup finds none.
+    /// the lookup finds none; later lookups find that entry.
     /// </summary>
     PerFileSettings GetDefaultSettings()
     {
         var theContainer = FileSettings.FirstOrDefault(i => i.FileName == "<Default Containing Folder>");
         if (theContainer == null)
         {
-            theContainer = new PerFileSettings() { FileName = ".." };
+            theContainer = new PerFileSettings() { FileName = "<Default Containing Folder>" };
             FileSettings.Add(theContainer);
         }
         return theContainer;
@@ -594,10 +594,12 @@ public sealed class RecentFilesMenu : ObservableBase
         {
             if (value != null)
             {
+                // The item is remembered only while it loads, so choosing it again loads it again.
                 if (value != this._rfc)
                 {
                     _rfc = value;
                     loadFileAction(value.FilePath);
+                    _rfc = null;
                 }
             }
 
@@ -1064,7 +1066,7 @@ public sealed partial class ExtentVisualProvider : ObservableBase, IVisualCompon
                 var evntItems = new List<MercatorVisualBase>();
                 evntItems.Add(_boundary);
 
-                VisualComponentsChangedEvent(this, new ComponentInfo(null, evntItems));
+                VisualComponentsChangedEvent?.Invoke(this, new ComponentInfo(null, evntItems));
 
                 _boundary = null;
                 _extent = null;
@@ -1079,7 +1081,7 @@ public sealed partial class ExtentVisualProvider : ObservableBase, IVisualCompon
                 var evntItems = new List<MercatorVisualBase>();
                 evntItems.Add(_boundary);
 
-                VisualComponentsChangedEvent(this, new ComponentInfo(evntItems, null));
+                VisualComponentsChangedEvent?.Invoke(this, new ComponentInfo(evntItems, null));
             }
             else if (_extent != null)
             {
@@ -1088,7 +1090,7 @@ public sealed partial class ExtentVisualProvider : ObservableBase, IVisualCompon
                 this._extent = value;
                 _boundary.Extent(value);
 
-                VisualComponentItemChangedEvent(this, new AssetsChangedEventArgs(_boundary));
+                VisualComponentItemChangedEvent?.Invoke(this, new AssetsChangedEventArgs(_boundary));
             }
         }
     }

@@ -124,7 +124,7 @@ public sealed class WaypointPin : MapElement {
     
     /// \brief Registers the completed move with the undo manager.
     public override void OnDragCompleted() {
-        if (!Waypoint().WaypointCollectionViewModel.LockWaypoints) {
+        if (dragOrigin.HasValue && !Waypoint().WaypointCollectionViewModel.LockWaypoints) {
             // The action receives the pre-drag longitude and latitude; by now the waypoint already
             // holds its new position from OnDragMoved.
             Waypoint().WaypointCollectionViewModel.UndoManager.Push(new MoveWaypointAction(Waypoint().WaypointCollectionViewModel, Waypoint(), dragOrigin.Value.X, dragOrigin.Value.Y));

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LorroZo.Models;
+using SharpDX;
+using Key = System.Windows.Input.Key;
 using Xunit;
 
 /// <summary>
@@ -48,6 +50,25 @@ public class RenderingTests
         Assert.Equal(1, grid.GetBlockIndex(512));
         Assert.Equal(2, grid.GetBlockIndex(1030));
         Assert.Equal(6, grid.GetOffsetInBlock(1030));
+    }
+
+    private sealed class HeldKeysCamera : CameraBase
+    {
+        public void Hold(Key key) => PressedKeys[key] = true;
+    }
+
+    [Fact]
+    public void CameraRollsAboutTheWayItLooks()
+    {
+        var camera = new HeldKeysCamera();
+        camera.SetView(Vector3.Zero, Vector3.UnitX, Vector3.UnitY);
+        camera.Hold(Key.E);
+
+        camera.Update(System.TimeSpan.FromSeconds(0.1));
+
+        // the up vector turns about +X, staying square to the view
+        Assert.Equal(0, camera.GetUp().X, 5);
+        Assert.True(camera.GetUp().Z != 0);
     }
 
     [Fact]

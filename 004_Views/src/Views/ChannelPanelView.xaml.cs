@@ -40,7 +40,7 @@ namespace Views
             InitializeComponent();
             Loaded += OnLoaded;
         }
-        private void OnLoaded(object sender, RoutedEventArgs e) { ResetLayout(); }
+        private void OnLoaded(object sender, RoutedEventArgs e) { if (channelSource != null) RebuildLayout(); else ResetLayout(); }
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Detach from the old source first so its events stop rebuilding this panel, then drop
@@ -243,7 +243,7 @@ namespace Views
     public class EqualityValueConverter : IValueConverter
     {
         public EqualityValueConverter(){}
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) { return value.Equals(parameter); }
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) { return value.Equals(true) ? parameter : Binding.DoNothing; }
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) { return Equals(value, parameter); }
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) { return Equals(value, true) ? parameter : Binding.DoNothing; }
     }
 }

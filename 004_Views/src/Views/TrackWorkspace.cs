@@ -208,9 +208,10 @@ namespace Views
 
         /// <summary>
         /// Asks for a target file, starting at the last waypoints path when there is one, and
-        /// writes the layer's waypoints there. When the dialog is confirmed and no exception
-        /// escapes, it clears the layer's unsaved-changes flag, remembers the path and returns
-        /// true. Cancelling or an exception returns false and leaves both as they were.
+        /// writes the layer's waypoints there. When the dialog is confirmed, the file has a
+        /// waypoint extension and the write succeeds, it clears the layer's unsaved-changes flag,
+        /// remembers the path and returns true. Cancelling, another extension or a failed write
+        /// (whose message is shown) returns false and leaves both as they were.
         /// </summary>
         internal bool SaveWaypointsFile()
         {
@@ -233,14 +234,19 @@ namespace Views
                     if (extension == ResourceStringLoader.GetString(535853529) || extension == ResourceStringLoader.GetString(535853516) || extension == ResourceStringLoader.GetString(535853555))
                     {
                         WaypointExporter.export_waypoints(WaypointCollectionViewModel.Model.Waypoints, dialog.FileName);
+                        WaypointCollectionViewModel.WaypointsChangedSinceSave = false;
+                        _waypointsFilePath = dialog.FileName;
+                        return true;
                     }
-                    WaypointCollectionViewModel.WaypointsChangedSinceSave = false;
-                    _waypointsFilePath = dialog.FileName;
-                    return true;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    return false;
+                    new ChromelessDialogWindow
+                    {
+                        WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                        Owner = Application.Current.MainWindow,
+                        DataContext = ex.Message
+                    }.ShowDialog();
                 }
             }
             return false;
@@ -668,7 +674,7 @@ namespace Views
         /// Renders before the dialog opens, so the image reflects the view at the moment of the
         /// command. The default name is the track name without its extension. The chosen extension
         /// selects JPEG at quality 95 or PNG, and any other extension writes nothing.
-        /// FileMode.Create overwrites an existing file, and write errors are swallowed.
+        /// FileMode.Create overwrites an existing file, and a write error's message is shown.
         /// </summary>
         private void SaveSnapshotToFile()
         {
@@ -705,21 +711,29 @@ namespace Views
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    new ChromelessDialogWindow
+                    {
+                        WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                        Owner = Application.Current.MainWindow,
+                        DataContext = ex.Message
+                    }.ShowDialog();
                 }
             }
         }
 
         /// <summary>
         /// Puts the snapshot view into snapshot mode and applies IncludeWaypoints, lays the view
-        /// out at its current size and renders it. It then ends the snapshot and turns waypoints
-        /// back on. The main window must implement IMainWindow; otherwise the as cast yields null.
+        /// out at its current size and renders it. It then ends the snapshot and gives waypoints
+        /// back the visibility they had. The main window must implement IMainWindow; otherwise the
+        /// as cast yields null.
         /// </summary>
         private BitmapSource RenderSnapshot()
         {
             SnapshotView snapshotView = (Application.Current.MainWindow as IMainWindow).SnapshotView;
             snapshotView.PrepareSnapshot(ShowSnapshotDataPanel);
+            bool showWaypoints = WaypointCollectionViewModel.ShowWaypoints;
             WaypointCollectionViewModel.ShowWaypoints = IncludeWaypoints;
             Size size = new Size(snapshotView.RenderSize.Width, snapshotView.RenderSize.Height);
             // At 96 DPI one pixel equals one device-independent unit. The bitmap is 40 units
@@ -732,8 +746,7 @@ namespace Views
             snapshotView.Arrange(new Rect(size));
             bitmap.Render(snapshotView);
             snapshotView.EndSnapshot();
-            // Restores true rather than the value held before the snapshot.
-            WaypointCollectionViewModel.ShowWaypoints = true;
+            WaypointCollectionViewModel.ShowWaypoints = showWaypoints;
             return bitmap;
         }
 

@@ -63,7 +63,10 @@ namespace GalteZo.UserSettings
                 AutoGain = AutoGain,
                 NoiseReduction = NoiseReduction,
                 PaletteIdentifier = PaletteIdentifier,
-                NoiseReductionPasses = NoiseReductionPasses
+                NoiseReductionPasses = NoiseReductionPasses,
+                HorizontalZoom = HorizontalZoom,
+                Position = Position,
+                Visible = Visible
             };
         }
     }

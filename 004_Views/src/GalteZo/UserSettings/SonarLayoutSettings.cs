@@ -30,8 +30,15 @@ namespace GalteZo.UserSettings
         /// The getter creates an empty list on first access, so it never returns null, even after
         /// the setter has been given null.
         /// </summary>
-        [XmlArrayItem(typeof(SonarChannelLayoutSettings))]
+        [XmlIgnore]
         public List<SonarChannelLayoutSettings> SonarChannelLayoutSettings { get { if (_sonar_channel_layout_settings == null) _sonar_channel_layout_settings = new List<SonarChannelLayoutSettings>(); return _sonar_channel_layout_settings; } set { _sonar_channel_layout_settings = value; } }
+
+        /// <summary>
+        /// The list as XML reads and writes it, under the list's name: an array is set whole, so the
+        /// saved entries replace the four defaults instead of following them.
+        /// </summary>
+        [XmlArray("SonarChannelLayoutSettings"), XmlArrayItem(typeof(SonarChannelLayoutSettings))]
+        public SonarChannelLayoutSettings[] SavedChannelLayoutSettings { get { return SonarChannelLayoutSettings.ToArray(); } set { SonarChannelLayoutSettings = new List<SonarChannelLayoutSettings>(value); } }
 
         /// <summary>
         /// The clone gets its own List filled from this one, so adding or removing entries on
