@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using LorroZo.Core;
 using LorroZo.Core.Geo;
+using LorroZo.FileHandling;
 using LorroZo.FileHandling.NativeImporters;
 using LorroZo.FileHandling.NativeImporters.Utils;
 using LorroZo.FileHandling.Sonar;
@@ -55,6 +56,21 @@ public class LowranceImportTests
             Assert.Equal(5000, channel.Track_points[5].TimeOffsetMS);
             Assert.Equal(6.096, Assert.Single(channel.SonarFileIndexEntries).lower_limit, 6);
         }
+
+        // a reader opened at a row's offset starts with that row (the header is 10 bytes, rows 40)
+        var pings = SonarLogs.Pings(3, 0);
+        var from_second = new native_slg_log_reader(SonarLogs.Slg(pings), 50);
+        Assert.Equal(new[] { pings[1].Time, pings[2].Time }, from_second.Select(p => p.time_ms));
+    }
+
+    [Fact]
+    public void SounderProfileCloneKeepsEverySetting()
+    {
+        var profile = new GPSSounderProfile { WaterType = eWaterType.Salt, WaterTemperature = 4, BottomHardnessOffset = 2, BottomHardnessScale = 3, ConeAngle = 30 };
+
+        var clone = (GPSSounderProfile)profile.Clone();
+
+        Assert.Equal(new object[] { eWaterType.Salt, 4.0, 2.0, 3.0, 30 }, new object[] { clone.WaterType, clone.WaterTemperature, clone.BottomHardnessOffset, clone.BottomHardnessScale, clone.ConeAngle });
     }
 
     [Fact]

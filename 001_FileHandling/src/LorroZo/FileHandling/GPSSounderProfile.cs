@@ -68,6 +68,10 @@ namespace LorroZo.FileHandling
             return new GPSSounderProfile()
             {
                 Manufacturer = this.Manufacturer,
+                WaterType = this.WaterType,
+                WaterTemperature = this.WaterTemperature,
+                BottomHardnessOffset = this.BottomHardnessOffset,
+                BottomHardnessScale = this.BottomHardnessScale,
                 Name = this.Name,
                 ConeAngle = this.ConeAngle,
                 KeelOffset = this.KeelOffset,

@@ -92,7 +92,7 @@ namespace LorroZo.FileHandling.NativeImporters
         /// </summary>
         public override int getPrimaryChannel()
         {
-            return (int)eSonarType.HumminbirdDown;
+            return _channel;
         }
 
         /// <summary>
@@ -211,7 +211,7 @@ namespace LorroZo.FileHandling.NativeImporters
                 ping_bytes = log_packet,
                 ping_length = log_packet.Length,
                 header_length = (int)header_length,
-                heading = 0,
+                heading = heading,
                 has_valid_sonar = true,
                 has_valid_position = true,
                 speed_knots = speed_knots,

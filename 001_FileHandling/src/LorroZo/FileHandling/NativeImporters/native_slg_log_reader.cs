@@ -48,6 +48,8 @@ namespace LorroZo.FileHandling.NativeImporters
                     _has_valid_sonar = reader.ReadInt16() == 0;
                     reader.ReadInt16();
                 }
+                else
+                    reader.BaseStream.Seek(_start, SeekOrigin.Begin);
                 while (reader.BaseStream.Position < reader.BaseStream.Length)
                 {
                     ping_data ping = get_ping(reader);
