@@ -200,20 +200,24 @@ internal sealed class BezierPath
             currentp = points[i];
         }
 
-        // adjust the point before the end
-        var lastpoint = buffer.Pop();
-        Point prev = buffer.Peek();
-        var tang = prev - currentp;
-        tang.Normalize();
+        // adjust the point before the end, when one was kept after the first
+        if (buffer.Count > 1)
+        {
+            var lastpoint = buffer.Pop();
+            Point prev = buffer.Peek();
+            var tang = prev - currentp;
+            tang.Normalize();
 
-        var v = currentp - lastpoint;
-        dist = v.Length;
-        distprev = (lastpoint - prev).Length;
-        lastpoint += tang * ((distprev - dist) / 2);
-        buffer.Push(lastpoint);
+            var v = currentp - lastpoint;
+            dist = v.Length;
+            distprev = (lastpoint - prev).Length;
+            lastpoint += tang * ((distprev - dist) / 2);
+            buffer.Push(lastpoint);
+        }
         buffer.Push(currentp);
 
-        BuildOffsetPoints(new List<Point>(buffer), extend);
+        // the stack lists its points last first
+        BuildOffsetPoints(new List<Point>(buffer.Reverse()), extend);
     }
 
     /// <summary>Calculates a position on the spline at 't'</summary>

@@ -31,6 +31,14 @@ public class ModelsTests
         double bearing = metrics.bearing_at_time(9500);
         Assert.True(bearing < 0.5 || bearing > 359.5, bearing.ToString());
         Assert.Equal(1095, metrics.depth_at_time(9500), 6);
+
+        // the recorded positions, when there are more than ten, give the motion instead
+        var positions = NorthboundTrack().Select(p => Tuple.Create(p.TimeOffsetMS, new GPSCoordinate(p.Latitude, p.Longitude))).ToList();
+        metrics = new track_metrics(NorthboundTrack(), new List<Tuple<int, float>>(), positions, null);
+        Assert.Equal(60.00095, metrics.position_at_time(9500).Latitude, 6);
+        Assert.Equal(11.12, metrics.speed_mps_at_time(9500), 1);
+        bearing = metrics.course_over_ground_at_time(9500);
+        Assert.True(bearing < 0.5 || bearing > 359.5, bearing.ToString());
     }
 
     [Fact]
@@ -93,6 +101,22 @@ public class ModelsTests
         Assert.Equal(new Point(0, 0), samples.First());
         Assert.Equal(new Point(20, 0), samples.Last());
         Assert.All(samples, p => Assert.Equal(0, p.Y, 9));
+
+        // two points keep both ends: one segment of four control points
+        path.SimplifyPath(new List<Point> { new Point(0, 0), new Point(10, 0) }, 1, 1, 0.3);
+        Assert.Equal(4, path.GetControlPoints().Count);
+    }
+
+    [Fact]
+    public void WaypointCloneHasItsOwnSymbol()
+    {
+        var waypoint = new Waypoint { Name = "a", Symbol = Symbol.Anchor };
+
+        var clone = (Waypoint)waypoint.Clone();
+        clone.Symbol = Symbol.Fish;
+
+        Assert.Equal(Symbol.Anchor, waypoint.Symbol);
+        Assert.Equal("a", clone.Name);
     }
 
     [Fact]

@@ -65,14 +65,32 @@ namespace LorroZo.Models.TrackUtils
       }
 
       /// <summary>
-      /// Create a position-only log.
+      /// Create a position-only log. Straight segments between the positions give the course, and
+      /// speeds are sampled about every 10 seconds.
       /// </summary>
       /// <param name="positions"></param>
       void maintain_positions( List<Tuple<int, GPSCoordinate>> positions )
       {
-         foreach ( Tuple<int, GPSCoordinate> t in positions )
+         Tuple<int, GPSCoordinate> last = null;
+         for ( int i = 0; i < positions.Count; i++ )
          {
-            smoothed_track().Add( new TimedSample<Point>( t.Item1, new Point( t.Item2.Longitude, t.Item2.Latitude ) ) );
+            Tuple<int, GPSCoordinate> t = positions[i];
+            Point p = new Point( t.Item2.Longitude, t.Item2.Latitude );
+            smoothed_track().Add( new TimedSample<Point>( t.Item1, p ) );
+            if ( i < positions.Count - 1 )
+            {
+               Vector step = new Point( positions[i + 1].Item2.Longitude, positions[i + 1].Item2.Latitude ) - p;
+               estimated_trajectories().Add( new TimedSample<Vector[]>( t.Item1, BezierPath.GetCubicCoefficients( p, p + step / 3, p + step * 2 / 3, p + step ) ) );
+            }
+            if ( last == null || t.Item1 - last.Item1 > 10000 )
+            {
+               if ( last != null )
+               {
+                  double metres_distance = GPSCoordinate.distance_point_to_point_metres( last.Item2.Latitude, last.Item2.Longitude, t.Item2.Latitude, t.Item2.Longitude );
+                  speeds_ms().Add( new TimedSample<double>( ( last.Item1 + t.Item1 ) / 2, metres_distance / ( ( t.Item1 - last.Item1 ) / 1000.0 ) ) );
+               }
+               last = t;
+            }
          }
          m_track_metrics_generation = false;
       }

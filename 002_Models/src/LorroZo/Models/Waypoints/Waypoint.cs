@@ -87,7 +87,8 @@ namespace LorroZo.Models.Waypoints
          w.Latitude = Latitude;
          w.Longitude = Longitude;
          w.Name = Name;
-         w.WaypointSymbol = WaypointSymbol;
+         w.WaypointSymbol = new WaypointSymbol { OriginalType = WaypointSymbol.OriginalType, OriginalName = WaypointSymbol.OriginalName,
+                                                 OriginalNumber = WaypointSymbol.OriginalNumber, LorrozoSymbol = WaypointSymbol.LorrozoSymbol };
          w.Time = Time;
          w.Depth_cm = Depth_cm;
          return w;
