@@ -34,10 +34,10 @@ namespace LorroZo.ViewModels.Sonar
             
 
             //create the extent object here based on the geometry set
-            override_extent();
+            create_extent();
         }
 
-        private void override_extent()
+        private void create_extent()
         {
             double minLat = double.MaxValue;
             double minLon = double.MaxValue;

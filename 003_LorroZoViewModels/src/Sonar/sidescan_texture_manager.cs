@@ -20,7 +20,7 @@ namespace LorroZo.ViewModels.Sonar {
         private int mip_levels;
         private List<byte[]> sidescan_texture_array;
         private Dictionary<eSonarType, sonar_image_reader> sonar_image_reader_map;
-        private Dictionary<ePortStarboard, List<Tuple<SonarFileIndexEntry, int>>> stbd_index_map;
+        private Dictionary<ePortStarboard, List<Tuple<SonarFileIndexEntry, int>>> port_starboard_index_map;
         private int texture_patch_count;
 
         public sidescan_texture_manager(int patch_width, int patch_height, int mip_levels, List<SonarFileIndexEntry> index_entries,
@@ -52,33 +52,33 @@ namespace LorroZo.ViewModels.Sonar {
             return sonar_image_reader_map;
         }
 
-        sonar_image_reader get_reader( eSonarType original_ping_channel, eSonarType output_channel, string index_entry_file_name ) {
+        sonar_image_reader get_reader( eSonarType image_channel, eSonarType log_channel, string index_entry_file_name ) {
             //Get the sonar image reader ( handles loading raw image files )
 
-            if ( !get_sonar_reader_lazy().TryGetValue( original_ping_channel, out sonar_image_reader image_reader ) ) {
+            if ( !get_sonar_reader_lazy().TryGetValue( image_channel, out sonar_image_reader image_reader ) ) {
                 //first instance, get one from the factory and cache it 
-                image_reader = sonar_image_reader_factory.create_sonar_reader( new SonarFileImageLoader( output_channel, index_entry_file_name ),
-                    original_ping_channel, false );
-                get_sonar_reader_lazy()[ original_ping_channel ] = image_reader;
+                image_reader = sonar_image_reader_factory.create_sonar_reader( new SonarFileImageLoader( log_channel, index_entry_file_name ),
+                    image_channel, false );
+                get_sonar_reader_lazy()[ image_channel ] = image_reader;
             }
 
             return image_reader;
         }
 
-        Dictionary<ePortStarboard, List<Tuple<SonarFileIndexEntry, int>>> get_stbd_index_map() {
-            if ( stbd_index_map == null )
-                stbd_index_map = new Dictionary<ePortStarboard, List<Tuple<SonarFileIndexEntry, int>>>();
+        Dictionary<ePortStarboard, List<Tuple<SonarFileIndexEntry, int>>> get_port_starboard_index_map() {
+            if ( port_starboard_index_map == null )
+                port_starboard_index_map = new Dictionary<ePortStarboard, List<Tuple<SonarFileIndexEntry, int>>>();
 
-            return stbd_index_map;
+            return port_starboard_index_map;
         }
 
-        void add_port_starboard_and_index( ePortStarboard pos, SonarFileIndexEntry entry, int texture_order_index ) {
+        void add_port_starboard_and_index( ePortStarboard port_starboard, SonarFileIndexEntry entry, int texture_order_index ) {
 
-            if ( !get_stbd_index_map().ContainsKey( pos ) ) {
-                get_stbd_index_map()[ pos ] = new List<Tuple<SonarFileIndexEntry, int>>();
+            if ( !get_port_starboard_index_map().ContainsKey( port_starboard ) ) {
+                get_port_starboard_index_map()[ port_starboard ] = new List<Tuple<SonarFileIndexEntry, int>>();
             }
 
-            get_stbd_index_map()[ pos ].Add( new Tuple<SonarFileIndexEntry, int>( entry, texture_order_index ) );
+            get_port_starboard_index_map()[ port_starboard ].Add( new Tuple<SonarFileIndexEntry, int>( entry, texture_order_index ) );
 
         }
 
@@ -90,7 +90,7 @@ namespace LorroZo.ViewModels.Sonar {
         public void texture_coordinates_for_index_entry( sidescan_segment segment, int patch_height, out float texture_top,
              out float texture_bottom, out int array_index ) {
 
-            if ( get_stbd_index_map().TryGetValue( segment.port_starboard, out List<Tuple<SonarFileIndexEntry, int>> list ) ) {
+            if ( get_port_starboard_index_map().TryGetValue( segment.port_starboard, out List<Tuple<SonarFileIndexEntry, int>> list ) ) {
                 Tuple<SonarFileIndexEntry,int> entry = list.Find(x => x.Item1.is_equal(segment.index_entry) );
 
                 if ( entry != null ) {

@@ -26,14 +26,14 @@ namespace LorroZo.ViewModels.Sonar
 
         protected override void create_geometry( bool slant_range_correct ) {
             geometry = new GPSCoordinate[ 4 ];
-            double bearing0 = track_metrics.bearing_at_time( start_time + latency_ms ) + 90;
-            double bearing1 = track_metrics.bearing_at_time( end_time + latency_ms ) + 90;
-            GPSCoordinate position0 = track_metrics.position_at_time( start_time + latency_ms, apply_transducer_offset: true );
-            GPSCoordinate position1 = track_metrics.position_at_time( end_time + latency_ms, apply_transducer_offset: true );
-            geometry[ 0 ] = GPSCoordinate.position_at_distance_and_bearing( position0, width_start_m( slant_range_correct ), bearing0.to_radians() );
-            geometry[ 1 ] = GPSCoordinate.position_at_distance_and_bearing( position1, width_end_m( slant_range_correct ), bearing1.to_radians() );
-            geometry[ 2 ] = position1;
-            geometry[ 3 ] = position0;
+            double start_bearing = track_metrics.bearing_at_time( start_time + latency_ms ) + 90;
+            double end_bearing = track_metrics.bearing_at_time( end_time + latency_ms ) + 90;
+            GPSCoordinate start_position = track_metrics.position_at_time( start_time + latency_ms, apply_transducer_offset: true );
+            GPSCoordinate end_position = track_metrics.position_at_time( end_time + latency_ms, apply_transducer_offset: true );
+            geometry[ 0 ] = GPSCoordinate.position_at_distance_and_bearing( start_position, width_start_m( slant_range_correct ), start_bearing.to_radians() );
+            geometry[ 1 ] = GPSCoordinate.position_at_distance_and_bearing( end_position, width_end_m( slant_range_correct ), end_bearing.to_radians() );
+            geometry[ 2 ] = end_position;
+            geometry[ 3 ] = start_position;
         }
     }
 }
