@@ -37,7 +37,7 @@ namespace LorroZo.ViewModels
         private sidescan_segment_manager _segment_manager;
         private GeographicExtent _extent;
         private List<SonarFileIndexEntry> _sonar_file_index_entries;
-        private int _latent_ms;
+        private int _latency_ms;
 
         //minor switches
         private bool _slant_range_correct = true;
@@ -160,12 +160,12 @@ namespace LorroZo.ViewModels
 
         public int LatencyMS
         {
-            get { return _latent_ms; }
+            get { return _latency_ms; }
             set
             {
-                if (value != _latent_ms)
+                if (value != _latency_ms)
                 {
-                    _latent_ms = value;
+                    _latency_ms = value;
                     update_segments();
                 }
             }
@@ -187,13 +187,13 @@ namespace LorroZo.ViewModels
                 _segment_manager.add_sidescan_segments(Track.TrackChannels[channel].SonarFileIndexEntries, this.SidescanTrack.track_metrics, SlantRangeCorrect, LatencyMS);
             }
 
-            segments(_segment_manager.sidescan_segments);
+            update_extent(_segment_manager.sidescan_segments);
         }
 
-        private void segments(List<sidescan_segment> value)
+        private void update_extent(List<sidescan_segment> segments)
         {
             _extent = null;
-            foreach(var segment in value)
+            foreach(var segment in segments)
             {
                 if(_extent == null)
                 {

@@ -15,11 +15,11 @@ namespace LorroZo.ViewModels {
         private Track track;
         private bool show_sidescan;
         private bool show_track_points;
-        private SidescanMosaicViewModel viewModel;
+        private SidescanMosaicViewModel sidescan_mosaic_view_model;
 
         public TrackViewModel(Track track, file_progress_callback callback) {
             this.Track = track;
-            viewModel = new SidescanMosaicViewModel(track, callback);
+            sidescan_mosaic_view_model = new SidescanMosaicViewModel(track, callback);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace LorroZo.ViewModels {
         }
 
         public SidescanMosaicViewModel SidescanMosaicViewModel {
-            get => viewModel;
+            get => sidescan_mosaic_view_model;
         }
     }
 }
