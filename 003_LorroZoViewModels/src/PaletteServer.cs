@@ -112,18 +112,18 @@ namespace LorroZo.ViewModels
 
                     new Palette(new List<Color>()
                     {
-                        Color.FromRgb((byte)38, (byte)38, (byte)38 ),
-                        Color.FromRgb((byte)57 ,(byte)38 ,(byte)38 ),
-                        Color.FromRgb((byte)57 ,(byte)39 ,(byte)38 ),
-                        Color.FromRgb((byte)96 ,(byte)40 ,(byte)38 ),
-                        Color.FromRgb((byte)135,(byte)78 ,(byte)32 ),
-                        Color.FromRgb((byte)175,(byte)117,(byte)26 ),
-                        Color.FromRgb((byte)215,(byte)155,(byte)20 ),
-                        Color.FromRgb((byte)255,(byte)194,(byte)14 ),
-                        Color.FromRgb((byte)254,(byte)203,(byte)63 ),
-                        Color.FromRgb((byte)253,(byte)212,(byte)113),
-                        Color.FromRgb((byte)252,(byte)221,(byte)162),
-                        Color.FromRgb((byte)252,(byte)230,(byte)212)},
+                        Color.FromRgb(38, 38, 38 ),
+                        Color.FromRgb(57 ,38 ,38 ),
+                        Color.FromRgb(57 ,39 ,38 ),
+                        Color.FromRgb(96 ,40 ,38 ),
+                        Color.FromRgb(135,78 ,32 ),
+                        Color.FromRgb(175,117,26 ),
+                        Color.FromRgb(215,155,20 ),
+                        Color.FromRgb(255,194,14 ),
+                        Color.FromRgb(254,203,63 ),
+                        Color.FromRgb(253,212,113),
+                        Color.FromRgb(252,221,162),
+                        Color.FromRgb(252,230,212)},
                         "WhiteBoard bright"),
                     new Palette(new List<Color>()
                     {
