@@ -31,13 +31,13 @@ namespace LorroZo.FileHandling.NativeImporters
             _packet_start = stream.Position;
             try
             {
-                RsdFieldReader.find(reader, new[] { field(v => _magic = v), null, null, null, field(v => _data_size = v), field(v => _time = v) });
+                RsdFieldReader.read_structure(reader, new[] { field(v => _magic = v), null, null, null, field(v => _data_size = v), field(v => _time = v) });
                 long header_end = stream.Position;
                 long crc = reader.ReadUInt32();
                 long data_start = stream.Position;
-                if (_magic == record_magic && (!verify || RsdFieldReader.find(reader, _packet_start, header_end, crc)))
+                if (_magic == record_magic && (!verify || RsdFieldReader.crc_matches(reader, _packet_start, header_end, crc)))
                 {
-                    RsdFieldReader.find(reader, new[] { field(v => _channel_id = v, FieldKind.VarInt), field(v => _depth_mm = v, FieldKind.VarInt), null, null,
+                    RsdFieldReader.read_structure(reader, new[] { field(v => _channel_id = v, FieldKind.VarInt), field(v => _depth_mm = v, FieldKind.VarInt), null, null,
                                                         field(v => _range_mm = v, FieldKind.VarInt), null, null, field(v => _sample_count = v), null,
                                                         field(v => { _latitude = v; _has_position = true; }), field(v => _longitude = v) });
                     _full_header_length = (int)(stream.Position - _packet_start);
@@ -83,7 +83,7 @@ namespace LorroZo.FileHandling.NativeImporters
         /// <summary>
         /// metres
         /// </summary>
-        public double depth_f() { return zigzag(_depth_mm) / 1000.0; }
+        public double depth() { return zigzag(_depth_mm) / 1000.0; }
 
         public int time() { return (int)_time; }
 
@@ -94,7 +94,7 @@ namespace LorroZo.FileHandling.NativeImporters
         /// <summary>
         /// The range of the samples, metres
         /// </summary>
-        public double upper_limit() { return zigzag(_range_mm) / 1000.0; }
+        public double range() { return zigzag(_range_mm) / 1000.0; }
 
         public long packet_start() { return _packet_start; }
 

@@ -14,7 +14,7 @@ namespace LorroZo.FileHandling.NativeImporters
         /// Reads the structure at the reader's position, calling back with each known field's value, and leaves
         /// the reader after it. Fields whose id has no HeaderField are skipped.
         /// </summary>
-        public static void find(BinaryReader reader, HeaderField[] fields)
+        public static void read_structure(BinaryReader reader, HeaderField[] fields)
         {
             long count = read_varuint(reader);
             for (long i = 0; i < count; i++)
@@ -32,11 +32,11 @@ namespace LorroZo.FileHandling.NativeImporters
                     long elements = read_varuint(reader);
                     field.invoke(elements);
                     for (long e = 0; e < elements; e++)
-                        find(reader, field.Fields);
+                        read_structure(reader, field.Fields);
                 }
                 else if (field != null && field.Fields != null)
                 {
-                    find(reader, field.Fields);
+                    read_structure(reader, field.Fields);
                 }
                 else if (field != null && field.Kind == FieldKind.Int16)
                 {
@@ -63,7 +63,7 @@ namespace LorroZo.FileHandling.NativeImporters
         /// Whether the CRC-32 of the bytes from start to end is the value that follows them. The reader's position
         /// is kept.
         /// </summary>
-        public static bool find(BinaryReader reader, long start, long end, long value)
+        public static bool crc_matches(BinaryReader reader, long start, long end, long value)
         {
             long position = reader.BaseStream.Position;
             reader.BaseStream.Seek(start, SeekOrigin.Begin);

@@ -14,7 +14,7 @@ namespace LorroZo.FileHandling.NativeImporters
     {
         private string _file;
         private int _primary_channel;
-        private readonly bool _reading_for_tms;
+        private readonly bool _for_sonar_viewer;
         private HeaderField[] _root_packet;
         protected Dictionary<int, eSonarType> channelTypes = new Dictionary<int, eSonarType>();
         private long _seabed_packet_offset;
@@ -25,7 +25,7 @@ namespace LorroZo.FileHandling.NativeImporters
         public native_rsd_log_reader(string full_filename, bool for_sonar_viewer) : base()
         {
             _file = full_filename;
-            _reading_for_tms = for_sonar_viewer;
+            _for_sonar_viewer = for_sonar_viewer;
 
             init_log_structure();
 
@@ -75,13 +75,13 @@ namespace LorroZo.FileHandling.NativeImporters
 
         protected void read_rsd_file_header(BinaryReader reader)
         {
-            RsdFieldReader.find(reader, _root_packet);
+            RsdFieldReader.read_structure(reader, _root_packet);
 
-            if (_reading_for_tms == false)
+            if (_for_sonar_viewer == false)
             {
                 //read the packet offset table at the end of the file
                 long next_offset = reader.BaseStream.Position;
-                if (!RsdFieldReader.find(reader, 0, next_offset, (long)reader.ReadInt32()))
+                if (!RsdFieldReader.crc_matches(reader, 0, next_offset, reader.ReadInt32()))
                     throw new Exception("Unable to read packet offset table");
             }
             //jump to the first seabed packet
@@ -99,7 +99,7 @@ namespace LorroZo.FileHandling.NativeImporters
         /// </summary>
         public override ping_data get_ping(BinaryReader reader)
         {
-            PingRecordReader packet = new PingRecordReader(reader, channelTypes, !_reading_for_tms);
+            PingRecordReader packet = new PingRecordReader(reader, channelTypes, !_for_sonar_viewer);
             if (packet.has_valid_position())
             {
                 return new garmin_ping_data()
@@ -107,11 +107,11 @@ namespace LorroZo.FileHandling.NativeImporters
                     latitude = packet.latitude(),
                     longitude = packet.longitude(),
                     heading = packet.heading(),
-                    depth_m = packet.depth_f(),
+                    depth_m = packet.depth(),
                     time_ms = packet.time(),
                     ping_bytes = packet.ping_buffer(),
                     upper_limit = 0,
-                    lower_limit = packet.upper_limit(),
+                    lower_limit = packet.range(),
                     file_index = packet.packet_start(),
                     ping_length = packet.ping_buffer_length(),
                     header_length = packet.full_header_length(),
@@ -159,7 +159,7 @@ namespace LorroZo.FileHandling.NativeImporters
                 new HeaderField("Product", FieldKind.Int32, (Delegate)null),
                 null,
                 new HeaderField("Header Records", FieldKind.Int8, header_records),
-                new HeaderField("Packet Offset Table", FieldKind.Array, channel_fields, new FieldCallback(record_first_packet_offset))
+                new HeaderField("Packet Offset Table", FieldKind.Array, channel_fields, new FieldCallback(set_num_bands))
             };
         }
 
@@ -190,7 +190,7 @@ namespace LorroZo.FileHandling.NativeImporters
                 throw new Exception("Failed to skip configuration data block");
         }
 
-        private void record_first_packet_offset(long val)
+        private void set_num_bands(long val)
         {
             _num_bands = (int)val;
         }
@@ -200,18 +200,18 @@ namespace LorroZo.FileHandling.NativeImporters
             _deepscan_channel_type = (int)val;
         }
 
-        private void read_channel_info(long _channel_id)
+        private void read_channel_info(long channel_id)
         {
-            if (!(channelTypes.TryGetValue((int)_channel_id, out eSonarType type_id)))
+            if (!(channelTypes.TryGetValue((int)channel_id, out eSonarType type_id)))
             {
-                if (_channel_id == 1)//seabed mix
-                    channelTypes.Add((int)_channel_id, eSonarType.Unsupported);
+                if (channel_id == 1)//seabed mix
+                    channelTypes.Add((int)channel_id, eSonarType.Unsupported);
                 else if (_deepscan_channel_type == 1)//DEEPSCAN device 
-                    channelTypes.Add((int)_channel_id, eSonarType.Garmin66Cv);
+                    channelTypes.Add((int)channel_id, eSonarType.Garmin66Cv);
                 else if (_num_bands % 2 == 0)
-                    channelTypes.Add((int)_channel_id, eSonarType.GarminDown);
+                    channelTypes.Add((int)channel_id, eSonarType.GarminDown);
                 else
-                    channelTypes.Add((int)_channel_id, eSonarType.GarminDownCHIRP);
+                    channelTypes.Add((int)channel_id, eSonarType.GarminDownCHIRP);
             }
         }
 
