@@ -42,7 +42,7 @@ namespace LorroZo.FileHandling.NativeImporters
             _current.end_index = ping.file_index + ping.header_length + ping.ping_length;
         }
 
-        internal List<SonarFileIndexEntry> get_raw()
+        internal List<SonarFileIndexEntry> get_index_entries()
         {
             return _entries;
         }

@@ -65,30 +65,30 @@ namespace LorroZo.FileHandling.NativeImporters
             //remove low populated channels
             {
                 var ping_counts = new Dictionary<eSonarType, int>();
-                int total_pings = int.MinValue;
+                int max_pings = int.MinValue;
                 var zero_depth_ratios = new Dictionary<eSonarType, float>();
                 foreach (var kvp in converters)
                 {
                     int num_pings = 0;
-                    foreach (var entry in kvp.Value.file_state.get_raw())
+                    foreach (var entry in kvp.Value.file_state.get_index_entries())
                     {
                         num_pings += entry.num_pings;
                     }
                     ping_counts[kvp.Key] = num_pings;
-                    total_pings = Math.Max(total_pings, num_pings);
+                    max_pings = Math.Max(max_pings, num_pings);
 
                     int num_positions_without_depth = 0;
-                    foreach (var pos in kvp.Value.stats_state.GetPositions())
+                    foreach (var pos in kvp.Value.track_state.GetPositions())
                     {
                         if (pos.Depth_cm == 0)
                             num_positions_without_depth++;
                     }
-                    zero_depth_ratios[kvp.Key] = (float)num_positions_without_depth / (float)kvp.Value.stats_state.GetPositions().Count;
+                    zero_depth_ratios[kvp.Key] = (float)num_positions_without_depth / (float)kvp.Value.track_state.GetPositions().Count;
                 }
 
                 foreach (var kvp in ping_counts)
                 {
-                    if ((double)kvp.Value / (double)total_pings < 0.25)
+                    if ((double)kvp.Value / (double)max_pings < 0.25)
                     {
                         converters.Remove(kvp.Key);
                     }
@@ -109,24 +109,24 @@ namespace LorroZo.FileHandling.NativeImporters
                                     "is a sl3 file you can try using the 'Import ALL files in a " +
                                     "directory' instead.");
 
-            //collect auto gain changes
-            var position_changes = new SortedList<int, float>();
+            //collect heading changes
+            var heading_changes = new SortedList<int, float>();
             foreach (var kvp in converters)
             {
-                if (kvp.Value.settings_state != null)
+                if (kvp.Value.heading_state != null)
                 {
-                    foreach (var change in kvp.Value.settings_state.autogain_importer_changes())
+                    foreach (var change in kvp.Value.heading_state.GetHeadings())
                     {
-                        position_changes[change.Item1] = change.Item2;
+                        heading_changes[change.Item1] = change.Item2;
                     }
                 }
             }
 
-            //create sorted list from position changes, save to track
-            List<System.Tuple<int, float>> changes_for_track = new List<Tuple<int, float>>();
-            foreach (var kvp in position_changes)
+            //create sorted list from heading changes, save to track
+            List<System.Tuple<int, float>> headings_for_track = new List<Tuple<int, float>>();
+            foreach (var kvp in heading_changes)
             {
-                changes_for_track.Add(new System.Tuple<int, float>(kvp.Key, kvp.Value));
+                headings_for_track.Add(new System.Tuple<int, float>(kvp.Key, kvp.Value));
             }
 
             var allChannels = new Dictionary<eSonarChannel, TrackChannel>();
@@ -138,7 +138,7 @@ namespace LorroZo.FileHandling.NativeImporters
                 sidescan_auto_gain auto_gain = null;
                 if (converter.auto_gain_importer != null)
                     auto_gain = converter.auto_gain_importer.create_sidescan_auto_gain();
-                allChannels[kvp.Key.display_channel_for_channel()] = new TrackChannel(converter.stats_state.GetPositions(), converter.file_state.get_raw(), changes_for_track, converter.settings_state.GetTrackTimes(), auto_gain, options);
+                allChannels[kvp.Key.display_channel_for_channel()] = new TrackChannel(converter.track_state.GetPositions(), converter.file_state.get_index_entries(), headings_for_track, converter.heading_state.GetPositions(), auto_gain, options);
             }
 
             return new Track("imported data", DateTimeOffset.Now, TimeZoneInfo.Local, allChannels);
@@ -147,25 +147,25 @@ namespace LorroZo.FileHandling.NativeImporters
         internal sealed partial class ChannelImporter
         {
             private ChannelFileState _file_state;
-            private ChannelStatsState _stats_state;
-            private ChannelSettingsState _settings_state;
+            private ChannelTrackState _track_state;
+            private ChannelHeadingState _heading_state;
             private sidescan_auto_gain_importer _auto_gain_importer;
             private string _filename;
 
             internal ChannelImporter(eSonarType channel, string filename, sonar_log_import_options options)
             {
                 file_state = new ChannelFileState(channel, filename);
-                stats_state = new ChannelStatsState();
-                settings_state = new ChannelSettingsState(options);
-                auto_gain_importer = sidescan_auto_gain_factory.create_sidescan_auto_gain(channel);
+                track_state = new ChannelTrackState();
+                heading_state = new ChannelHeadingState(options);
+                auto_gain_importer = sidescan_auto_gain_factory.create_auto_gain_importer(channel);
                 this.filename = filename;
             }
 
             internal ChannelFileState file_state { get { return _file_state; } set { _file_state = value; } }
 
-            internal ChannelStatsState stats_state { get { return _stats_state; } set { _stats_state = value; } }
+            internal ChannelTrackState track_state { get { return _track_state; } set { _track_state = value; } }
 
-            internal ChannelSettingsState settings_state { get { return _settings_state; } set { _settings_state = value; } }
+            internal ChannelHeadingState heading_state { get { return _heading_state; } set { _heading_state = value; } }
 
             internal sidescan_auto_gain_importer auto_gain_importer { get { return _auto_gain_importer; } set { _auto_gain_importer = value; } }
 
@@ -174,8 +174,8 @@ namespace LorroZo.FileHandling.NativeImporters
             internal void import_ping_data(ping_data ping)
             {
                 file_state.add_ping(ping);
-                stats_state.add_ping(ping);
-                settings_state.add_ping(ping);
+                track_state.add_ping(ping);
+                heading_state.add_ping(ping);
                 auto_gain_importer?.process_ping(ping);
             }
 

@@ -4,7 +4,7 @@ namespace LorroZo.FileHandling.NativeImporters
 {
     public class sidescan_auto_gain_factory
     {
-        public static sidescan_auto_gain_importer create_sidescan_auto_gain(eSonarType channel)
+        public static sidescan_auto_gain_importer create_auto_gain_importer(eSonarType channel)
         {
             switch (channel)
             {

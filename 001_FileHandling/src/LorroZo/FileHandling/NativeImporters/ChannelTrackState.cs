@@ -6,7 +6,7 @@ namespace LorroZo.FileHandling.NativeImporters
     /// <summary>
     /// The track points of one channel: one for each ping with a position, in time order.
     /// </summary>
-    internal sealed class ChannelStatsState
+    internal sealed class ChannelTrackState
     {
         private readonly List<TrackPoint> _positions = new List<TrackPoint>();
 

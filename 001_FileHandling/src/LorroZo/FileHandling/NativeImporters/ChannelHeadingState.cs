@@ -11,13 +11,13 @@ namespace LorroZo.FileHandling.NativeImporters
     /// heading (radians) and position at each new position fix, so the track follows the recorded heading
     /// rather than one derived from the positions.
     /// </summary>
-    internal sealed class ChannelSettingsState
+    internal sealed class ChannelHeadingState
     {
         private readonly sonar_log_import_options _options;
         private readonly List<Tuple<int, float>> _headings = new List<Tuple<int, float>>();
         private readonly List<Tuple<int, GPSCoordinate>> _positions = new List<Tuple<int, GPSCoordinate>>();
 
-        internal ChannelSettingsState(sonar_log_import_options options)
+        internal ChannelHeadingState(sonar_log_import_options options)
         {
             _options = options;
         }
@@ -35,12 +35,12 @@ namespace LorroZo.FileHandling.NativeImporters
             }
         }
 
-        internal IEnumerable<Tuple<int, float>> autogain_importer_changes()
+        internal IEnumerable<Tuple<int, float>> GetHeadings()
         {
             return _headings;
         }
 
-        internal List<Tuple<int, GPSCoordinate>> GetTrackTimes()
+        internal List<Tuple<int, GPSCoordinate>> GetPositions()
         {
             return _positions;
         }
