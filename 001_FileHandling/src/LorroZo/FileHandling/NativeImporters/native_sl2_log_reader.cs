@@ -19,7 +19,7 @@ namespace LorroZo.FileHandling.NativeImporters
         private readonly sonar_log_import_options _options;
         private double _last_depth;
         private int _last_depth_time;
-        private int _last_offset_position = -1;
+        private int _last_time_offset = -1;
 
         public native_sl2_log_reader(string full_filename, sonar_log_import_options options)
         {
@@ -37,11 +37,9 @@ namespace LorroZo.FileHandling.NativeImporters
                     break;
             }
 
-            _last_offset_position = -1;
+            _last_time_offset = -1;
 
             _primary_channel = min_primary_channel;
-
-            _last_offset_position = -1;
         }
 
         public native_sl2_log_reader(long start_index)
@@ -61,9 +59,9 @@ namespace LorroZo.FileHandling.NativeImporters
             var row = new sl2_row(reader, _start_index, _is_reading_to_end, _do_not_seek_to,_options);
             if (row.Valid)
             {
-                if (_last_offset_position == -1 || Math.Abs(row.TimeOffset - _last_offset_position) < 120000)
+                if (_last_time_offset == -1 || Math.Abs(row.TimeOffset - _last_time_offset) < 120000)
                 {
-                    _last_offset_position = row.TimeOffset;
+                    _last_time_offset = row.TimeOffset;
                     double depth = 0;
                     if (MathUtils.within_epsilon( row.Depth, 0))
                     {

@@ -18,7 +18,7 @@ namespace LorroZo.FileHandling.NativeImporters
         private readonly bool _do_not_seek_to;
         private readonly sonar_log_import_options _options;
 
-        private int _last_offset_position = -1;
+        private int _last_time_offset = -1;
 
         public native_sl3_log_reader(string full_filename, sonar_log_import_options options)
         {
@@ -36,10 +36,8 @@ namespace LorroZo.FileHandling.NativeImporters
                     break;
             }
 
-            _last_offset_position = -1;
+            _last_time_offset = -1;
             _primary_channel = min_primary_channel;
-
-            _last_offset_position = -1;
         }
 
         public native_sl3_log_reader(long start_index)
@@ -59,9 +57,9 @@ namespace LorroZo.FileHandling.NativeImporters
             var row = new sl3_row(reader, _start_index, _is_reading_to_end, _do_not_seek_to, _options);
             if (row.Valid)
             {
-                if (_last_offset_position == -1 || Math.Abs(row.TimeOffset - _last_offset_position) < 120000)
+                if (_last_time_offset == -1 || Math.Abs(row.TimeOffset - _last_time_offset) < 120000)
                 {
-                    _last_offset_position = row.TimeOffset;
+                    _last_time_offset = row.TimeOffset;
 
                     return new lowrance_ping_data(((eSonarType) row.Channel))
                     {

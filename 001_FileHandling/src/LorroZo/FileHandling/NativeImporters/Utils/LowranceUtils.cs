@@ -6,26 +6,26 @@ namespace LorroZo.FileHandling.NativeImporters.Utils
 {
     public static class LowranceUtils
     {
-        private const double LOWRANCE_MM_PER_DEGREE = 6356752.3142;
-        private static DateTimeOffset _2001 = new DateTimeOffset(2000, 01, 01, 0, 0, 0, TimeSpan.Zero);
-        public static double lowrance_mercator_meter_to_latitude_degree(long latitude_mm)
+        private const double LOWRANCE_EARTH_RADIUS_METERS = 6356752.3142;
+        private static DateTimeOffset _year_2000 = new DateTimeOffset(2000, 01, 01, 0, 0, 0, TimeSpan.Zero);
+        public static double lowrance_mercator_meter_to_latitude_degree(long northing)
         {
-            return MathUtils.to_degrees(2 * Math.Atan(Math.Exp(latitude_mm / LOWRANCE_MM_PER_DEGREE)) - Math.PI / 2);
+            return MathUtils.to_degrees(2 * Math.Atan(Math.Exp(northing / LOWRANCE_EARTH_RADIUS_METERS)) - Math.PI / 2);
         }
 
         public static int latitude_degree_to_lowrance_mercator_meter(double latitude)
         {
-            return (int)(LOWRANCE_MM_PER_DEGREE * Math.Log(Math.Tan((MathUtils.to_radians(latitude) + Math.PI / 2) / 2)));
+            return (int)(LOWRANCE_EARTH_RADIUS_METERS * Math.Log(Math.Tan((MathUtils.to_radians(latitude) + Math.PI / 2) / 2)));
         }
 
-        public static double lowrance_mercator_meter_to_longitude_degree(long longitude_mm)
+        public static double lowrance_mercator_meter_to_longitude_degree(long easting)
         {
-            return MathUtils.to_degrees(longitude_mm / LOWRANCE_MM_PER_DEGREE);
+            return MathUtils.to_degrees(easting / LOWRANCE_EARTH_RADIUS_METERS);
         }
 
         public static int longitude_degree_to_lowrance_mercator_meter(double longitude)
         {
-            return (int)Math.Round((MathUtils.to_radians(longitude) * LOWRANCE_MM_PER_DEGREE));
+            return (int)Math.Round((MathUtils.to_radians(longitude) * LOWRANCE_EARTH_RADIUS_METERS));
         }
 
         /// <summary>
@@ -33,13 +33,13 @@ namespace LorroZo.FileHandling.NativeImporters.Utils
         /// </summary>
         public static DateTimeOffset time_from_seconds_since_2000(int seconds)
         {
-            return _2001.AddSeconds(seconds);
+            return _year_2000.AddSeconds(seconds);
 
         }
 
         public static int seconds_since_2000(DateTimeOffset time)
         {
-            return (int)(time - _2001).TotalSeconds;
+            return (int)(time - _year_2000).TotalSeconds;
         }
     }
 }
