@@ -22,7 +22,7 @@ namespace LorroZo.FileHandling.NativeImporters
         public sidescan_auto_gain_importer(int num_bands_)
         {
             _numBands = num_bands_;
-            max_width_in_cells = (int)max_width_metres;
+            max_width_in_cells = max_width_metres;
             width_bins = 0;
             _returns_by_distance = new int[max_width_in_cells][];
             for (int i = 0; i < max_width_in_cells; i++)

@@ -55,10 +55,10 @@ namespace LorroZo.FileHandling.Sonar
                 for (image_x = image_cutoff; image_x < width; image_x++)
                 {
                     // image coordinate in meters
-                    double image_x_left = (image_x - image_cutoff) * image_x_left_m;
+                    double image_x_right = (image_x - image_cutoff) * image_x_left_m;
 
                     // ping sample coordinate
-                    ping_x_right = ping_cutoff + (int)(image_x_left / ping_x_left_m);
+                    ping_x_right = ping_cutoff + (int)(image_x_right / ping_x_left_m);
                     int data_index = current_ping * width + image_x;
                     if (ping_x_right >= ping_cutoff && ping_x_right < ping_length)
                         image_data[data_index] = ping.ping_bytes[ping_x_right];
