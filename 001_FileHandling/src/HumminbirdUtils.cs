@@ -3,13 +3,13 @@ using System;
 
 public static class HumminbirdUtils
 {
-    private static double _equatorial_circumference = 20038297.0;
+    private static double _half_equatorial_circumference = 20038297.0;
     private static double _radius_meters = 6378388.0;
     internal static DateTimeOffset UnixEpoch = new DateTimeOffset(1970, 01, 01, 0, 0, 0, TimeSpan.Zero);
 
     public static double easting_to_longitude(double easting)
     {
-        return easting / _equatorial_circumference * 180;
+        return easting / _half_equatorial_circumference * 180;
     }
 
     public static double northing_to_latitude(double northing)
@@ -19,7 +19,7 @@ public static class HumminbirdUtils
 
     public static int longitude_to_easting(double longitude)
     {
-        return (int)Math.Round(longitude / 180 * _equatorial_circumference);
+        return (int)Math.Round(longitude / 180 * _half_equatorial_circumference);
     }
 
     public static int latitude_to_northing(double latitude)

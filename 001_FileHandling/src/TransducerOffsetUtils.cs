@@ -20,7 +20,7 @@ internal sealed class TransducerOffsetUtils
 
         var new_trackpoints = new List<TrackPoint>();
 
-        float for_aft = (float)options.TransducerForeAftCM / 100;
+        float fore_aft = (float)options.TransducerForeAftCM / 100;
         float port_stbd = (float)options.TransducerPortStarboardCM / 100;
 
         foreach (var tp in trackpoints)
@@ -29,11 +29,11 @@ internal sealed class TransducerOffsetUtils
             double lon = tp.Longitude;
             double bearing = MathUtils.to_radians(metrics.bearing_at_time(tp.TimeOffsetMS));
 
-            if (for_aft != 0f)
+            if (fore_aft != 0f)
             {
                 // move the position along the heading by the fore/aft offset
                 GPSCoordinate.position_at_distance_and_bearing(new GPSCoordinate(tp.Latitude, tp.Longitude),
-                    -1.0 * for_aft, bearing, out lat, out lon);
+                    -1.0 * fore_aft, bearing, out lat, out lon);
             }
 
             if (port_stbd != 0f)
@@ -54,26 +54,24 @@ internal sealed class TransducerOffsetUtils
 
     internal static GPSCoordinate OffsetPosition(
         GPSCoordinate coordinate,
-        float for_aft,
+        float fore_aft,
         float port_stbd, double heading)
     {
-        double bearing = heading;
-
         double lat = coordinate.Latitude;
         double lon = coordinate.Longitude;
 
-        if (for_aft != 0f)
+        if (fore_aft != 0f)
         {
             // move the position along the heading by the fore/aft offset
             GPSCoordinate.position_at_distance_and_bearing(coordinate,
-                -1.0 * for_aft, bearing, out lat, out lon);
+                -1.0 * fore_aft, heading, out lat, out lon);
         }
 
         if (port_stbd != 0f)
         {
             // move the position sideways by the port/starboard offset
             GPSCoordinate.position_at_distance_and_bearing(new GPSCoordinate(lat, lon),
-                port_stbd, bearing + Math.PI / 2, out lat, out lon);
+                port_stbd, heading + Math.PI / 2, out lat, out lon);
         }
 
         return new GPSCoordinate(lat, lon);
