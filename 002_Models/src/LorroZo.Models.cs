@@ -431,9 +431,9 @@ internal sealed class BezierPath
     }
 }
 
-internal sealed class TrackSmoother
+internal sealed class SampleSmoother
 {
-    public TrackSmoother()
+    public SampleSmoother()
     {
     }
 

@@ -69,19 +69,19 @@ public class ModelsTests
     {
         var samples = Enumerable.Range(0, 12).Select(i => new Sample(i * 1000, i == 6 ? 0 : 100)).ToList();
 
-        var smoothed = TrackSmoother.SmoothSamples(samples, 3);
+        var smoothed = SampleSmoother.SmoothSamples(samples, 3);
 
         Assert.All(smoothed, s => Assert.Equal(100, s.value, 6));
-        Assert.Same(samples.Take(5).ToList().GetType(), TrackSmoother.SmoothSamples(samples.Take(5).ToList(), 3).GetType());
+        Assert.Same(samples.Take(5).ToList().GetType(), SampleSmoother.SmoothSamples(samples.Take(5).ToList(), 3).GetType());
     }
 
     [Fact]
-    public void Smoother2PullsAStrayPointTowardsTheTrack()
+    public void TrackSmootherPullsAStrayPointTowardsTheTrack()
     {
         var points = NorthboundTrack(12);
         points[6] = new TrackPoint(points[6].Latitude, 10.00036, points[6].Depth_cm, points[6].TimeOffsetMS); // about 20 m east
 
-        var smoothed = TrackSmoother2.SmoothTrack(points, 0.3);
+        var smoothed = TrackSmoother.SmoothTrack(points, 0.3);
 
         Assert.Equal(points.Count, smoothed.Count);
         Assert.Equal(points[0].Latitude, smoothed[0].Latitude);

@@ -106,7 +106,7 @@ namespace LorroZo.Models.TrackUtils
          //
          // Smooth the track. 0.3 metres tolerance.
          //
-         List<TrackPoint> initially_smoothed_track = TrackSmoother2.SmoothTrack( track_points, 0.3 );
+         List<TrackPoint> initially_smoothed_track = TrackSmoother.SmoothTrack( track_points, 0.3 );
 
          //
          // Do a second smooth
@@ -189,7 +189,7 @@ namespace LorroZo.Models.TrackUtils
             v.Add( new TimedSample<double>( t.TimeOffsetMS, t.Depth_cm ) );
          }
 
-         m_track_point_depths = TrackSmoother.SmoothSamples( v, 3 );
+         m_track_point_depths = SampleSmoother.SmoothSamples( v, 3 );
       }
 
       List<TimedSample<Vector[]>> estimated_trajectories() { return m_estimated_trajectories ?? ( m_estimated_trajectories = new List<TimedSample<Vector[]>>() ); }

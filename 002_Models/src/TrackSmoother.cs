@@ -4,9 +4,9 @@ using LorroZo.Core.Utils;
 using LorroZo.Models;
 using System;
 
-internal sealed class TrackSmoother2
+internal sealed class TrackSmoother
 {
-    public TrackSmoother2()
+    public TrackSmoother()
     {
     }
 
