@@ -7,17 +7,17 @@ namespace LorroZo.Models
 {
     public class Track
     {
-        private string dy;
+        private string name;
 
-        private eWaterType dz;
+        private eWaterType waterType;
 
-        private float ea;
+        private float waterTemperature;
 
-        private TimeZoneInfo eb;
+        private TimeZoneInfo timeZone;
 
-        private Dictionary<eSonarChannel, TrackChannel> ec;
+        private Dictionary<eSonarChannel, TrackChannel> trackChannels;
 
-        private eSonarChannel ed;
+        private eSonarChannel primaryChannel;
 
         public Track(string name, DateTimeOffset start_time, TimeZoneInfo time_zone, Dictionary<eSonarChannel, TrackChannel> track_channels)
         {
@@ -35,10 +35,10 @@ namespace LorroZo.Models
         {
             get
             {
-                return this.dy;
+                return this.name;
             }
             set {
-                this.dy = value;
+                this.name = value;
             }
         }
 
@@ -46,62 +46,62 @@ namespace LorroZo.Models
         {
             get
             {
-                return this.dz;
+                return this.waterType;
             }
         }
 
         private void WaterType_(eWaterType value)
         {
-            this.dz = value;
+            this.waterType = value;
         }
 
         public float WaterTemperature
         {
             get
             {
-                return this.ea;
+                return this.waterTemperature;
             }
         }
 
         private void WaterTemperature_(float value)
         {
-            this.ea = value;
+            this.waterTemperature = value;
         }
 
         public TimeZoneInfo TimeZone
         {
             get
             {
-                return this.eb;
+                return this.timeZone;
             }
         }
 
         private void TimeZone_(TimeZoneInfo value)
         {
-            this.eb = value;
+            this.timeZone = value;
         }
 
         public Dictionary<eSonarChannel, TrackChannel> TrackChannels
         {
             get
             {
-                return this.ec;
+                return this.trackChannels;
             }
         }
 
         private void TrackChannels_(Dictionary<eSonarChannel, TrackChannel> value)
         {
-            this.ec = value;
+            this.trackChannels = value;
         }
 
         public eSonarChannel PrimaryChannel
         {
             get
             {
-                return this.ed;
+                return this.primaryChannel;
             }
             set {
-                this.ed = value;
+                this.primaryChannel = value;
             }
         }
 

@@ -6,29 +6,29 @@ namespace LorroZo.Models.Sonar
 {
     public class SonarFileIndexEntry : ICloneable, IComparable
     {
-        private eSonarType dj;
+        private eSonarType m_channel;
 
-        private int dk;
+        private int m_time_offset_ms;
 
-        private int dl;
+        private int m_end_time;
 
-        private long dm;
+        private long m_file_index;
 
-        private int dn;
+        private int m_ping_length;
 
-        private int dp;
+        private int m_header_length;
 
-        private double dq;
+        private double m_upper_limit;
 
-        private double dr;
+        private double m_lower_limit;
 
-        private long ds;
+        private long m_end_index;
 
-        private int dt;
+        private int m_num_pings;
 
-        private List<Tuple<int, int>> du;
+        private List<Tuple<int, int>> m_ping_times;
 
-        private string dv;
+        private string m_file_name;
 
         public SonarFileIndexEntry(string file_name, eSonarType channel, int time_offset_ms, int end_time, long file_index, int ping_length, int header_length, double upper_limit, double lower_limit, int num_pings = 1)
         {
@@ -54,13 +54,13 @@ namespace LorroZo.Models.Sonar
         {
             get
             {
-                return this.dj;
+                return this.m_channel;
             }
         }
 
         private void channel_(eSonarType value)
         {
-            this.dj = value;
+            this.m_channel = value;
         }
     
 
@@ -68,23 +68,23 @@ namespace LorroZo.Models.Sonar
         {
             get
             {
-                return this.dk;
+                return this.m_time_offset_ms;
             }
         }
 
         private void time_offset_ms_(int value)
         {
-            this.dk = value;
+            this.m_time_offset_ms = value;
         }
 
         public int end_time
         {
             get
             {
-                return this.dl;
+                return this.m_end_time;
             }
             set {
-                this.dl = value;
+                this.m_end_time = value;
             }
         }
 
@@ -92,23 +92,23 @@ namespace LorroZo.Models.Sonar
         {
             get
             {
-                return this.dm;
+                return this.m_file_index;
             }
         }
 
         private void file_index_(long value)
         {
-            this.dm = value;
+            this.m_file_index = value;
         }
 
         public int ping_length
         {
             get
             {
-                return this.dn;
+                return this.m_ping_length;
             }
             set {
-                this.dn = value;
+                this.m_ping_length = value;
             }
         }
 
@@ -116,23 +116,23 @@ namespace LorroZo.Models.Sonar
         {
             get
             {
-                return this.dp;
+                return this.m_header_length;
             }
         }
 
         private void header_length_(int value)
         {
-            this.dp = value;
+            this.m_header_length = value;
         }
 
         public double upper_limit
         {
             get
             {
-                return this.dq;
+                return this.m_upper_limit;
             }
             set {
-                this.dq = value;
+                this.m_upper_limit = value;
             }
         }
 
@@ -140,10 +140,10 @@ namespace LorroZo.Models.Sonar
         {
             get
             {
-                return this.dr;
+                return this.m_lower_limit;
             }
             set {
-                this.dr = value;
+                this.m_lower_limit = value;
             }
         }
 
@@ -151,10 +151,10 @@ namespace LorroZo.Models.Sonar
         {
             get
             {
-                return this.ds;
+                return this.m_end_index;
             }
             set {
-                this.ds = value;
+                this.m_end_index = value;
             }
         }
 
@@ -162,10 +162,10 @@ namespace LorroZo.Models.Sonar
         {
             get
             {
-                return this.dt;
+                return this.m_num_pings;
             }
             set {
-                this.dt = value;
+                this.m_num_pings = value;
             }
         }
 
@@ -173,10 +173,10 @@ namespace LorroZo.Models.Sonar
         {
             get
             {
-                return this.du;
+                return this.m_ping_times;
             }
             set {
-                this.du = value;
+                this.m_ping_times = value;
             }
         }
 
@@ -184,13 +184,13 @@ namespace LorroZo.Models.Sonar
         {
             get
             {
-                return this.dv;
+                return this.m_file_name;
             }
         }
 
         private void file_name_(string value)
         {
-            this.dv = value;
+            this.m_file_name = value;
         }
 
         public int CompareTo(object obj)
