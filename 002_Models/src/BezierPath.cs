@@ -17,10 +17,10 @@ internal sealed class BezierPath
     }
 
     /// <summary>Sets the given control points directly.</summary>
-    public void SetControlPoints(List<Point> kn)
+    public void SetControlPoints(List<Point> points)
     {
         controlPoints.Clear();
-        controlPoints.AddRange(kn);
+        controlPoints.AddRange(points);
         segmentCount = (controlPoints.Count - 1) / 3;
     }
 
@@ -164,9 +164,9 @@ internal sealed class BezierPath
     /// <summary>Converts a poly line consting of 'points' to a list of splines knots.</summary>
     /// <param name="points">knots of poly line</param>
     /// <param name="closefactor">distance factor for knots that are considerd to be close</param>
-    /// <param name="closef2">Factor at which points are considered to be too close together</param>
+    /// <param name="keptclosefactor">Factor at which points are considered to be too close together</param>
     /// <param name="extend">percentage to extend each line</param>
-    public void SimplifyPath(List<Point> points, double closefactor, double closef2, double extend)
+    public void SimplifyPath(List<Point> points, double closefactor, double keptclosefactor, double extend)
     {
         if (points.Count < 2)
         {
@@ -189,7 +189,7 @@ internal sealed class BezierPath
             if ((currentp - points[i]).LengthSquared > closefactor)
             {
                  // we cut off all points that are too close to the previous closest one
-                if ((buffer.Peek() - points[i]).LengthSquared > closef2)
+                if ((buffer.Peek() - points[i]).LengthSquared > keptclosefactor)
                 {
                     // add only the closest point and move on
                     buffer.Push(currentp);
@@ -313,10 +313,10 @@ internal sealed class BezierPath
     {
         var polyline = new List<Point>();
 
-        var one = this.GetPointOnSegment(i, 0.0);
-        var two = this.GetPointOnSegment(i, 1.0);
-        polyline.Add(one);
-        polyline.Add(two);
+        var start = this.GetPointOnSegment(i, 0.0);
+        var end = this.GetPointOnSegment(i, 1.0);
+        polyline.Add(start);
+        polyline.Add(end);
 
         // generate interpolated points
         Subdivide(i, 0.0, 1.0, polyline, 1);
@@ -324,17 +324,17 @@ internal sealed class BezierPath
         return polyline;
     }
 
-    private int Subdivide(int i, double one, double two, List<Point> polyline, int insertposition)
+    private int Subdivide(int i, double tStart, double tEnd, List<Point> polyline, int insertposition)
     {
         // compute to the middle and recourse
-        Point A = this.GetPointOnSegment(i, one);
-        Point B = this.GetPointOnSegment(i, two);
+        Point A = this.GetPointOnSegment(i, tStart);
+        Point B = this.GetPointOnSegment(i, tEnd);
         if ((A - B).LengthSquared < 0.01f)
         {
             return 0;
         }
 
-        var middle = (one + two) / 2.0;
+        var middle = (tStart + tEnd) / 2.0;
         var M = this.GetPointOnSegment(i, middle);
 
         var vectMA = A - M;
@@ -350,12 +350,12 @@ internal sealed class BezierPath
             var addcount = 0;
 
             // recourse left half
-            addcount += Subdivide(i, one, middle, polyline, insertposition);
+            addcount += Subdivide(i, tStart, middle, polyline, insertposition);
             polyline.Insert(insertposition + addcount, M);
             addcount++; 
 
             // recourse right half
-            addcount += Subdivide(i, middle, two, polyline, insertposition + addcount);
+            addcount += Subdivide(i, middle, tEnd, polyline, insertposition + addcount);
 
             return addcount;
         }

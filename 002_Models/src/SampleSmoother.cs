@@ -7,47 +7,47 @@ internal sealed class SampleSmoother
     {
     }
 
-    internal static List<LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>> SmoothSamples(List<LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>> heights, int windowSize)
+    internal static List<LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>> SmoothSamples(List<LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>> samples, int windowSize)
     {
-        if (heights == null || heights.Count < 10)
+        if (samples == null || samples.Count < 10)
         {
-            return heights;
+            return samples;
         }
 
-        double prevSpeed = 0;
+        double prevValue = 0;
 
         var filtered = new List<LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>>();
-        for (var i = 0; i < heights.Count; i++)
+        for (var i = 0; i < samples.Count; i++)
         {
             // collect the points in the window
             var divisor = 0;
-            double sumOfHeights = 0;
+            double weightedSum = 0;
 
             for (var j = -windowSize; j <= windowSize; j++)
             {
                 var index = i + j;
-                if (index >= 0 && index < heights.Count && heights[index].value > 0)
+                if (index >= 0 && index < samples.Count && samples[index].value > 0)
                 {
                     var weight = windowSize - Math.Abs(j);  // Weight high for close points, low for far points
-                    sumOfHeights += weight * heights[index].value;
+                    weightedSum += weight * samples[index].value;
                     divisor += weight;
                 }
             }
 
-            if (divisor <= windowSize && prevSpeed > 0)
+            if (divisor <= windowSize && prevValue > 0)
             {
-                var g = new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].time_ms(), prevSpeed);
+                var g = new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(samples[i].time_ms(), prevValue);
                 filtered.Add(g);
             }
             else if (divisor > 0)
             {
-                var filteredPoint = new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].time_ms(), sumOfHeights / divisor);
+                var filteredPoint = new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(samples[i].time_ms(), weightedSum / divisor);
                 filtered.Add(filteredPoint);
-                prevSpeed = filteredPoint.value;
+                prevValue = filteredPoint.value;
             }
             else
             {
-                filtered.Add(new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(heights[i].time_ms(), heights[i].value));
+                filtered.Add(new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(samples[i].time_ms(), samples[i].value));
             }
         }
 

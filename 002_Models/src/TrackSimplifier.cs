@@ -106,10 +106,10 @@ internal sealed class TrackSimplifier
         var index = 0;
         for (var i = first; i < last; i++) // compute all points between first and last for the line from first to last
         {
-            var dist2 = TrackSimplifier.TriangleHeight(nodelist[first], nodelist[last], nodelist[i]);
-            if (dist2 > dist)
+            var height = TrackSimplifier.TriangleHeight(nodelist[first], nodelist[last], nodelist[i]);
+            if (height > dist)
             {
-                dist = dist2;
+                dist = height;
                 index = i;
             }
         }
@@ -137,8 +137,8 @@ internal sealed class TrackSimplifier
 
         var trianglearea = Math.Abs(0.5 * ((p1.X * p2.Y) + (p2.X * p3.Y) + (p3.X * p1.Y) -
                                          (p2.X * p1.Y) - (p3.X * p2.Y) - (p1.X * p3.Y)));
-        var liniearea = Math.Sqrt(((p1.X - p2.X) * (p1.X - p2.X)) + ((p1.Y - p2.Y) * (p1.Y - p2.Y)));
-        var result = trianglearea / liniearea * 2;
+        var lineLength = Math.Sqrt(((p1.X - p2.X) * (p1.X - p2.X)) + ((p1.Y - p2.Y) * (p1.Y - p2.Y)));
+        var result = trianglearea / lineLength * 2;
         return result;
     }
 }

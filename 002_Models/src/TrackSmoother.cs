@@ -10,7 +10,7 @@ internal sealed class TrackSmoother
     {
     }
 
-    public static List<TrackPoint> SmoothTrack(List<TrackPoint> track_points, double max_spacing_meters)
+    public static List<TrackPoint> SmoothTrack(List<TrackPoint> track_points, double max_error_meters)
     {
 
         if (track_points == null || track_points.Count < 10)
@@ -20,12 +20,12 @@ internal sealed class TrackSmoother
 
         var result = new List<TrackPoint>();
 
-        SmoothTrackInto(track_points, max_spacing_meters, ref result);
+        SmoothTrackInto(track_points, max_error_meters, ref result);
 
         return result;
     }
 
-    protected static void SmoothTrackInto(List<TrackPoint> track_points, double max_spacing_meters, ref List<TrackPoint> resampled)
+    protected static void SmoothTrackInto(List<TrackPoint> track_points, double max_error_meters, ref List<TrackPoint> smoothed)
     {
         var heading = -1.0;
         double newLatitude=0.0, newLongitude=0.0;
@@ -33,7 +33,7 @@ internal sealed class TrackSmoother
 
         var firstPoint = track_points[0];
 
-        resampled.Add(firstPoint.Clone());
+        smoothed.Add(firstPoint.Clone());
 
         var previousPoint = track_points[0];
 
@@ -109,7 +109,7 @@ internal sealed class TrackSmoother
 
             var iterations = 0;
 
-            while (error > max_spacing_meters && iterations < 7)
+            while (error > max_error_meters && iterations < 7)
             {
                 heading = (heading + step * headingChange + 360.0) % 360.0;
 
@@ -126,7 +126,7 @@ internal sealed class TrackSmoother
 
             trackPoint.Longitude = newLongitude;
 
-            resampled.Add(trackPoint);
+            smoothed.Add(trackPoint);
 
             previousPoint = trackPoint;
         }

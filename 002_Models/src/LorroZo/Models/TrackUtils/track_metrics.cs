@@ -122,10 +122,10 @@ namespace LorroZo.Models.TrackUtils
          //
          // fit a bezier path through the smoothed track, and store the control points of the smoothed track
          //
-         BezierPath g = new BezierPath();
-         List<Point> smoothed_track_control_points, smoothed_track_derivatives;
+         BezierPath bezier_path = new BezierPath();
+         List<Point> smoothed_track_right_control_points, smoothed_track_left_control_points;
 
-         g.SplitOffsetCurves( xys, 0.3, out smoothed_track_control_points, out smoothed_track_derivatives );
+         bezier_path.SplitOffsetCurves( xys, 0.3, out smoothed_track_right_control_points, out smoothed_track_left_control_points );
          int last_time_ms = -50000;
          double last_lat = 0;
          double last_long = 0;
@@ -142,7 +142,7 @@ namespace LorroZo.Models.TrackUtils
             if ( i < very_smoothed_track.Count - 1 )
             {
                estimated_trajectories().Add( new TimedSample<Vector[]>( very_smoothed_track[i].TimeOffsetMS,
-                                                                    BezierPath.GetCubicCoefficients( xys[i], smoothed_track_control_points[i], smoothed_track_derivatives[i], xys[i + 1] ) ) );
+                                                                    BezierPath.GetCubicCoefficients( xys[i], smoothed_track_right_control_points[i], smoothed_track_left_control_points[i], xys[i + 1] ) ) );
             }
             if ( very_smoothed_track[i].TimeOffsetMS - last_time_ms > 10000 ) // if 10 seconds goes past, generate a speed
             {
@@ -159,7 +159,7 @@ namespace LorroZo.Models.TrackUtils
          }
       }
 
-      internal List<TimedSample<double>> get_m_headings()
+      internal List<TimedSample<double>> get_headings()
       {
          return m_headings;
       }
@@ -183,13 +183,13 @@ namespace LorroZo.Models.TrackUtils
       /// <param name="track_points"></param>
       void smooth_track_point_depths( List<TrackPoint> track_points )
       {
-         List<TimedSample<double>> v = new List<TimedSample<double>>();
+         List<TimedSample<double>> depths = new List<TimedSample<double>>();
          foreach ( TrackPoint t in track_points )
          {
-            v.Add( new TimedSample<double>( t.TimeOffsetMS, t.Depth_cm ) );
+            depths.Add( new TimedSample<double>( t.TimeOffsetMS, t.Depth_cm ) );
          }
 
-         m_track_point_depths = SampleSmoother.SmoothSamples( v, 3 );
+         m_track_point_depths = SampleSmoother.SmoothSamples( depths, 3 );
       }
 
       List<TimedSample<Vector[]>> estimated_trajectories() { return m_estimated_trajectories ?? ( m_estimated_trajectories = new List<TimedSample<Vector[]>>() ); }
