@@ -36,8 +36,7 @@ internal sealed class SampleSmoother
 
             if (divisor <= windowSize && prevValue > 0)
             {
-                var g = new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(samples[i].time_ms(), prevValue);
-                filtered.Add(g);
+                filtered.Add(new LorroZo.Models.TrackUtils.track_metrics.TimedSample<double>(samples[i].time_ms(), prevValue));
             }
             else if (divisor > 0)
             {

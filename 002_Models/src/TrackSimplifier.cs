@@ -138,7 +138,6 @@ internal sealed class TrackSimplifier
         var trianglearea = Math.Abs(0.5 * ((p1.X * p2.Y) + (p2.X * p3.Y) + (p3.X * p1.Y) -
                                          (p2.X * p1.Y) - (p3.X * p2.Y) - (p1.X * p3.Y)));
         var lineLength = Math.Sqrt(((p1.X - p2.X) * (p1.X - p2.X)) + ((p1.Y - p2.Y) * (p1.Y - p2.Y)));
-        var result = trianglearea / lineLength * 2;
-        return result;
+        return trianglearea / lineLength * 2;
     }
 }

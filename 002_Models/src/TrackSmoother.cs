@@ -31,9 +31,7 @@ internal sealed class TrackSmoother
         double newLatitude=0.0, newLongitude=0.0;
 
 
-        var firstPoint = track_points[0];
-
-        smoothed.Add(firstPoint.Clone());
+        smoothed.Add(track_points[0].Clone());
 
         var previousPoint = track_points[0];
 
@@ -56,7 +54,7 @@ internal sealed class TrackSmoother
                     continue;
                 }
 
-                var bearing = (double)GPSCoordinate.bearing_point_to_point_degrees(previousPoint.Latitude, previousPoint.Longitude, track_points[j + k].Latitude, track_points[j + k].Longitude);
+                var bearing = GPSCoordinate.bearing_point_to_point_degrees(previousPoint.Latitude, previousPoint.Longitude, track_points[j + k].Latitude, track_points[j + k].Longitude);
 
                 if (firstBearing == -1.0)
                 {
@@ -76,7 +74,7 @@ internal sealed class TrackSmoother
                 bearingCount++;
             }
 
-            averageBearing /= (double)bearingCount;
+            averageBearing /= bearingCount;
 
             averageBearing += 360.0;
 

@@ -49,7 +49,7 @@ namespace LorroZo.Models.Sonar
                     }
                     if (count > 0)
                     {
-                        band_average_values[k] = Math.Max(0.1f, (float)weighted_sum / (float)count);
+                        band_average_values[k] = Math.Max(0.1f, (float)weighted_sum / count);
                     }
                 }
                 init_bin_lookup();
@@ -97,7 +97,7 @@ namespace LorroZo.Models.Sonar
                 }
                 if (i >= num_bands_)
                 {
-                    lookup_[j] = (float)(num_bands_ - 1);
+                    lookup_[j] = num_bands_ - 1;
                     continue;
                 }
                 if (i == 0)
@@ -105,7 +105,7 @@ namespace LorroZo.Models.Sonar
                     continue;
                 }
                 var fraction = (j - band_average_values[i - 1]) / (band_average_values[i] - band_average_values[i - 1]);
-                lookup_[j] = Math.Max(0.0f, Math.Min((float)(num_bands_ - 1), (float)((i - 1) + fraction)));
+                lookup_[j] = Math.Max(0.0f, Math.Min((float)(num_bands_ - 1), (i - 1) + fraction));
             }
         }
 
@@ -127,7 +127,7 @@ namespace LorroZo.Models.Sonar
             {
                 return 1f;
             }
-            var position = lookup_[(int)raw_value];
+            var position = lookup_[raw_value];
             var fraction = position - (int)position;
             var lower_band = (int)position;
             var upper_band = Math.Min(num_bands_ - 1, lower_band + 1);

@@ -27,7 +27,7 @@ namespace LorroZo.Models.Sonar
             assign_num_bands(num_bands_);
             assign_width_bins(width_bins_);
             assign_width_bin_size(width_bin_size_);
-            depth_multiplier = (float)(width_bins * width_bin_size) / 50f;
+            depth_multiplier = (float)(width_bins * width_bin_size) / lookup_depth_width;
             build_lookup_table(sample_bins);
         }
 
@@ -72,8 +72,8 @@ namespace LorroZo.Models.Sonar
 
         private void build_lookup_table(sample_bin[] sample_bins)
         {
-            normalized_value_lookup_table = new float[50, 256];
-            for (var i = 0; i < 50; i++)
+            normalized_value_lookup_table = new float[lookup_depth_width, 256];
+            for (var i = 0; i < lookup_depth_width; i++)
             {
                 for (var j = 0; j < 256; j++)
                 {
@@ -84,12 +84,12 @@ namespace LorroZo.Models.Sonar
 
         protected int bin_index_for_depth(double depth)
         {
-            return (int)Math.Max(0.0, Math.Min(width_bins - 1, depth / (double)width_bin_size));
+            return (int)Math.Max(0.0, Math.Min(width_bins - 1, depth / width_bin_size));
         }
 
         public float normalized_value(sample_bin[] sample_bins, byte raw_value, double depth)
         {
-            var position = (float)depth / (float)width_bin_size;
+            var position = (float)depth / width_bin_size;
             var fraction = position - (int)position;
             var index = bin_index_for_depth(depth);
             var next_index = Math.Max(0, Math.Min(width_bins - 1, index + 1));

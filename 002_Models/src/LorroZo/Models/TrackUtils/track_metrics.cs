@@ -444,8 +444,7 @@ namespace LorroZo.Models.TrackUtils
          switch ( rs )
          {
             case 1:
-               double latest = lhs.value;
-               return latest;
+               return lhs.value;
 
             case 2:
                {

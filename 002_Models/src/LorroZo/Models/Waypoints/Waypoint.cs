@@ -29,9 +29,8 @@ namespace LorroZo.Models.Waypoints
       /// </summary>
       public bool is_duplicate( Waypoint rhs )
       {
-         bool lat_long_withins = MathUtils.within_epsilon(Latitude, rhs.Latitude, 0.000001)
-                                 && MathUtils.within_epsilon(Longitude, rhs.Longitude, 0.000001);
-         return lat_long_withins;
+         return MathUtils.within_epsilon(Latitude, rhs.Latitude, 0.000001)
+                && MathUtils.within_epsilon(Longitude, rhs.Longitude, 0.000001);
       }
 
       /// <summary>
