@@ -67,7 +67,7 @@ internal sealed class ShaderPipelineRenderer : IDeviceResource
 				vertexShader = new VertexShader(this.device, vertexResult);
 				// Slot 0 carries per-vertex data, one float4 per mesh vertex. Slot 1 steps once
 				// per instance and reads a float4 at byte 0 and floats at bytes 16 and 20, so
-				// QuadVertex2 must keep that layout.
+				// LayeredQuadVertex must keep that layout.
 				inputLayout = new InputLayout(this.device, ShaderSignature.GetInputSignature(vertexResult), new InputElement[]
 				{
 					new InputElement(ResourceStringLoader.GetString(535852476), 0, SharpDX.DXGI.Format.R32G32B32A32_Float, 0, 0, InputClassification.PerVertexData, 0),
@@ -122,10 +122,10 @@ internal sealed class ShaderPipelineRenderer : IDeviceResource
 		context.PixelShader.Set(pixelShader);
 		context.VertexShader.SetConstantBuffer(0, transformBuffer);
 		context.PixelShader.SetConstantBuffer(1, viewSizeBuffer);
-		// Strides come from the sizes of QuadVertex and QuadVertex2, so the buffers must hold
+		// Strides come from the sizes of QuadVertex and LayeredQuadVertex, so the buffers must hold
 		// those types.
 		context.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(vertexBuffer, Utilities.SizeOf<QuadVertex>(), 0));
-		context.InputAssembler.SetVertexBuffers(1, new VertexBufferBinding(instanceBuffer, Utilities.SizeOf<QuadVertex2>(), 0));
+		context.InputAssembler.SetVertexBuffers(1, new VertexBufferBinding(instanceBuffer, Utilities.SizeOf<LayeredQuadVertex>(), 0));
 		context.InputAssembler.SetIndexBuffer(indexBuffer, SharpDX.DXGI.Format.R32_UInt, 0);
 		context.PixelShader.SetShaderResource(0, colorRampView);
 		context.PixelShader.SetSampler(0, sampler);
@@ -148,7 +148,7 @@ internal sealed class ShaderPipelineRenderer : IDeviceResource
 	/// <summary>
 	/// instanceCount follows the array length, so the next draw repeats the mesh once per element.
 	/// </summary>
-	internal void SetInstances(QuadVertex2[] instances)
+	internal void SetInstances(LayeredQuadVertex[] instances)
 	{
 		Direct3DRenderer.DisposeAndReplace(ref instanceBuffer, Buffer.Create(device, BindFlags.VertexBuffer, instances, 0, ResourceUsage.Default, CpuAccessFlags.None, ResourceOptionFlags.None, 0));
 		instanceCount = instances.Length;

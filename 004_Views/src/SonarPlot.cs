@@ -71,6 +71,6 @@ public sealed class SonarPlot : SonarPlotBase
 
     protected override AxisRenderBase CreateAxis()
     {
-        return new DepthRulerRenderer2(this);
+        return new VerticalDepthRulerRenderer(this);
     }
 }

@@ -3,14 +3,14 @@
  */
 using SharpDX;
 
-public struct QuadVertex2
+public struct LayeredQuadVertex
 {
     public Vector4 Position;
     public float Layer;
 
-    public QuadVertex2(float x, float y, float i)
+    public LayeredQuadVertex(float x, float y, float layer)
     {
         this.Position = new Vector4(x, y, 0.999999f, 1.0f);
-        this.Layer = i;
+        this.Layer = layer;
     }
 }

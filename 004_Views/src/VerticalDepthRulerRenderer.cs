@@ -8,9 +8,9 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 
-public sealed class DepthRulerRenderer2 : AxisRenderBase
+public sealed class VerticalDepthRulerRenderer : AxisRenderBase
 {
-	public DepthRulerRenderer2(SonarPlotBase plot)
+	public VerticalDepthRulerRenderer(SonarPlotBase plot)
 		: base(plot)
 	{
 	}
