@@ -140,15 +140,15 @@ internal sealed class SegmentMeshBuilder
   }
 
   /// <summary>
-  /// Copies the frame unchanged except for Offset.Z, which is replaced by the grid's in-block
+  /// Copies the frame unchanged except for Texture.Z, which is replaced by the grid's in-block
   /// offset.
   /// </summary>
   private static PositionFrame ToGridFrame(PositionFrame frame, TileGrid grid)
   {
     return new PositionFrame(
       frame.Position.X, frame.Position.Y, frame.Position.Z,
-      frame.Offset.X, frame.Offset.Y, grid.GetOffsetInBlock(frame.Offset.Z),
-      frame.Scale,
-      frame.TexCoords.X, frame.TexCoords.Y);
+      frame.Texture.X, frame.Texture.Y, grid.GetOffsetInBlock(frame.Texture.Z),
+      frame.Time,
+      frame.Ranges.X, frame.Ranges.Y);
   }
 }

@@ -144,7 +144,7 @@ public sealed class SidescanVisualItem : MercatorVisualBase
     }
 
     /// <summary>
-    /// TexCoords carry the range (metres) at the left and at the right of the row.
+    /// Ranges carry the range (metres) at the left and at the right of the row.
     /// </summary>
     private static PositionFrame? Corner(MapProjector projector, GPSCoordinate at, float across, float along, int slice, int time, float range, float near)
     {

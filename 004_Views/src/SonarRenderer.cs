@@ -37,7 +37,7 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
     /// Pixel-shader bounds, uploaded to boundsBuffer straight away by UpdateGainConstants rather
     /// than once per frame.
     /// </summary>
-    private Bounds3D bounds;
+    private SweepConstants bounds;
     /// <summary>
     /// The constructor replaces this for every sonar type, so this initial value is always
     /// overwritten before AttachHandlers compiles the pixel shader.
@@ -83,20 +83,20 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
     }
 
     /// <summary>
-    /// Copies the four bounds into the Bounds3D and uploads it at once, so boundsBuffer must
+    /// Copies the four bounds into the SweepConstants and uploads it at once, so boundsBuffer must
     /// already exist, which means AttachHandlers has run with a target.
     /// </summary>
-    internal void UpdateGainConstants(float minX, float minY, float maxY, float maxX, sidescan_auto_gain gain)
+    internal void UpdateGainConstants(float minTime, float minRange, float maxRange, float maxTime, sidescan_auto_gain gain)
     {
-        this.bounds.MinX = minX;
-        this.bounds.MinY = minY;
-        this.bounds.MaxX = maxX;
-        this.bounds.MaxY = maxY;
-        // A null gain leaves MinZ at its previous value; otherwise a depth_multiplier of 0.4 gives
-        // MinZ = 0.4 × 50 = 20.
+        this.bounds.TimeMin = minTime;
+        this.bounds.RangeMin = minRange;
+        this.bounds.TimeMax = maxTime;
+        this.bounds.RangeMax = maxRange;
+        // A null gain leaves GainRange at its previous value; otherwise a depth_multiplier of 0.4
+        // gives GainRange = 0.4 × 50 = 20.
         if (gain != null)
-            this.bounds.MinZ = gain.depth_multiplier * 50f;
-        this.GetTarget().Device.ImmediateContext.UpdateSubresource<Bounds3D>(ref this.bounds, this.boundsBuffer);
+            this.bounds.GainRange = gain.depth_multiplier * 50f;
+        this.GetTarget().Device.ImmediateContext.UpdateSubresource<SweepConstants>(ref this.bounds, this.boundsBuffer);
     }
 
     public void SetViewport(float x, float y, float width, float height) => this.constants.SetScaleTranslation(x, y, width, height);
@@ -107,8 +107,8 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
     /// </summary>
     public void SetLimits(float minimum, float maximum)
     {
-        this.constants.Reserved7 = minimum;
-        this.constants.Reserved8 = maximum;
+        this.constants.ValueMin = minimum;
+        this.constants.ValueMax = maximum;
     }
 
     /// <summary>
@@ -186,12 +186,12 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
         this.constants = new TransformConstants()
         {
             Transform = SharpDX.Matrix.Identity,
-            Reserved1 = 1f,
+            Blend = 1f,
             Reserved4 = 0.0f,
             Reserved5 = 1f,
             Reserved6 = 1f,
-            Reserved7 = float.MinValue,
-            Reserved8 = float.MaxValue
+            ValueMin = float.MinValue,
+            ValueMax = float.MaxValue
         };
         // Without a target nothing else is created, so UpdateGainConstants and OnFrameRendered
         // must not run until an attach with a target has happened.
@@ -220,9 +220,9 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
         using (CompilationResult byteCode2 = ShaderBytecode.Compile(source, this.pixelShaderEntryPoint, ResourceStringLoader.GetString(535852382), new ShaderFlags(), new EffectFlags(), ResourceStringLoader.GetString(535852426)))
             this.pixelShader = new PixelShader(device, (byte[])byteCode2, (ClassLinkage)null);
         // Direct3D requires constant buffer sizes in multiples of 16 bytes, so TransformConstants
-        // and Bounds3D must keep sizes that meet this.
+        // and SweepConstants must keep sizes that meet this.
         this.constantBuffer = new Buffer(device, Utilities.SizeOf<TransformConstants>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
-        this.boundsBuffer = new Buffer(device, Utilities.SizeOf<Bounds3D>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
+        this.boundsBuffer = new Buffer(device, Utilities.SizeOf<SweepConstants>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
         // The bounds buffer is bound to pixel shader slot 1 only here, while slot 0 is rebound
         // every frame in OnFrameRendered.
         immediateContext.PixelShader.SetConstantBuffer(1, this.boundsBuffer);
@@ -402,10 +402,10 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
         ShaderResourceView secondaryView;
         float blendFactor;
         // GetTileViews gives two tile views and a blend factor for the current position; the
-        // factor goes into Reserved1 before the constants are uploaded below, so it applies to
+        // factor goes into Blend before the constants are uploaded below, so it applies to
         // this frame.
         this.tileRenderer.GetTileViews((float)this.GetPosition(), out primaryView, out secondaryView, out blendFactor, 0);
-        this.constants.Reserved1 = blendFactor;
+        this.constants.Blend = blendFactor;
         this.GetTarget().Device.ImmediateContext.PixelShader.SetShaderResource(0, primaryView);
         this.GetTarget().Device.ImmediateContext.PixelShader.SetShaderResource(1, secondaryView);
         this.GetTarget().Device.ImmediateContext.PixelShader.SetSampler(0, this.tileSampler);
@@ -419,7 +419,7 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
         this.GetTarget().Device.ImmediateContext.InputAssembler.PrimitiveTopology = PrimitiveTopology.TriangleList;
         this.GetTarget().Device.ImmediateContext.VertexShader.Set(this.vertexShader);
         this.GetTarget().Device.ImmediateContext.PixelShader.Set(this.pixelShader);
-        // The CPU copy of the constants is uploaded only here, after every Set call and Reserved1
+        // The CPU copy of the constants is uploaded only here, after every Set call and Blend
         // have taken effect, and the same buffer serves both shader stages at slot 0.
         this.GetTarget().Device.ImmediateContext.UpdateSubresource<TransformConstants>(ref this.constants, this.constantBuffer);
         this.GetTarget().Device.ImmediateContext.VertexShader.SetConstantBuffer(0, this.constantBuffer);

@@ -36,7 +36,7 @@ internal sealed class SonarShaderRenderer : IDeviceResource
     /// <summary>
     /// CPU copy of constant buffer slot 1, mirrored into _dataBuffer2 by UpdateSweepConstants.
     /// </summary>
-    private Bounds3D _dbData;
+    private SweepConstants _dbData;
     private SamplerState _inputSampler;
     private SamplerState _spectrumSampler;
     private Texture1D _Spectrum, _Decay;
@@ -79,12 +79,12 @@ internal sealed class SonarShaderRenderer : IDeviceResource
         _cbData = new TransformConstants
         {
             Transform = SharpDX.Matrix.Identity,
-            Reserved1 = 1.0f,
+            Blend = 1.0f,
             Reserved4 = 0.0f,
             Reserved5 = 1.0f,
             Reserved6 = 1.0f,
-            Reserved7 = float.MinValue,
-            Reserved8 = float.MaxValue,
+            ValueMin = float.MinValue,
+            ValueMax = float.MaxValue,
         };
         DeviceContext deviceContext = _device.ImmediateContext;
 
@@ -119,7 +119,7 @@ internal sealed class SonarShaderRenderer : IDeviceResource
         // never Map. Direct3D 11 requires their struct sizes to be multiples of 16 bytes.
         _dataBuffer = new Buffer(_device, Utilities.SizeOf<TransformConstants>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
 
-        _dataBuffer2 = new Buffer(_device, Utilities.SizeOf<Bounds3D>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
+        _dataBuffer2 = new Buffer(_device, Utilities.SizeOf<SweepConstants>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
 
         // Both windings are drawn: the mesh builders turn the cells of each side differently.
         _rasterizer = new RasterizerState(_device, new RasterizerStateDescription { FillMode = FillMode.Solid, CullMode = CullMode.None, IsDepthClipEnabled = true });
@@ -208,7 +208,7 @@ internal sealed class SonarShaderRenderer : IDeviceResource
             ShaderResourceView firstView, secondView;
             float blockScale;
             _dBuffer.GetTileViews(Gain(), out firstView, out secondView, out blockScale, block);
-            _cbData.Reserved1 = blockScale;
+            _cbData.Blend = blockScale;
             context.UpdateSubresource(ref this._cbData, this._dataBuffer);
             context.PixelShader.SetShaderResource(0, firstView);
             context.PixelShader.SetShaderResource(1, secondView);
@@ -229,19 +229,19 @@ internal sealed class SonarShaderRenderer : IDeviceResource
     }
 
     /// <summary>
-    /// The parameters come in the order minX, minY, maxY, maxX, and callers must match it. MinZ is
-    /// depth_multiplier × 50, so 0.2 gives 10. A null gain object leaves the previous MinZ in
-    /// place.
+    /// The parameters come in the order minTime, minRange, maxRange, maxTime, and callers must match
+    /// it. GainRange is depth_multiplier × 50, so 0.2 gives 10. A null gain object leaves the previous
+    /// GainRange in place.
     /// </summary>
-    internal void UpdateSweepConstants(float minX, float minY, float maxY, float maxX, sidescan_auto_gain sidescan_auto_gain)
+    internal void UpdateSweepConstants(float minTime, float minRange, float maxRange, float maxTime, sidescan_auto_gain gain)
     {
-        this._dbData.MinX = minX;
-        this._dbData.MinY = minY;
-        this._dbData.MaxX = maxX;
-        this._dbData.MaxY = maxY;
-        if (sidescan_auto_gain != null)
+        this._dbData.TimeMin = minTime;
+        this._dbData.RangeMin = minRange;
+        this._dbData.TimeMax = maxTime;
+        this._dbData.RangeMax = maxRange;
+        if (gain != null)
         {
-            this._dbData.MinZ = sidescan_auto_gain.depth_multiplier * 50;
+            this._dbData.GainRange = gain.depth_multiplier * 50;
         }
         _device.ImmediateContext.UpdateSubresource(ref this._dbData, this._dataBuffer2);
     }
@@ -254,20 +254,20 @@ internal sealed class SonarShaderRenderer : IDeviceResource
 
     public void SetValueRange(float minValue, float maxValue)
     {
-        this._cbData.Reserved7 = minValue;
-        this._cbData.Reserved8 = maxValue;
+        this._cbData.ValueMin = minValue;
+        this._cbData.ValueMax = maxValue;
     }
 
-    public void SetDisplayOptions(float intensity, float min, float max, eSidescanDisplayMode colorMode, bool isLogMode, float gamma, float mixValue)
+    public void SetDisplayOptions(float intensity, float min, float max, eSidescanDisplayMode displayMode, bool isLogMode, float gamma, float mixValue)
     {
         this._cbData.Reserved4 = intensity;
         this._cbData.Reserved5 = min;
         this._cbData.Reserved6 = max;
         this._cbData.Reserved9 = gamma;
         // The shader receives the enum as its integer value and the log flag as 1 or 0.
-        this._cbData.Reserved10 = (int)colorMode;
-        this._cbData.Reserved11 = isLogMode ? 1 : 0;
-        this._cbData.Reserved12 = mixValue;
+        this._cbData.DisplayMode = (int)displayMode;
+        this._cbData.LogMode = isLogMode ? 1 : 0;
+        this._cbData.GainMix = mixValue;
     }
 
     public void SetIntensity(float p)

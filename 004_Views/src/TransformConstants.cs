@@ -8,7 +8,7 @@ public struct TransformConstants
 {
 	public Matrix Transform;
 
-	public float Reserved1;
+	public float Blend;
 
 	public float Reserved2;
 
@@ -20,17 +20,17 @@ public struct TransformConstants
 
 	public float Reserved6;
 
-	public float Reserved7;
+	public float ValueMin;
 
-	public float Reserved8;
+	public float ValueMax;
 
 	public float Reserved9;
 
-	public int Reserved10;
+	public int DisplayMode;
 
-	public int Reserved11;
+	public int LogMode;
 
-	public float Reserved12;
+	public float GainMix;
 
 	public int Reserved13;
 

@@ -14,7 +14,7 @@ using Xunit;
 public class RenderingTests
 {
     /// <summary>
-    /// A unit quad at x, with its texture slice (Offset.Z) and time.
+    /// A unit quad at x, with its texture slice (Texture.Z) and time.
     /// </summary>
     private static SonarPingBlock Block(int slice, float x, ePortStarboard side = ePortStarboard.Port)
     {
@@ -93,11 +93,11 @@ public class RenderingTests
         Assert.Equal(45, indices.Count);
         Assert.Equal(3.0, CoveredArea(vertices, indices), 5);
         // Sorted by slice: cell 0 is slice 0, cell 1 slice 3, cell 2 slice 1030 (offset 6 in block 2).
-        Assert.Equal(new float[] { 0, 3, 6 }, new[] { 0, 7, 14 }.Select(v => vertices[v].Offset.Z));
+        Assert.Equal(new float[] { 0, 3, 6 }, new[] { 0, 7, 14 }.Select(v => vertices[v].Texture.Z));
         Assert.True(indices.Skip(15).Take(15).All(i => i >= 7 && i < 14));
         // Every vertex, the ones between corners too, samples the texture where it lies in its cell.
-        Assert.All(vertices, v => Assert.Equal(v.Position.X - v.Scale, v.Offset.X, 5));
-        Assert.All(vertices, v => Assert.Equal(v.Position.Y, v.Offset.Y, 5));
+        Assert.All(vertices, v => Assert.Equal(v.Position.X - v.Time, v.Texture.X, 5));
+        Assert.All(vertices, v => Assert.Equal(v.Position.Y, v.Texture.Y, 5));
     }
 
     [Fact]

@@ -27,7 +27,7 @@ cbuffer Transform : register(b0)   // TransformConstants
     int2 Padding;
 };
 
-cbuffer Sweep : register(b1)   // Bounds3D
+cbuffer Sweep : register(b1)   // SweepConstants
 {
     float TimeMin;      // seconds
     float RangeMin;     // metres
