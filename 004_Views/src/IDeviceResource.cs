@@ -1,12 +1,12 @@
 /*
- * Lifecycle for GPU resources: initialized with or without a given Direct3D 11 device, then
- * released.
+ * Lifecycle for GPU resources: initialized with a given Direct3D 11 device, rendered each frame,
+ * then released.
  */
 using SharpDX.Direct3D11;
 
 public interface IDeviceResource
 {
-    void Initialize();
+    void Render();
     void Initialize(Device device);
     void Release();
 }

@@ -2,8 +2,8 @@
  * Draws many copies of one circle mesh in a single instanced call, colouring them through a 1D
  * colour-ramp texture. Initialize(Device) compiles both shaders and builds the input layout, the
  * two constant buffers and the circle geometry. SetInstances, SetColorRamp, SetTransform and
- * UpdateViewSize then supply per-instance data, colours, the transform and the view size. The
- * parameterless Initialize binds all of this and draws, so it must run after the device overload.
+ * UpdateViewSize then supply per-instance data, colours, the transform and the view size. Render
+ * binds all of this and draws, so it must run after Initialize.
  */
 using System;
 using System.Collections.Generic;
@@ -113,7 +113,7 @@ internal sealed class ShaderPipelineRenderer : IDeviceResource
 	/// ramp texture and the sampler, then uploads the transform. It draws indexCount indices for
 	/// each of instanceCount instances, so 1,000 instances repeat the whole mesh 1,000 times.
 	/// </summary>
-	public void Initialize()
+	public void Render()
 	{
 		DeviceContext context = device.ImmediateContext;
 		context.InputAssembler.InputLayout = inputLayout;
@@ -140,9 +140,9 @@ internal sealed class ShaderPipelineRenderer : IDeviceResource
 		device.ImmediateContext.UpdateSubresource(ref viewSize, viewSizeBuffer);
 	}
 
-	public void SetTransform(float value1, float value2, float value3, float value4, float value5, float value6)
+	public void SetTransform(float scaleX, float scaleY, float offsetX, float offsetY, float width, float height)
 	{
-		transform.SetTransforms(value1, value2, value3, value4, value5, value6);
+		transform.SetTransforms(scaleX, scaleY, offsetX, offsetY, width, height);
 	}
 
 	/// <summary>

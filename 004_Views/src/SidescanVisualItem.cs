@@ -51,7 +51,7 @@ public sealed class SidescanVisualItem : MercatorVisualBase
             var renderer = new SonarShaderRenderer(target);
             surface.AddComponent(renderer);
             _grid = new TileGrid(patches.Count);
-            renderer.SetPingData(_grid);
+            renderer.SetTileGrid(_grid);
             renderer.ProcessPings(patches, mosaic.PATCH_WIDTH, mosaic.PATCH_HEIGHT, layer.NoiseReduction, layer.NoiseReductionPasses);
             if (mosaic.SidescanTrack.auto_gain != null)
                 renderer.UploadGainTable(mosaic.SidescanTrack.auto_gain);
@@ -112,7 +112,7 @@ public sealed class SidescanVisualItem : MercatorVisualBase
         float lowest = 0.5f - (0.5f + _mosaic.Brightness) / contrast;
         _renderer.SetDisplayOptions(_mosaic.Opacity, lowest, lowest + 1f / contrast, _mosaic.SidescanDisplayMode, false, _mosaic.Gamma, _mosaic.AGInfluence);
         // Screen pixels per texel across a row, for the tile level.
-        _renderer.Gain((float)(_mosaic.SegmentManager.max_range / _mosaic.PATCH_WIDTH / projector.MetresPerPixel));
+        _renderer.DisplayScale((float)(_mosaic.SegmentManager.max_range / _mosaic.PATCH_WIDTH / projector.MetresPerPixel));
 
         var blocks = new List<SonarPingBlock>();
         int firstTime = int.MaxValue, lastTime = int.MinValue;

@@ -4,7 +4,7 @@
  * ping_times into quads. A quad's x comes from ping times and its y from the entry's upper and
  * lower limits, both mapped to -1..1 over the index's time and range extents. Texture extents come
  * from extentProvider, and all quads are built by SegmentMeshBuilder (which records where each
- * block of the tile grid starts) and uploaded to meshBuffer in one UploadGeometry.
+ * block of the tile grid starts) and uploaded to imageRenderer in one UploadGeometry.
  */
 using System;
 using System.Linq;
@@ -102,7 +102,7 @@ internal sealed class SonarImageLayer : SonarRenderBase
         List<uint> indices;
         // The whole window is rebuilt and uploaded on every call.
         SegmentMeshBuilder.BuildMesh(blockList, out vertices, out indices, tileGrid);
-        meshBuffer.UploadGeometry(vertices.ToArray(), indices.ToArray());
+        imageRenderer.UploadGeometry(vertices.ToArray(), indices.ToArray());
     }
 
     private float PositionToWorld(int x)

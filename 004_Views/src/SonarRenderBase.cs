@@ -27,7 +27,7 @@ internal abstract class SonarRenderBase : LayerVisualBase
     /// The slices of the channel's rows, one per index entry, 512 to a block.
     /// </summary>
     protected readonly TileGrid tileGrid;
-    protected SonarShaderRenderer meshBuffer;
+    protected SonarShaderRenderer imageRenderer;
     protected IViewportMetrics sonarCell;
     protected double displayWidth;
     private readonly DirectXImageHost _host;
@@ -68,14 +68,14 @@ internal abstract class SonarRenderBase : LayerVisualBase
             var renderer = new SonarShaderRenderer(target);
             surface.AddComponent(renderer);
             tileGrid = new TileGrid(rows.Count);
-            renderer.SetPingData(tileGrid);
+            renderer.SetTileGrid(tileGrid);
             renderer.ProcessPings(rows, gridWidth, gridHeight, channel.NoiseReduction, channel.NoiseReductionPasses);
             if (sonarIndex.auto_gain != null)
                 renderer.UploadGainTable(sonarIndex.auto_gain);
             renderer.UpdateSweepConstants(sonarIndex.sonar_index_info.min_time / 1000f, (float)sonarIndex.sonar_index_info.min_range,
                 (float)sonarIndex.sonar_index_info.max_range, sonarIndex.sonar_index_info.max_time / 1000f, sonarIndex.auto_gain);
             _host = new DirectXImageHost(plot, surface);
-            meshBuffer = renderer;
+            imageRenderer = renderer;
         }
         catch (Exception error)
         {
@@ -110,19 +110,19 @@ internal abstract class SonarRenderBase : LayerVisualBase
         if (window.Width <= 0 || window.Height <= 0)
             return;
         sonarCell = CreateSonarCell(window);
-        if (meshBuffer == null)
+        if (imageRenderer == null)
             return;
         if (_palette != sonarWindow.Palette)
         {
             _palette = sonarWindow.Palette;
-            meshBuffer.UploadPalette(_palette.PaletteColors.ToArray());
+            imageRenderer.UploadPalette(_palette.PaletteColors.ToArray());
         }
         // Contrast and brightness make the window of values that the palette spans.
         float contrast = Math.Max(0.05f, sonarWindow.Contrast);
         float lowest = 0.5f - (0.5f + sonarWindow.Brightness) / contrast;
-        meshBuffer.SetDisplayOptions(1f, lowest, lowest + 1f / contrast, eSidescanDisplayMode.Latest, false, 1f, sonarWindow.AutoGain);
-        meshBuffer.SetViewRect(sonarCell.Scale(), sonarCell.Zoom(), sonarCell.OffsetX(), sonarCell.OffsetY());
-        meshBuffer.Gain(ComputeDisplayScale());
+        imageRenderer.SetDisplayOptions(1f, lowest, lowest + 1f / contrast, eSidescanDisplayMode.Latest, false, 1f, sonarWindow.AutoGain);
+        imageRenderer.SetViewRect(sonarCell.Scale(), sonarCell.Zoom(), sonarCell.OffsetX(), sonarCell.OffsetY());
+        imageRenderer.DisplayScale(ComputeDisplayScale());
         BuildGeometry();
         _host.SetSize(Owner.RenderSize);
         using (DrawingContext dc = RenderOpen())

@@ -1,11 +1,11 @@
 /*
  * Draws sidescan sonar tiles with Direct3D 11. Initialize(Device) compiles the shaders and creates
- * two constant buffers. SetPingData, UploadGeometry, UploadGainTable, UploadPalette and
- * ProcessPings then fill the tile grid, geometry, lookup textures and tile textures, and the
- * parameterless Initialize binds it all and draws each block. The Set methods only change the CPU
- * copy _cbData, which reaches the GPU when the draw loop uploads it. UpdateSweepConstants, by
- * contrast, uploads _dbData at once. SetPingData has to come before ProcessPings or drawing,
- * because both read _hitPoints.
+ * two constant buffers. SetTileGrid, UploadGeometry, UploadGainTable, UploadPalette and
+ * ProcessPings then fill the tile grid, geometry, lookup textures and tile textures, and Render
+ * binds it all and draws each block. The Set methods only change the CPU copy _constants, which
+ * reaches the GPU when the draw loop uploads it. UpdateSweepConstants, by contrast, uploads _sweep
+ * at once. SetTileGrid has to come before ProcessPings or drawing,
+ * because both read _tileGrid.
  */
 using System;
 using System.Collections.Generic;
@@ -27,21 +27,21 @@ internal sealed class SonarShaderRenderer : IDeviceResource
     private PixelShader _pixelShader;
     private InputLayout _layout;
     private Buffer _vertices, _indices;
-    private Buffer _dataBuffer;
+    private Buffer _constantBuffer;
     /// <summary>
-    /// CPU copy of constant buffer slot 0, mirrored into _dataBuffer once per drawn block.
+    /// CPU copy of constant buffer slot 0, mirrored into _constantBuffer once per drawn block.
     /// </summary>
-    private TransformConstants _cbData;
-    private Buffer _dataBuffer2;
+    private TransformConstants _constants;
+    private Buffer _sweepBuffer;
     /// <summary>
-    /// CPU copy of constant buffer slot 1, mirrored into _dataBuffer2 by UpdateSweepConstants.
+    /// CPU copy of constant buffer slot 1, mirrored into _sweepBuffer by UpdateSweepConstants.
     /// </summary>
-    private SweepConstants _dbData;
+    private SweepConstants _sweep;
     private SamplerState _inputSampler;
-    private SamplerState _spectrumSampler;
-    private Texture1D _Spectrum, _Decay;
-    private ShaderResourceView _SpectrumView, _DecayView;
-    private SamplerState _decaySampler;
+    private SamplerState _gainTableSampler;
+    private Texture1D _gainTable, _palette;
+    private ShaderResourceView _gainTableView, _paletteView;
+    private SamplerState _paletteSampler;
     private Texture2D _sonarIntensity;
     private ShaderResourceView _sonarIntensityTextureView;
     private SamplerState _sonarIntensitySampler;
@@ -51,24 +51,24 @@ internal sealed class SonarShaderRenderer : IDeviceResource
     /// Built on the first ProcessPings call and kept afterwards. It holds the per-block tile
     /// textures.
     /// </summary>
-    private TileRenderer _dBuffer;
-    private FullScreenBlitter _sobel;
-    private D3DRenderTarget _bm;
-    private float _gain;
+    private TileRenderer _tiles;
+    private FullScreenBlitter _blitter;
+    private D3DRenderTarget _renderTarget;
+    private float _displayScale;
     /// <summary>
     /// Records the length of the last index array passed to UploadGeometry.
     /// </summary>
-    private int _numberOfIndicies;
+    private int _indexCount;
     /// <summary>
     /// Supplies the block count, each block's range in the index buffer, and the block and offset
     /// that each image line maps to.
     /// </summary>
-    private TileGrid _hitPoints;
+    private TileGrid _tileGrid;
 
 
     internal SonarShaderRenderer(D3DRenderTarget renderTarget)
     {
-        this._bm = renderTarget;
+        this._renderTarget = renderTarget;
     }
 
     public void Initialize(Device device)
@@ -76,7 +76,7 @@ internal sealed class SonarShaderRenderer : IDeviceResource
         this._device = device;
         // Starts with an identity transform, a block scale of 1 and a value range covering the
         // whole float range until SetValueRange narrows it.
-        _cbData = new TransformConstants
+        _constants = new TransformConstants
         {
             Transform = SharpDX.Matrix.Identity,
             Blend = 1.0f,
@@ -117,9 +117,9 @@ internal sealed class SonarShaderRenderer : IDeviceResource
 
         // Default usage with no CPU access means both buffers are written with UpdateSubresource,
         // never Map. Direct3D 11 requires their struct sizes to be multiples of 16 bytes.
-        _dataBuffer = new Buffer(_device, Utilities.SizeOf<TransformConstants>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
+        _constantBuffer = new Buffer(_device, Utilities.SizeOf<TransformConstants>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
 
-        _dataBuffer2 = new Buffer(_device, Utilities.SizeOf<SweepConstants>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
+        _sweepBuffer = new Buffer(_device, Utilities.SizeOf<SweepConstants>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
 
         // Both windings are drawn: the mesh builders turn the cells of each side differently.
         _rasterizer = new RasterizerState(_device, new RasterizerStateDescription { FillMode = FillMode.Solid, CullMode = CullMode.None, IsDepthClipEnabled = true });
@@ -131,52 +131,52 @@ internal sealed class SonarShaderRenderer : IDeviceResource
     /// </summary>
     public void Release()
     {
-        // Views and samplers are released before the textures they refer to. _device and _bm came
+        // Views and samplers are released before the textures they refer to. _device and _renderTarget came
         // from the caller and are not disposed here.
         Direct3DRenderer.DisposeAndReplace(ref this._inputSampler, null);
         Direct3DRenderer.DisposeAndReplace(ref this._vertices, null);
         Direct3DRenderer.DisposeAndReplace(ref this._indices, null);
-        Direct3DRenderer.DisposeAndReplace(ref this._spectrumSampler, null);
-        Direct3DRenderer.DisposeAndReplace(ref this._SpectrumView, null);
-        Direct3DRenderer.DisposeAndReplace(ref this._Spectrum, null);
-        Direct3DRenderer.DisposeAndReplace(ref this._decaySampler, null);
-        Direct3DRenderer.DisposeAndReplace(ref this._DecayView, null);
-        Direct3DRenderer.DisposeAndReplace(ref this._Decay, null);
+        Direct3DRenderer.DisposeAndReplace(ref this._gainTableSampler, null);
+        Direct3DRenderer.DisposeAndReplace(ref this._gainTableView, null);
+        Direct3DRenderer.DisposeAndReplace(ref this._gainTable, null);
+        Direct3DRenderer.DisposeAndReplace(ref this._paletteSampler, null);
+        Direct3DRenderer.DisposeAndReplace(ref this._paletteView, null);
+        Direct3DRenderer.DisposeAndReplace(ref this._palette, null);
         Direct3DRenderer.DisposeAndReplace(ref this._sonarIntensitySampler, null);
         Direct3DRenderer.DisposeAndReplace(ref this._sonarIntensityTextureView, null);
         Direct3DRenderer.DisposeAndReplace(ref this._sonarIntensity, null);
-        Direct3DRenderer.DisposeAndReplace(ref this._dataBuffer2, null);
-        Direct3DRenderer.DisposeAndReplace(ref this._dataBuffer, null);
+        Direct3DRenderer.DisposeAndReplace(ref this._sweepBuffer, null);
+        Direct3DRenderer.DisposeAndReplace(ref this._constantBuffer, null);
         Direct3DRenderer.DisposeAndReplace(ref this._rasterizer, null);
         Direct3DRenderer.DisposeAndReplace(ref this._pixelShader, null);
         Direct3DRenderer.DisposeAndReplace(ref this._layout, null);
         Direct3DRenderer.DisposeAndReplace(ref this._vertexShader, null);
-        Direct3DRenderer.DisposeAndReplace(ref this._dBuffer, null);
-        Direct3DRenderer.DisposeAndReplace(ref this._sobel, null);
+        Direct3DRenderer.DisposeAndReplace(ref this._tiles, null);
+        Direct3DRenderer.DisposeAndReplace(ref this._blitter, null);
     }
 
     /// <summary>
-    /// The stored gain is passed to the tile renderer for every block when drawing.
+    /// The stored display scale is passed to the tile renderer for every block when drawing.
     /// </summary>
-    internal float Gain()
+    internal float DisplayScale()
     {
-        return _gain;
+        return _displayScale;
     }
 
-    internal void Gain(float value)
+    internal void DisplayScale(float value)
     {
-        _gain = value;
+        _displayScale = value;
     }
 
     /// <summary>
     /// Binds the pipeline state and draws every block of the tile grid.
     /// </summary>
-    public void Initialize()
+    public void Render()
     {
         // Nothing is drawn until the tiles and the geometry are there (a window without pings has no
         // geometry). The full pipeline state is bound on every call, so it does not depend on state
         // left from earlier draws.
-        if (_dBuffer == null || _vertices == null)
+        if (_tiles == null || _vertices == null)
             return;
         DeviceContext context = _device.ImmediateContext;
         context.InputAssembler.InputLayout = _layout;
@@ -184,39 +184,39 @@ internal sealed class SonarShaderRenderer : IDeviceResource
         context.Rasterizer.State = _rasterizer;
         context.VertexShader.Set(_vertexShader);
         context.PixelShader.Set(_pixelShader);
-        context.VertexShader.SetConstantBuffer(0, _dataBuffer);
-        context.PixelShader.SetConstantBuffer(0, _dataBuffer);
-        context.VertexShader.SetConstantBuffer(1, _dataBuffer2);
-        context.PixelShader.SetConstantBuffer(1, _dataBuffer2);
+        context.VertexShader.SetConstantBuffer(0, _constantBuffer);
+        context.PixelShader.SetConstantBuffer(0, _constantBuffer);
+        context.VertexShader.SetConstantBuffer(1, _sweepBuffer);
+        context.PixelShader.SetConstantBuffer(1, _sweepBuffer);
         context.InputAssembler.SetVertexBuffers(0, new VertexBufferBinding(_vertices, Utilities.SizeOf<PositionFrame>(), 0));
         context.InputAssembler.SetIndexBuffer(_indices, Format.R32_UInt, 0);
         // Slots 3 to 5 hold the gain table, the palette and the intensity texture. Slots 0 and 1
         // change per block, and sampler 0 is the one built by ProcessPings.
-        context.PixelShader.SetShaderResource(3, _SpectrumView);
-        context.PixelShader.SetSampler(3, _spectrumSampler);
-        context.PixelShader.SetShaderResource(4, _DecayView);
-        context.PixelShader.SetSampler(4, _decaySampler);
+        context.PixelShader.SetShaderResource(3, _gainTableView);
+        context.PixelShader.SetSampler(3, _gainTableSampler);
+        context.PixelShader.SetShaderResource(4, _paletteView);
+        context.PixelShader.SetSampler(4, _paletteSampler);
         context.PixelShader.SetShaderResource(5, _sonarIntensityTextureView);
         context.PixelShader.SetSampler(5, _sonarIntensitySampler);
         context.PixelShader.SetSampler(0, _inputSampler);
 
-        // For each block, the tile renderer returns two views and a scale for the current gain.
-        // The scale goes into _cbData, and the whole struct is uploaded, so any staged Set calls
-        // take effect here too.
-        for (int block = 0; block < _hitPoints.GetBlockCount(); block++)
+        // For each block, the tile renderer returns two views and a blend weight for the current
+        // display scale. The weight goes into _constants, and the whole struct is uploaded, so any
+        // staged Set calls take effect here too.
+        for (int block = 0; block < _tileGrid.GetBlockCount(); block++)
         {
             ShaderResourceView firstView, secondView;
-            float blockScale;
-            _dBuffer.GetTileViews(Gain(), out firstView, out secondView, out blockScale, block);
-            _cbData.Blend = blockScale;
-            context.UpdateSubresource(ref this._cbData, this._dataBuffer);
+            float blend;
+            _tiles.GetTileViews(DisplayScale(), out firstView, out secondView, out blend, block);
+            _constants.Blend = blend;
+            context.UpdateSubresource(ref this._constants, this._constantBuffer);
             context.PixelShader.SetShaderResource(0, firstView);
             context.PixelShader.SetShaderResource(1, secondView);
 
-            int startIndex = _hitPoints.GetBlockOffsets()[block];
+            int startIndex = _tileGrid.GetBlockOffsets()[block];
             // GetBlockOffsets needs one more entry than there are blocks. For example, offsets {0,
             // 600, 1500} draw 600 indices from 0 and then 900 from 600.
-            int indexCount = _hitPoints.GetBlockOffsets()[block + 1] - startIndex;
+            int indexCount = _tileGrid.GetBlockOffsets()[block + 1] - startIndex;
             context.DrawIndexed(indexCount, startIndex, 0);
         }
     }
@@ -224,8 +224,8 @@ internal sealed class SonarShaderRenderer : IDeviceResource
     public void SetOrigin(int x, int y)
     {
         // Staged only; the values reach the GPU at the next draw.
-        this._cbData.Reserved13 = x;
-        this._cbData.Reserved14 = y;
+        this._constants.Reserved13 = x;
+        this._constants.Reserved14 = y;
     }
 
     /// <summary>
@@ -235,44 +235,44 @@ internal sealed class SonarShaderRenderer : IDeviceResource
     /// </summary>
     internal void UpdateSweepConstants(float minTime, float minRange, float maxRange, float maxTime, sidescan_auto_gain gain)
     {
-        this._dbData.TimeMin = minTime;
-        this._dbData.RangeMin = minRange;
-        this._dbData.TimeMax = maxTime;
-        this._dbData.RangeMax = maxRange;
+        this._sweep.TimeMin = minTime;
+        this._sweep.RangeMin = minRange;
+        this._sweep.TimeMax = maxTime;
+        this._sweep.RangeMax = maxRange;
         if (gain != null)
         {
-            this._dbData.GainRange = gain.depth_multiplier * 50;
+            this._sweep.GainRange = gain.depth_multiplier * 50;
         }
-        _device.ImmediateContext.UpdateSubresource(ref this._dbData, this._dataBuffer2);
+        _device.ImmediateContext.UpdateSubresource(ref this._sweep, this._sweepBuffer);
     }
 
     public void SetViewRect(float scaleX, float scaleY, float offsetX, float offsetY)
     {
-        // Staged in _cbData until the next draw uploads it.
-        this._cbData.SetScaleTranslation(scaleX, scaleY, offsetX, offsetY);
+        // Staged in _constants until the next draw uploads it.
+        this._constants.SetScaleTranslation(scaleX, scaleY, offsetX, offsetY);
     }
 
     public void SetValueRange(float minValue, float maxValue)
     {
-        this._cbData.ValueMin = minValue;
-        this._cbData.ValueMax = maxValue;
+        this._constants.ValueMin = minValue;
+        this._constants.ValueMax = maxValue;
     }
 
     public void SetDisplayOptions(float intensity, float min, float max, eSidescanDisplayMode displayMode, bool isLogMode, float gamma, float mixValue)
     {
-        this._cbData.Reserved4 = intensity;
-        this._cbData.Reserved5 = min;
-        this._cbData.Reserved6 = max;
-        this._cbData.Reserved9 = gamma;
+        this._constants.Reserved4 = intensity;
+        this._constants.Reserved5 = min;
+        this._constants.Reserved6 = max;
+        this._constants.Reserved9 = gamma;
         // The shader receives the enum as its integer value and the log flag as 1 or 0.
-        this._cbData.DisplayMode = (int)displayMode;
-        this._cbData.LogMode = isLogMode ? 1 : 0;
-        this._cbData.GainMix = mixValue;
+        this._constants.DisplayMode = (int)displayMode;
+        this._constants.LogMode = isLogMode ? 1 : 0;
+        this._constants.GainMix = mixValue;
     }
 
-    public void SetIntensity(float p)
+    public void SetIntensity(float intensity)
     {
-        this._cbData.Reserved2 = p;
+        this._constants.Reserved2 = intensity;
     }
 
     /// <summary>
@@ -304,21 +304,21 @@ internal sealed class SonarShaderRenderer : IDeviceResource
         // The stream is closed before the buffer is unmapped.
         ds.Dispose();
         _device.ImmediateContext.UnmapSubresource(this._vertices, 0);
-        _numberOfIndicies = indices.Length;
+        _indexCount = indices.Length;
         // Create Index buffer
         this._indices = Buffer.Create(_device, BindFlags.IndexBuffer, indices);
     }
 
-    internal void UploadGainTable(float[] ss)
+    internal void UploadGainTable(float[] table)
     {
         // Each entry takes 4 bytes, so 256 gains make a 1024-byte stream and a texture 256 texels
         // wide.
-        using (var stream = new DataStream(ss.Length * 4, true, true))
+        using (var stream = new DataStream(table.Length * 4, true, true))
         {
-            stream.WriteRange(ss);
-            Direct3DRenderer.DisposeAndReplace(ref this._Spectrum, new Texture1D(this._device, new Texture1DDescription
+            stream.WriteRange(table);
+            Direct3DRenderer.DisposeAndReplace(ref this._gainTable, new Texture1D(this._device, new Texture1DDescription
             {
-                Width = ss.Length,
+                Width = table.Length,
                 MipLevels = 1,
                 Format = Format.R32_Float,
                 BindFlags = BindFlags.ShaderResource,
@@ -329,10 +329,10 @@ internal sealed class SonarShaderRenderer : IDeviceResource
             }, new[] { stream }));
 
             // Create Texture Resource View
-            Direct3DRenderer.DisposeAndReplace(ref this._SpectrumView, new ShaderResourceView(this._device, this._Spectrum));
+            Direct3DRenderer.DisposeAndReplace(ref this._gainTableView, new ShaderResourceView(this._device, this._gainTable));
             // Linear filtering blends neighbouring gain entries, and clamping repeats the end
             // values outside the range.
-            Direct3DRenderer.DisposeAndReplace(ref this._spectrumSampler, new SamplerState(this._device, new SamplerStateDescription
+            Direct3DRenderer.DisposeAndReplace(ref this._gainTableSampler, new SamplerState(this._device, new SamplerStateDescription
             {
                 AddressU = TextureAddressMode.Clamp,
                 AddressV = TextureAddressMode.Clamp,
@@ -358,28 +358,28 @@ internal sealed class SonarShaderRenderer : IDeviceResource
         UploadGainTable(table);
     }
 
-    internal void UploadPalette(Color[] decaySpectrum)
+    internal void UploadPalette(Color[] colors)
     {
         // The previous palette resources are released first, so repeated calls replace the
         // palette.
-        DisposableHelper.DisposeIfNotNull(ref _decaySampler);
-        DisposableHelper.DisposeIfNotNull(ref _DecayView);
-        DisposableHelper.DisposeIfNotNull(ref _Decay);
-        using (var stream = new DataStream(decaySpectrum.Length * 4, true, true))
+        DisposableHelper.DisposeIfNotNull(ref _paletteSampler);
+        DisposableHelper.DisposeIfNotNull(ref _paletteView);
+        DisposableHelper.DisposeIfNotNull(ref _palette);
+        using (var stream = new DataStream(colors.Length * 4, true, true))
         {
             // The R, G, B and A bytes are written in that order to match R8G8B8A8_UNorm, where a
             // byte of 255 reads as 1.0 in the shader.
-            foreach (var color in decaySpectrum)
+            foreach (var color in colors)
             {
                 stream.Write(color.R);
                 stream.Write(color.G);
                 stream.Write(color.B);
                 stream.Write(color.A);
             }
-            // Decay Texture
-            this._Decay = new Texture1D(this._device, new Texture1DDescription
+            // Palette texture
+            this._palette = new Texture1D(this._device, new Texture1DDescription
             {
-                Width = decaySpectrum.Length,
+                Width = colors.Length,
                 MipLevels = 1,
                 Format = Format.R8G8B8A8_UNorm,
                 BindFlags = BindFlags.ShaderResource,
@@ -389,10 +389,10 @@ internal sealed class SonarShaderRenderer : IDeviceResource
                 ArraySize = 1
             }, new[] { stream });
 
-            // Create Decay Resource View
-            this._DecayView = new ShaderResourceView(this._device, this._Decay);
+            // Create palette resource view
+            this._paletteView = new ShaderResourceView(this._device, this._palette);
             // Linear filtering blends adjacent palette colours.
-            this._decaySampler = new SamplerState(this._device, new SamplerStateDescription
+            this._paletteSampler = new SamplerState(this._device, new SamplerStateDescription
             {
                 AddressU = TextureAddressMode.Clamp,
                 AddressV = TextureAddressMode.Clamp,
@@ -408,9 +408,9 @@ internal sealed class SonarShaderRenderer : IDeviceResource
         }
     }
 
-    internal void SetPingData(TileGrid hitpoints)
+    internal void SetTileGrid(TileGrid tileGrid)
     {
-        _hitPoints = hitpoints;
+        _tileGrid = tileGrid;
     }
 
     /// <summary>
@@ -419,42 +419,42 @@ internal sealed class SonarShaderRenderer : IDeviceResource
     /// <param name="imageLines"></param>
     /// <param name="imageWidth"></param>
     /// <param name="imageHeight"></param>
-    /// <param name="useAutogain"></param>
+    /// <param name="noiseReduction"></param>
     internal void ProcessPings(List<byte[]> imageLines, int imageWidth,
-        int imageHeight, bool useAutogain, eNoiseReduction noiseRed)
+        int imageHeight, bool noiseReduction, eNoiseReduction noiseReductionPasses)
     {
         // The input sampler is rebuilt at the end of every call.
         DisposableHelper.DisposeIfNotNull(ref _inputSampler);
 
         // The tile renderer is sized from the line count and image size of the first call only;
         // later calls reuse it unchanged.
-        if (_dBuffer == null)
+        if (_tiles == null)
         {
-            this._dBuffer = new TileRenderer(_bm, _hitPoints, imageLines.Count, 3, imageWidth, imageHeight, 2, 2, new[] { 8f, 3f, 1.5f });
+            this._tiles = new TileRenderer(_renderTarget, _tileGrid, imageLines.Count, 3, imageWidth, imageHeight, 2, 2, new[] { 8f, 3f, 1.5f });
         }
 
-        if (this._sobel == null)
+        if (this._blitter == null)
         {
-            this._sobel = new FullScreenBlitter(_bm);
+            this._blitter = new FullScreenBlitter(_renderTarget);
         }
 
-        // Line i goes into block GetBlockIndex(i) at GetOffsetInBlock(i). With useAutogain (the
-        // callers pass their noise-reduction switch) it passes through the blitter, which smooths it,
-        // into texture 0 of that block, flagged when noise reduction is x2. Otherwise it is copied in
+        // Line i goes into block GetBlockIndex(i) at GetOffsetInBlock(i). With noise reduction it
+        // passes through the blitter, which smooths it, into texture 0 of that block, flagged when
+        // noise reduction is x2. Otherwise it is copied in
         // directly. Mip levels are regenerated for that spot in both cases.
         for (int i = 0; i < imageLines.Count; i++)
         {
-            var index = _hitPoints.GetBlockIndex(i);
-            if (useAutogain)
+            var block = _tileGrid.GetBlockIndex(i);
+            if (noiseReduction)
             {
-                _sobel.BlitFromBytes(imageLines[i], _dBuffer.GetTexture(0, index),
-                                     imageWidth, imageHeight, _hitPoints.GetOffsetInBlock(i), noiseRed == eNoiseReduction.x2);
+                _blitter.BlitFromBytes(imageLines[i], _tiles.GetTexture(0, block),
+                                     imageWidth, imageHeight, _tileGrid.GetOffsetInBlock(i), noiseReductionPasses == eNoiseReduction.x2);
             }
             else
             {
-                this._dBuffer.UpdateTile(imageLines[i], _hitPoints.GetOffsetInBlock(i), index);
+                this._tiles.UpdateTile(imageLines[i], _tileGrid.GetOffsetInBlock(i), block);
             }
-            this._dBuffer.GenerateMipLevels(_hitPoints.GetOffsetInBlock(i), index);
+            this._tiles.GenerateMipLevels(_tileGrid.GetOffsetInBlock(i), block);
         }
 
         // Anisotropic filtering up to 16, with clamped addressing, so tiles do not wrap at their

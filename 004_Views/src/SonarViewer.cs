@@ -1207,7 +1207,7 @@ public sealed class DirectXComponentRenderer : RenderSurfaceBase<D3DRenderTarget
         // components run, in the order they were added.
         GetTarget().Device.ImmediateContext.ClearRenderTargetView(GetTarget().RenderTargetView, (SharpDX.Color4)SharpDX.Color.Transparent);
         foreach (var component in GetComponents())
-            component.Initialize();
+            component.Render();
     }
 
     /// <summary>
