@@ -77,7 +77,7 @@ public sealed class DirectXImageSource : D3DImage, IDisposable
     {
         if (this.IsDisposed())
             throw new ObjectDisposedException(this.GetType().Name);
-        Texture9 texture9 = (Texture9)null;
+        Texture9 previous = (Texture9)null;
         try
         {
             // A previous texture from the shared device is disposed only in the finally block,
@@ -85,7 +85,7 @@ public sealed class DirectXImageSource : D3DImage, IDisposable
             if (source != this.texture)
             {
                 if (this.texture != null && (IntPtr)((CppObject)this.texture.Device).NativePointer == ((CppObject)sharedDevice.Device).NativePointer)
-                    texture9 = this.texture;
+                    previous = this.texture;
                 this.texture = source;
             }
             if (source != null)
@@ -106,7 +106,7 @@ public sealed class DirectXImageSource : D3DImage, IDisposable
         }
         finally
         {
-            texture9?.Dispose();
+            previous?.Dispose();
         }
     }
 

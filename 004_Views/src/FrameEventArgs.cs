@@ -1,6 +1,6 @@
 /*
- * Carries per-frame data to render event handlers: the time since the last update, the time spent
- * rendering, the render size and the target image source, each read and written through a method
+ * Carries per-frame data to render event handlers: the frame's timestamp, the time since the last
+ * frame, the render size and the target image source, each read and written through a method
  * pair. The constructor resets the timestamp to zero. The other values start as a zero span, a
  * zero size and null.
  */
@@ -9,14 +9,14 @@ using System.Windows;
 
 public sealed class FrameEventArgs : EventArgs
 {
-	private TimeSpan _msSinceLastUpdate;
-	private TimeSpan _msSpentRendering;
+	private TimeSpan _timestamp;
+	private TimeSpan _elapsed;
     private Size _renderSize;
 
     /// <summary>
     /// Stays null until RenderContext(value) sets it.
     /// </summary>
-    private DirectXImageSource _rt = null;
+    private DirectXImageSource _renderContext = null;
 
 	public FrameEventArgs()
 	{
@@ -25,22 +25,22 @@ public sealed class FrameEventArgs : EventArgs
 
 	public TimeSpan Timestamp()
     {
-        return _msSinceLastUpdate;
+        return _timestamp;
     }
 
 	public void Timestamp(TimeSpan value)
     {
-        _msSinceLastUpdate = value;
+        _timestamp = value;
     }
 
     public TimeSpan Elapsed()
     {
-        return _msSpentRendering;
+        return _elapsed;
     }
 
 	public void Elapsed(TimeSpan value)
     {
-        _msSpentRendering = value;
+        _elapsed = value;
     }
 
     public Size RenderSize()
@@ -55,11 +55,11 @@ public sealed class FrameEventArgs : EventArgs
 
     public DirectXImageSource RenderContext()
     {
-        return _rt;
+        return _renderContext;
     }
 
     public void RenderContext(DirectXImageSource value)
     {
-        _rt = value;
+        _renderContext = value;
     }
 }

@@ -6,24 +6,24 @@ using System.Collections.Generic;
 
 internal sealed class QuadMeshBuilder
 {
-    internal static void BuildQuads(IEnumerable<SonarPingBlock> tags, out List<PositionFrame> vertices, out List<uint> indices)
+    internal static void BuildQuads(IEnumerable<SonarPingBlock> blocks, out List<PositionFrame> vertices, out List<uint> indices)
     {
         vertices = new List<PositionFrame>();
         indices = new List<uint>();
         // Empty input yields two empty lists.
-        foreach (var item in tags)
+        foreach (var block in blocks)
         {
-            List<PositionFrame> vs;
-            List<uint> @is;
-            BuildQuad(item, out vs, out @is);
-            foreach (var i in @is)
+            List<PositionFrame> blockVertices;
+            List<uint> blockIndices;
+            BuildQuad(block, out blockVertices, out blockIndices);
+            foreach (var i in blockIndices)
             {
                 // The offset is read before this block's vertices are added, so for the second
                 // block index 2 becomes 6.
                 indices.Add((i + (uint)vertices.Count));
             }
 
-            vertices.AddRange(vs);
+            vertices.AddRange(blockVertices);
         }
     }
 

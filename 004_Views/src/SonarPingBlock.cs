@@ -52,17 +52,17 @@ internal sealed class SonarPingBlock : IComparable
     /// <summary>
     /// Initializes a new instance of the SonarPingBlock class.
     /// </summary>
-    internal SonarPingBlock(int V, float D, LorroZo.Models.ePortStarboard P, PositionFrame lp, PositionFrame rp, PositionFrame bp, PositionFrame tp)
+    internal SonarPingBlock(int blockIndex, float time, LorroZo.Models.ePortStarboard side, PositionFrame topLeft, PositionFrame topRight, PositionFrame bottomLeft, PositionFrame bottomRight)
     {
         // Mapping of corner arguments: the fourth becomes top-left, the fifth top-right, the sixth
         // bottom-left and the seventh bottom-right.
-        this.BlockIndex = V;
-        this.Time = D;
-        this.Side = P;
-        this.SetTopLeft(lp);
-        this.SetTopRight(rp);
-        this.SetBottomRight(tp);
-        this.SetBottomLeft(bp);
+        this.BlockIndex = blockIndex;
+        this.Time = time;
+        this.Side = side;
+        this.SetTopLeft(topLeft);
+        this.SetTopRight(topRight);
+        this.SetBottomRight(bottomRight);
+        this.SetBottomLeft(bottomLeft);
     }
 
     /// <summary>
@@ -76,9 +76,9 @@ internal sealed class SonarPingBlock : IComparable
     /// <summary>
     /// Setter for the top left frame.
     /// </summary>
-    private void SetTopLeft(PositionFrame x)
+    private void SetTopLeft(PositionFrame value)
     {
-        this.topLeft = x;
+        this.topLeft = value;
     }
 
     /// <summary>
@@ -92,9 +92,9 @@ internal sealed class SonarPingBlock : IComparable
     /// <summary>
     /// Setter for the top right frame.
     /// </summary>
-    private void SetTopRight(PositionFrame x)
+    private void SetTopRight(PositionFrame value)
     {
-        this.topRight = x;
+        this.topRight = value;
     }
 
     /// <summary>
@@ -108,9 +108,9 @@ internal sealed class SonarPingBlock : IComparable
     /// <summary>
     /// Setter for the bottom right frame.
     /// </summary>
-    private void SetBottomRight(PositionFrame x)
+    private void SetBottomRight(PositionFrame value)
     {
-        this.bottomRight = x;
+        this.bottomRight = value;
     }
 
     /// <summary>
@@ -124,9 +124,9 @@ internal sealed class SonarPingBlock : IComparable
     /// <summary>
     /// Setter for the bottom left frame.
     /// </summary>
-    private void SetBottomLeft(PositionFrame x)
+    private void SetBottomLeft(PositionFrame value)
     {
-        this.bottomLeft = x;
+        this.bottomLeft = value;
     }
 
     public int CompareTo(object obj)

@@ -63,11 +63,11 @@ internal sealed partial class TileRenderer : IDisposable
         CreateLevels(thresholds);
         CreateResources();
     }
-    internal List<TileLevel> GetTiles()
+    internal List<TileLevel> GetLevels()
     {
         return levels;
     }
-    private void SetTiles(List<TileLevel> value)
+    private void SetLevels(List<TileLevel> value)
     {
         levels = value;
     }
@@ -76,12 +76,12 @@ internal sealed partial class TileRenderer : IDisposable
         int levelIndex;
         int previousLevelIndex;
         FindLevels(scale, out levelIndex, out previousLevelIndex, out blend);
-        levelView = GetTiles()[levelIndex].GetShaderView(block);
-        previousLevelView = GetTiles()[previousLevelIndex].GetShaderView(block);
+        levelView = GetLevels()[levelIndex].GetShaderView(block);
+        previousLevelView = GetLevels()[previousLevelIndex].GetShaderView(block);
     }
     internal SharpDX.Direct3D11.Texture2D GetTexture(int level, int block)
     {
-        return GetTiles()[level].GetTexture(block);
+        return GetLevels()[level].GetTexture(block);
     }
     /// <summary>
     /// Returns the first level whose threshold the scale exceeds, together with the level above it
@@ -92,9 +92,9 @@ internal sealed partial class TileRenderer : IDisposable
     /// </summary>
     private void FindLevels(float scale, out int levelIndex, out int previousLevelIndex, out float blend)
     {
-        for (int index = 0; index < GetTiles().Count; index++)
+        for (int index = 0; index < GetLevels().Count; index++)
         {
-            if (scale > GetTiles()[index].GetThreshold())
+            if (scale > GetLevels()[index].GetThreshold())
             {
                 if (index == 0)
                 {
@@ -105,14 +105,14 @@ internal sealed partial class TileRenderer : IDisposable
                 }
                 levelIndex = index;
                 previousLevelIndex = index - 1;
-                blend = (scale - GetTiles()[index].GetThreshold()) / (GetTiles()[index - 1].GetThreshold() - GetTiles()[index].GetThreshold());
+                blend = (scale - GetLevels()[index].GetThreshold()) / (GetLevels()[index - 1].GetThreshold() - GetLevels()[index].GetThreshold());
                 return;
             }
         }
         // The scale is at or below every threshold, so the smallest level serves as both views
         // with blend 0.
-        levelIndex = GetTiles().Count - 1;
-        previousLevelIndex = GetTiles().Count - 1;
+        levelIndex = GetLevels().Count - 1;
+        previousLevelIndex = GetLevels().Count - 1;
         blend = 0f;
     }
     private void CreateResources()
@@ -200,11 +200,11 @@ internal sealed partial class TileRenderer : IDisposable
     /// </summary>
     internal unsafe void UpdateTile(byte[] data, int subresource, int block)
     {
-        if (GetTiles() != null && GetTiles().Count > 0)
+        if (GetLevels() != null && GetLevels().Count > 0)
         {
             fixed (byte* pointer = data)
             {
-                renderTarget.Device.ImmediateContext.UpdateSubresource(new DataBox((IntPtr)((void*)pointer), GetTiles()[0].GetWidth(), GetTiles()[0].GetHeight()), GetTiles()[0].GetTexture(block), subresource);
+                renderTarget.Device.ImmediateContext.UpdateSubresource(new DataBox((IntPtr)((void*)pointer), GetLevels()[0].GetWidth(), GetLevels()[0].GetHeight()), GetLevels()[0].GetTexture(block), subresource);
             }
         }
     }
@@ -216,11 +216,11 @@ internal sealed partial class TileRenderer : IDisposable
     /// </summary>
     internal void GenerateMipLevels(int slice, int block)
     {
-        if (GetTiles() != null && GetTiles().Count > 0)
+        if (GetLevels() != null && GetLevels().Count > 0)
         {
-            for (int level = 1; level < GetTiles().Count; level++)
+            for (int level = 1; level < GetLevels().Count; level++)
             {
-                RenderDownsampled(GetTiles()[level - 1].GetTexture(block), grid.GetOffsetInBlock(slice), GetTiles()[level].GetTexture(block), GetTiles()[level].GetWidth(), GetTiles()[level].GetHeight());
+                RenderDownsampled(GetLevels()[level - 1].GetTexture(block), grid.GetOffsetInBlock(slice), GetLevels()[level].GetTexture(block), GetLevels()[level].GetWidth(), GetLevels()[level].GetHeight());
             }
         }
     }
@@ -272,14 +272,14 @@ internal sealed partial class TileRenderer : IDisposable
     }
     private void CreateLevels(float[] thresholds)
     {
-        SetTiles(new List<TileLevel>());
+        SetLevels(new List<TileLevel>());
         int width = baseWidth;
         int height = baseHeight;
         // Sizes shrink by integer division: a 1024 by 512 base with divisors 2 and 2 over three
         // levels gives 1024 by 512, 512 by 256 and 256 by 128.
         for (int level = 0; level < levelCount; level++)
         {
-            GetTiles().Add(CreateLevel(width, height, thresholds[level]));
+            GetLevels().Add(CreateLevel(width, height, thresholds[level]));
             width /= widthDivisor;
             height /= heightDivisor;
         }
@@ -299,11 +299,11 @@ internal sealed partial class TileRenderer : IDisposable
         // Levels are released from last to first and the list is cleared. The render target
         // reference is only dropped, not disposed, since it was passed in rather than created
         // here.
-        for (int level = GetTiles().Count - 1; level >= 0; level--)
+        for (int level = GetLevels().Count - 1; level >= 0; level--)
         {
-            GetTiles()[level].Dispose();
+            GetLevels()[level].Dispose();
         }
-        GetTiles().Clear();
+        GetLevels().Clear();
         renderTarget = null;
     }
     internal sealed partial class TileLevel : IDisposable
