@@ -60,7 +60,7 @@ public static class DirectXExtensions
         }
         // The DXGI interface is used only to read the shared handle and is released by the using
         // block; the Direct3D 11 texture itself stays with the caller.
-        using (DXGI.Resource resource = ((ComObject)texture).QueryInterface<DXGI.Resource>())
+        using (DXGI.Resource resource = texture.QueryInterface<DXGI.Resource>())
         {
             IntPtr sharedHandle = resource.SharedHandle;
             if (sharedHandle == IntPtr.Zero)

@@ -38,13 +38,13 @@ public sealed class DirectXImageSource : D3DImage, IDisposable
             return;
         if (disposing)
         {
-            if (this.texture != null && (IntPtr)((CppObject)this.texture.Device).NativePointer == ((CppObject)sharedDevice.Device).NativePointer)
+            if (this.texture != null && this.texture.Device.NativePointer == sharedDevice.Device.NativePointer)
             {
                 this.texture.Dispose();
                 this.texture = null;
             }
             this.SetTexture((Texture9)null);
-            GC.SuppressFinalize((object)this);
+            GC.SuppressFinalize(this);
         }
         DirectXImageSource.ReleaseDeviceReference();
         this.disposed = true;
@@ -77,14 +77,14 @@ public sealed class DirectXImageSource : D3DImage, IDisposable
     {
         if (this.IsDisposed())
             throw new ObjectDisposedException(this.GetType().Name);
-        Texture9 previous = (Texture9)null;
+        Texture9 previous = null;
         try
         {
             // A previous texture from the shared device is disposed only in the finally block,
             // after the new back buffer has been set.
             if (source != this.texture)
             {
-                if (this.texture != null && (IntPtr)((CppObject)this.texture.Device).NativePointer == ((CppObject)sharedDevice.Device).NativePointer)
+                if (this.texture != null && this.texture.Device.NativePointer == sharedDevice.Device.NativePointer)
                     previous = this.texture;
                 this.texture = source;
             }
@@ -93,7 +93,7 @@ public sealed class DirectXImageSource : D3DImage, IDisposable
                 using (Surface9 surfaceLevel = source.GetSurfaceLevel(0))
                 {
                     this.Lock();
-                    this.SetBackBuffer(D3DResourceType.IDirect3DSurface9, ((CppObject)surfaceLevel).NativePointer);
+                    this.SetBackBuffer(D3DResourceType.IDirect3DSurface9, surfaceLevel.NativePointer);
                     this.AddDirtyRect(new Int32Rect(0, 0, this.PixelWidth, this.PixelHeight));
                     this.Unlock();
                     return;

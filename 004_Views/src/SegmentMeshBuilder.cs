@@ -24,7 +24,7 @@ internal sealed class SegmentMeshBuilder
     {
       // The sort groups blocks by grid block index. Each grid block up to this one starts here, so
       // the offsets stay one per grid block, and a grid block without cells gets an empty range.
-      while (blockOffsets.Count <= grid.GetBlockIndex((float)block.BlockIndex))
+      while (blockOffsets.Count <= grid.GetBlockIndex(block.BlockIndex))
       {
         blockOffsets.Add(indices.Count);
       }

@@ -204,12 +204,12 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
         string source = Views.ShaderSourceLoader.Load(ResourceStringLoader.GetString(535852503));
         using (CompilationResult byteCode1 = ShaderBytecode.Compile(source, ResourceStringLoader.GetString(535852432), ResourceStringLoader.GetString(535852441), new ShaderFlags(), new EffectFlags(), ResourceStringLoader.GetString(535852426)))
         {
-            this.vertexShader = new VertexShader(device, (byte[])byteCode1, (ClassLinkage)null);
+            this.vertexShader = new VertexShader(device, byteCode1, null);
             // Each vertex is read as one 40-byte PositionFrame: a float4 at offset 0, a float3 at
             // 16, a float2 at 28 and a float at 36. The last three elements share one semantic name
             // and are told apart by index 0 to 2. UploadVertices uses sizeof(PositionFrame) as the
             // stride, so PositionFrame must keep exactly this layout.
-            this.inputLayout = new InputLayout(device, (byte[])ShaderSignature.GetInputSignature((byte[])byteCode1), new InputElement[4]
+            this.inputLayout = new InputLayout(device, ShaderSignature.GetInputSignature(byteCode1), new InputElement[4]
             {
                 new InputElement(ResourceStringLoader.GetString(535852476), 0, SharpDX.DXGI.Format.R32G32B32A32_Float, 0, 0),
                 new InputElement(ResourceStringLoader.GetString(535852463), 0, SharpDX.DXGI.Format.R32G32B32_Float, 16, 0),
@@ -218,7 +218,7 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
             });
         }
         using (CompilationResult byteCode2 = ShaderBytecode.Compile(source, this.pixelShaderEntryPoint, ResourceStringLoader.GetString(535852382), new ShaderFlags(), new EffectFlags(), ResourceStringLoader.GetString(535852426)))
-            this.pixelShader = new PixelShader(device, (byte[])byteCode2, (ClassLinkage)null);
+            this.pixelShader = new PixelShader(device, byteCode2, null);
         // Direct3D requires constant buffer sizes in multiples of 16 bytes, so TransformConstants
         // and SweepConstants must keep sizes that meet this.
         this.constantBuffer = new Buffer(device, Utilities.SizeOf<TransformConstants>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
@@ -367,25 +367,25 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
     /// </summary>
     protected override void DetachHandlers()
     {
-        Direct3DRenderer.DisposeAndReplace<SamplerState>(ref this.tileSampler, (SamplerState)null);
-        Direct3DRenderer.DisposeAndReplace<TileRenderer>(ref this.tileRenderer, (TileRenderer)null);
-        Direct3DRenderer.DisposeAndReplace<FullScreenBlitter>(ref this.blitter, (FullScreenBlitter)null);
-        Direct3DRenderer.DisposeAndReplace<SamplerState>(ref this.overlaySampler, (SamplerState)null);
-        Direct3DRenderer.DisposeAndReplace<ShaderResourceView>(ref this.overlayView, (ShaderResourceView)null);
-        Direct3DRenderer.DisposeAndReplace<Texture2D>(ref this.overlayTexture, (Texture2D)null);
-        Direct3DRenderer.DisposeAndReplace<SamplerState>(ref this.paletteSampler, (SamplerState)null);
-        Direct3DRenderer.DisposeAndReplace<ShaderResourceView>(ref this.paletteView, (ShaderResourceView)null);
-        Direct3DRenderer.DisposeAndReplace<Texture1D>(ref this.paletteTexture, (Texture1D)null);
-        Direct3DRenderer.DisposeAndReplace<SamplerState>(ref this.colorMapSampler, (SamplerState)null);
-        Direct3DRenderer.DisposeAndReplace<ShaderResourceView>(ref this.colorMapView, (ShaderResourceView)null);
-        Direct3DRenderer.DisposeAndReplace<Texture1D>(ref this.colorMapTexture, (Texture1D)null);
-        Direct3DRenderer.DisposeAndReplace<SharpDX.Direct3D11.Buffer>(ref this.boundsBuffer, (SharpDX.Direct3D11.Buffer)null);
-        Direct3DRenderer.DisposeAndReplace<SharpDX.Direct3D11.Buffer>(ref this.constantBuffer, (SharpDX.Direct3D11.Buffer)null);
-        Direct3DRenderer.DisposeAndReplace<SharpDX.Direct3D11.Buffer>(ref this.vertexBuffer, (SharpDX.Direct3D11.Buffer)null);
-        Direct3DRenderer.DisposeAndReplace<SharpDX.Direct3D11.Buffer>(ref this.indexBuffer, (SharpDX.Direct3D11.Buffer)null);
-        Direct3DRenderer.DisposeAndReplace<PixelShader>(ref this.pixelShader, (PixelShader)null);
-        Direct3DRenderer.DisposeAndReplace<InputLayout>(ref this.inputLayout, (InputLayout)null);
-        Direct3DRenderer.DisposeAndReplace<VertexShader>(ref this.vertexShader, (VertexShader)null);
+        Direct3DRenderer.DisposeAndReplace<SamplerState>(ref this.tileSampler, null);
+        Direct3DRenderer.DisposeAndReplace<TileRenderer>(ref this.tileRenderer, null);
+        Direct3DRenderer.DisposeAndReplace<FullScreenBlitter>(ref this.blitter, null);
+        Direct3DRenderer.DisposeAndReplace<SamplerState>(ref this.overlaySampler, null);
+        Direct3DRenderer.DisposeAndReplace<ShaderResourceView>(ref this.overlayView, null);
+        Direct3DRenderer.DisposeAndReplace<Texture2D>(ref this.overlayTexture, null);
+        Direct3DRenderer.DisposeAndReplace<SamplerState>(ref this.paletteSampler, null);
+        Direct3DRenderer.DisposeAndReplace<ShaderResourceView>(ref this.paletteView, null);
+        Direct3DRenderer.DisposeAndReplace<Texture1D>(ref this.paletteTexture, null);
+        Direct3DRenderer.DisposeAndReplace<SamplerState>(ref this.colorMapSampler, null);
+        Direct3DRenderer.DisposeAndReplace<ShaderResourceView>(ref this.colorMapView, null);
+        Direct3DRenderer.DisposeAndReplace<Texture1D>(ref this.colorMapTexture, null);
+        Direct3DRenderer.DisposeAndReplace<SharpDX.Direct3D11.Buffer>(ref this.boundsBuffer, null);
+        Direct3DRenderer.DisposeAndReplace<SharpDX.Direct3D11.Buffer>(ref this.constantBuffer, null);
+        Direct3DRenderer.DisposeAndReplace<SharpDX.Direct3D11.Buffer>(ref this.vertexBuffer, null);
+        Direct3DRenderer.DisposeAndReplace<SharpDX.Direct3D11.Buffer>(ref this.indexBuffer, null);
+        Direct3DRenderer.DisposeAndReplace<PixelShader>(ref this.pixelShader, null);
+        Direct3DRenderer.DisposeAndReplace<InputLayout>(ref this.inputLayout, null);
+        Direct3DRenderer.DisposeAndReplace<VertexShader>(ref this.vertexShader, null);
     }
 
     public double GetPosition() => this.position;

@@ -37,7 +37,7 @@ internal sealed class TileGrid
     internal int GetOffsetInBlock(float position)
     {
         // Fractions are dropped: position 1030.7 gives block 2 and offset 6.
-        return (int)(position - (float)((int)(position / 512f) * 512));
+        return (int)(position - (int)(position / 512f) * 512);
     }
     private int CalculateBlockCount(int count)
     {

@@ -136,7 +136,7 @@ internal sealed partial class TileRenderer : IDisposable
         {
             if (vertexShaderBytecode != null)
             {
-                ((IDisposable)vertexShaderBytecode).Dispose();
+                vertexShaderBytecode.Dispose();
             }
         }
 
@@ -149,7 +149,7 @@ internal sealed partial class TileRenderer : IDisposable
         {
             if (pixelShaderBytecode != null)
             {
-                ((IDisposable)pixelShaderBytecode).Dispose();
+                pixelShaderBytecode.Dispose();
             }
         }
         // A quad filling clip space from -1 to 1. Texture V runs opposite to clip Y, so the top of
@@ -204,7 +204,7 @@ internal sealed partial class TileRenderer : IDisposable
         {
             fixed (byte* pointer = data)
             {
-                renderTarget.Device.ImmediateContext.UpdateSubresource(new DataBox((IntPtr)((void*)pointer), GetLevels()[0].GetWidth(), GetLevels()[0].GetHeight()), GetLevels()[0].GetTexture(block), subresource);
+                renderTarget.Device.ImmediateContext.UpdateSubresource(new DataBox((IntPtr)pointer, GetLevels()[0].GetWidth(), GetLevels()[0].GetHeight()), GetLevels()[0].GetTexture(block), subresource);
             }
         }
     }
