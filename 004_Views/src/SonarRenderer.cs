@@ -174,11 +174,6 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
         this.constants.Reserved3 = y;
     }
 
-    /// <summary>
-    /// Reads a shader source embedded in this assembly as text; an unknown resource name makes
-    /// GetManifestResourceStream return null and the StreamReader constructor throw.
-    /// </summary>
-
     protected override void AttachHandlers()
     {
         // The constants are reset on every attach, before the target check, so values given to the
