@@ -174,7 +174,7 @@ public abstract class CameraBase
         MouseDownPosition = ToScreenPoint(element, e);
         LastDragPosition = MouseDownPosition;
     }
-    protected float GetNormalizedRadius(Vector2 delta, System.Windows.UIElement element)
+    protected float GetDragAngle(Vector2 delta, System.Windows.UIElement element)
     {
         // The radius is half the larger side, clamped to at least 1 so a zero-size element causes
         // no division by zero. For an 800 by 600 element the radius is 400, so a 200 pixel drag
@@ -196,7 +196,7 @@ public abstract class CameraBase
         Vector3 axis = Vector3.Cross(new Vector3(delta.X, delta.Y, 0.0f), new Vector3(0.0f, 0.0f, -1f));
         if (axis.LengthSquared() >= 1E-05)
         {
-            float angle = this.GetNormalizedRadius(delta, element);
+            float angle = this.GetDragAngle(delta, element);
             Quaternion rotation = Quaternion.RotationAxis(axis, angle);
             Rotate(rotation);
         }

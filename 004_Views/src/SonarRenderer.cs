@@ -99,7 +99,7 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
         this.GetTarget().Device.ImmediateContext.UpdateSubresource<SweepConstants>(ref this.bounds, this.boundsBuffer);
     }
 
-    public void SetViewport(float x, float y, float width, float height) => this.constants.SetScaleTranslation(x, y, width, height);
+    public void SetViewport(float scaleX, float scaleY, float offsetX, float offsetY) => this.constants.SetScaleTranslation(scaleX, scaleY, offsetX, offsetY);
 
     /// <summary>
     /// Both values start at float.MinValue and float.MaxValue after AttachHandlers and reach the

@@ -44,9 +44,9 @@ public struct TransformConstants
 	/// Scales, then translates: scale 2,3 with offsets 10,20 maps (1,1) to (12,23). The matrix is
 	/// transposed for HLSL column-major order.
 	/// </summary>
-	internal void SetScaleTranslation(float x, float y, float left, float right)
+	internal void SetScaleTranslation(float scaleX, float scaleY, float offsetX, float offsetY)
 	{
-		Transform = Matrix.Scaling(x, y, 1f) * Matrix.Translation(left, right, 0f);
+		Transform = Matrix.Scaling(scaleX, scaleY, 1f) * Matrix.Translation(offsetX, offsetY, 0f);
 		Transform.Transpose();
 	}
 }
