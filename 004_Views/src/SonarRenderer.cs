@@ -197,14 +197,14 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
         // The same source text is compiled twice, once with the vertex entry point and once with
         // pixelShaderEntryPoint.
         string source = Views.ShaderSourceLoader.Load(ResourceStringLoader.GetString(535852503));
-        using (CompilationResult byteCode1 = ShaderBytecode.Compile(source, ResourceStringLoader.GetString(535852432), ResourceStringLoader.GetString(535852441), new ShaderFlags(), new EffectFlags(), ResourceStringLoader.GetString(535852426)))
+        using (CompilationResult vertexByteCode = ShaderBytecode.Compile(source, ResourceStringLoader.GetString(535852432), ResourceStringLoader.GetString(535852441), new ShaderFlags(), new EffectFlags(), ResourceStringLoader.GetString(535852426)))
         {
-            this.vertexShader = new VertexShader(device, byteCode1, null);
+            this.vertexShader = new VertexShader(device, vertexByteCode, null);
             // Each vertex is read as one 40-byte PositionFrame: a float4 at offset 0, a float3 at
             // 16, a float2 at 28 and a float at 36. The last three elements share one semantic name
             // and are told apart by index 0 to 2. UploadVertices uses sizeof(PositionFrame) as the
             // stride, so PositionFrame must keep exactly this layout.
-            this.inputLayout = new InputLayout(device, ShaderSignature.GetInputSignature(byteCode1), new InputElement[4]
+            this.inputLayout = new InputLayout(device, ShaderSignature.GetInputSignature(vertexByteCode), new InputElement[4]
             {
                 new InputElement(ResourceStringLoader.GetString(535852476), 0, SharpDX.DXGI.Format.R32G32B32A32_Float, 0, 0),
                 new InputElement(ResourceStringLoader.GetString(535852463), 0, SharpDX.DXGI.Format.R32G32B32_Float, 16, 0),
@@ -212,8 +212,8 @@ public sealed class SonarRenderer : RenderSurfaceBase<D3DRenderTarget>
                 new InputElement(ResourceStringLoader.GetString(535852463), 2, SharpDX.DXGI.Format.R32_Float, 36, 0)
             });
         }
-        using (CompilationResult byteCode2 = ShaderBytecode.Compile(source, this.pixelShaderEntryPoint, ResourceStringLoader.GetString(535852382), new ShaderFlags(), new EffectFlags(), ResourceStringLoader.GetString(535852426)))
-            this.pixelShader = new PixelShader(device, byteCode2, null);
+        using (CompilationResult pixelByteCode = ShaderBytecode.Compile(source, this.pixelShaderEntryPoint, ResourceStringLoader.GetString(535852382), new ShaderFlags(), new EffectFlags(), ResourceStringLoader.GetString(535852426)))
+            this.pixelShader = new PixelShader(device, pixelByteCode, null);
         // Direct3D requires constant buffer sizes in multiples of 16 bytes, so TransformConstants
         // and SweepConstants must keep sizes that meet this.
         this.constantBuffer = new Buffer(device, Utilities.SizeOf<TransformConstants>(), ResourceUsage.Default, BindFlags.ConstantBuffer, CpuAccessFlags.None, ResourceOptionFlags.None, 0);
