@@ -231,7 +231,7 @@ public sealed class GeoPlotter : FrameworkElement
         }
         else if (TrackWorkspace.Instance.VisualPlotterMouseMode == MapTool.DropPin && geo != null)
         {
-            GeoPlotterVisualPinDropped?.Invoke(this, new LoadInfo(geo.Value.Y, geo.Value.X));
+            GeoPlotterVisualPinDropped?.Invoke(this, new PinDroppedEventArgs(geo.Value.Y, geo.Value.X));
         }
         else if (TrackWorkspace.Instance.VisualPlotterMouseMode == MapTool.Ruler && geo != null)
         {

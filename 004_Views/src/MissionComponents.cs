@@ -120,7 +120,7 @@ public sealed class WaypointLayer2 : ObservableBase, IMenuItemProvider
     /// Handler for GeoPlotterVisualPinDropped, subscribed in the SidescanLayer constructor; the
     /// sender is ignored and the dropped pin's coordinates open the add-waypoint dialog.
     /// </summary>
-    public void OnMapClicked(object x, LoadInfo y)
+    public void OnMapClicked(object x, PinDroppedEventArgs y)
     {
         AddWaypointAt(y.Latitude, y.Longitude);
     }

@@ -55,7 +55,7 @@ internal sealed class RecentSonarFiles
     this._mru.AddFirst(segment);
 
   }
-  public void Clear2()
+  public void Clear()
   {
     this._mru.Clear();
   }

@@ -81,7 +81,7 @@ public sealed partial class SonarChannelDropTarget : IDropTarget
 
 	/// <summary>
 	/// Uses the first view model the matcher accepts. Without one, the channel is still listed
-	/// through a ChannelSettingsViewModel with its default visibility.
+	/// through a MissingChannelSlot with its default visibility.
 	/// </summary>
 	private void AddChannel(eSonarChannel channel, List<SonarChannelViewModel> channelViewModels, bool visible)
 	{
@@ -93,7 +93,7 @@ public sealed partial class SonarChannelDropTarget : IDropTarget
 			Channels.Add(new ChannelVisibility(matcher.Channel, this, viewModel) { Visible = visible });
 			return;
 		}
-		Channels.Add(new ChannelSettingsViewModel(matcher.Channel, this));
+		Channels.Add(new MissingChannelSlot(matcher.Channel, this));
 	}
 
 	/// <summary>

@@ -112,7 +112,7 @@ internal sealed class SonarTraceCache
   }
 
 
-  public List<System.Windows.Point> GetSmoothedPoints(SonarFileIndexEntry file, DepthSample settings, bool recalc)
+  public List<System.Windows.Point> GetSmoothedPoints(SonarFileIndexEntry file, BottomTraceSettings settings, bool recalc)
   {
     // A cached list is returned as the same instance unless recalc is set, in which case it is
     // dropped and rebuilt.
@@ -132,7 +132,7 @@ internal sealed class SonarTraceCache
 
     // The detector's argument comes from the depth setting: a Depth() of 2.0 gives (int)((2.0 +
     // 0.25) * 5) = 11.
-    BottomDetector2 col = new BottomDetector2((int)((settings.Depth() + 0.25) * 5));
+    StrongestReturnDetector detector = new StrongestReturnDetector((int)((settings.Depth() + 0.25) * 5));
     returned = new List<System.Windows.Point>();
     SonarFileImageLoader loader = this._getSonarLoaderFor(file.channel, file.file_name);
     byte[] data = loader.load_segment_bytes(file);
@@ -145,16 +145,16 @@ internal sealed class SonarTraceCache
         ping_data ping = reader.get_ping(bin);
         if (ping == null) continue;
         else if (ping.channel != file.channel) continue;
-        returned.Add(new System.Windows.Point(ping.time_ms, col.ReadDepth(ping)));
+        returned.Add(new System.Windows.Point(ping.time_ms, detector.ReadDepth(ping)));
       }
     }
 
     returned = this.smoothResults(returned, .5);
 
-    // An Index() of zero or less skips the moving average.
-    if (settings.Index() > 0)
+    // A SmoothingWidth() of zero or less skips the moving average.
+    if (settings.SmoothingWidth() > 0)
     {
-      returned = this.filter(returned, settings.Index());
+      returned = this.filter(returned, settings.SmoothingWidth());
     }
 
     this._monoBathy[file] = returned;

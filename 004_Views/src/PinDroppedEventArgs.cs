@@ -3,9 +3,9 @@
  */
 using System;
 
-public sealed class LoadInfo : EventArgs
+public sealed class PinDroppedEventArgs : EventArgs
 {
-    public LoadInfo(double latitude, double longitude)
+    public PinDroppedEventArgs(double latitude, double longitude)
     {
         Latitude = latitude;
         Longitude = longitude;

@@ -9,11 +9,11 @@ using LorroZo.FileHandling.NativeImporters;
 /// <summary>
 /// Finds the bottom as the strongest smoothed return below one metre.
 /// </summary>
-public sealed class BottomDetector2 : IDepthReader
+public sealed class StrongestReturnDetector : IDepthReader
 {
     private int _windowSize;
 
-    public BottomDetector2(int windowSize)
+    public StrongestReturnDetector(int windowSize)
     {
         _windowSize = windowSize;
     }
