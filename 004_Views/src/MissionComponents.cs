@@ -98,7 +98,7 @@ public sealed class WaypointLayer2 : ObservableBase, IMenuItemProvider
     /// </summary>
     public void AddWaypointAt(double Latitude, double Longitude)
     {
-        var view = new ChromelessHostWindow();
+        var view = new WaypointDialogWindow();
         var vm = new WaypointDialogViewModel(new WaypointViewModel(new Waypoint(null)
         {
             Latitude = Latitude,
@@ -291,7 +291,7 @@ public sealed class WaypointLayer2 : ObservableBase, IMenuItemProvider
     /// </summary>
     private void ShowWaypointManager()
     {
-        var window = new ChannelDialog();
+        var window = new WaypointManagerWindow();
         window.DataContext = new WaypointManagerViewModel(this);
         window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
         window.Owner = Application.Current.MainWindow;

@@ -34,7 +34,7 @@ namespace Views
             public void ShowAbout(object parameter)
             {
                 AssemblyName name = Assembly.GetEntryAssembly().GetName();
-                new ChannelInfoWindow
+                new InfoMessageWindow
                 {
                     DataContext = name.Name + " " + name.Version,
                     WindowStartupLocation = WindowStartupLocation.CenterOwner,

@@ -241,7 +241,7 @@ namespace Views
                 }
                 catch (Exception ex)
                 {
-                    new ChromelessDialogWindow
+                    new ErrorMessageWindow
                     {
                         WindowStartupLocation = WindowStartupLocation.CenterOwner,
                         Owner = Application.Current.MainWindow,
@@ -377,7 +377,7 @@ namespace Views
                     }
                     AddToRecentFiles(filePath, eFileType.WaypointsFile);
                     _waypointsFilePath = filePath;
-                    new ChannelInfoWindow
+                    new InfoMessageWindow
                     {
                         DataContext = string.Format(ResourceStringLoader.GetString(535854823), waypoints.Count, StringResources.LocalizedText101()),
                         WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -387,7 +387,7 @@ namespace Views
             }
             catch (Exception ex)
             {
-                new ChromelessDialogWindow
+                new ErrorMessageWindow
                 {
                     WindowStartupLocation = WindowStartupLocation.CenterOwner,
                     Owner = Application.Current.MainWindow,
@@ -713,7 +713,7 @@ namespace Views
                 }
                 catch (Exception ex)
                 {
-                    new ChromelessDialogWindow
+                    new ErrorMessageWindow
                     {
                         WindowStartupLocation = WindowStartupLocation.CenterOwner,
                         Owner = Application.Current.MainWindow,
@@ -799,7 +799,7 @@ namespace Views
                     StringResources.SetCulture(LanguageManager.ToCulture(value));
                     // Created after the culture switch, so the window is built under the new
                     // culture; it gets a bare ViewModelBase as its data context.
-                    new ChannelSettingsWindow
+                    new LanguageNoticeWindow
                     {
                         DataContext = new ViewModelBase(),
                         WindowStartupLocation = WindowStartupLocation.CenterOwner,

@@ -3,9 +3,9 @@
  */
 using System.Windows.Controls;
 
-public sealed partial class ContentHostView : UserControl
+public sealed partial class WaypointDialogView : UserControl
 {
-    public ContentHostView()
+    public WaypointDialogView()
     {
         InitializeComponent();
     }

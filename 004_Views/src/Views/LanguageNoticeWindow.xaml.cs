@@ -1,6 +1,6 @@
 /*
- * A chromeless channel settings window; its constructor only loads the XAML, and nothing else is
- * defined.
+ * The notice, shown after the interface language is changed, that the new language shows at the
+ * next start.
  */
 using LorroZo.Models;
 using LorroZo.Core;
@@ -11,9 +11,9 @@ using System.Windows.Threading;
 
 namespace Views
 {
-    public partial class ChannelSettingsWindow : ChromelessWindow
+    public partial class LanguageNoticeWindow : ChromelessWindow
     {
-        public ChannelSettingsWindow()
+        public LanguageNoticeWindow()
         {
             InitializeComponent();
         }

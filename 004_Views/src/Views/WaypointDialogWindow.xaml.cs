@@ -1,13 +1,14 @@
 /*
- * Code-behind that loads the markup of a chromeless window hosting one content view.
+ * The waypoint dialog window, which hosts the waypoint dialog view; it closes when its view model
+ * asks to be closed.
  */
 using DevComponents.WPF.Controls;
 
 namespace Views
 {
-    public sealed partial class ChromelessHostWindow : ChromelessWindow
+    public sealed partial class WaypointDialogWindow : ChromelessWindow
     {
-        public ChromelessHostWindow()
+        public WaypointDialogWindow()
         {
             InitializeComponent();
             DataContextChanged += (sender, e) =>

@@ -1,5 +1,5 @@
 /*
- * A chromeless dialog window whose constructor only loads its XAML markup.
+ * The waypoint manager window; it closes when its view model asks to be closed.
  */
 using LorroZo.Core;
 using DevComponents.WPF.Controls;
@@ -9,9 +9,9 @@ using System.Windows.Threading;
 
 namespace Views
 {
-    public partial class ChannelDialog : ChromelessWindow
+    public partial class WaypointManagerWindow : ChromelessWindow
     {
-        public ChannelDialog()
+        public WaypointManagerWindow()
         {
             InitializeComponent();
             DataContextChanged += (sender, e) =>
