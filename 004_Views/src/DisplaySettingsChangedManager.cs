@@ -20,12 +20,12 @@ internal sealed class DisplaySettingsChangedManager : WeakEventManager
     /// </summary>
     private static DisplaySettingsChangedManager GetManager()
     {
-        Type typeFromHandle = typeof(DisplaySettingsChangedManager);
-        DisplaySettingsChangedManager manager = (DisplaySettingsChangedManager)WeakEventManager.GetCurrentManager(typeFromHandle);
+        Type managerType = typeof(DisplaySettingsChangedManager);
+        DisplaySettingsChangedManager manager = (DisplaySettingsChangedManager)WeakEventManager.GetCurrentManager(managerType);
         if (manager == null)
         {
             manager = new DisplaySettingsChangedManager();
-            WeakEventManager.SetCurrentManager(typeFromHandle, manager);
+            WeakEventManager.SetCurrentManager(managerType, manager);
         }
         return manager;
     }

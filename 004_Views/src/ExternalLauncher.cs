@@ -22,14 +22,14 @@ internal sealed class ExternalLauncher {
     
     public static bool LaunchInstaller() {
         System.Diagnostics.Process process;
-        string text1 = (AppDomain.CurrentDomain.BaseDirectory 
+        string helperPath = (AppDomain.CurrentDomain.BaseDirectory 
                     + ResourceStringLoader.GetString(535841462));
         // A missing file returns false before any process or dialog is created.
-        if ((System.IO.File.Exists(text1) == false)) {
+        if ((System.IO.File.Exists(helperPath) == false)) {
             return false;
         }
         System.Diagnostics.ProcessStartInfo processStartInfo = new System.Diagnostics.ProcessStartInfo();
-        processStartInfo.FileName = text1;
+        processStartInfo.FileName = helperPath;
         processStartInfo.Arguments = ResourceStringLoader.GetString(535841449);
         processStartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
         process = new System.Diagnostics.Process();
@@ -38,10 +38,10 @@ internal sealed class ExternalLauncher {
         process.WaitForExit();
         // The exit code is read as unsigned, so the second accepted value matches a negative
         // signed exit code.
-        uint num1 = ((uint)(process.ExitCode));
+        uint exitCode = ((uint)(process.ExitCode));
         process.Dispose();
-        if ((num1 == 0) 
-                    || (num1 == 3758096417)) {
+        if ((exitCode == 0) 
+                    || (exitCode == 3758096417)) {
             if ((ShowStartupDialog() == true)) {
                 StartFollowUp();
                 return true;
@@ -60,10 +60,10 @@ internal sealed class ExternalLauncher {
 
     private static void StartFollowUp() {
         System.Diagnostics.Process process;
-        string text1 = (AppDomain.CurrentDomain.BaseDirectory 
+        string helperPath = (AppDomain.CurrentDomain.BaseDirectory 
                     + ResourceStringLoader.GetString(535841462));
         System.Diagnostics.ProcessStartInfo processStartInfo = new System.Diagnostics.ProcessStartInfo();
-        processStartInfo.FileName = text1;
+        processStartInfo.FileName = helperPath;
         processStartInfo.Arguments = ResourceStringLoader.GetString(535841350);
         processStartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
         process = new System.Diagnostics.Process();

@@ -65,17 +65,17 @@ internal sealed class SlidingHoverController
 
 	private void OnPollTick(object sender, EventArgs e)
 	{
-		bool flag = false;
+		bool cursorInside = false;
 		try
 		{
-			// The bounds were captured on entry. If this throws, flag stays false and only
+			// The bounds were captured on entry. If this throws, cursorInside stays false and only
 			// IsMouseOver can keep the panel open.
-			flag = controlBounds.Contains(GetMousePosition());
+			cursorInside = controlBounds.Contains(GetMousePosition());
 		}
 		catch (Exception)
 		{
 		}
-		if (flag || slidingControl.IsMouseOver)
+		if (cursorInside || slidingControl.IsMouseOver)
 		{
 			if (closeTimer != null)
 			{

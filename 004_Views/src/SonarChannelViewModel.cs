@@ -54,7 +54,7 @@ public class SonarChannelViewModel : INotifyPropertyChanged
     /// </summary>
     public SonarPlotBase Visual { get; private set; }
 
-    public void AddHandler(SonarPlotBase plot)
+    public void AttachVisual(SonarPlotBase plot)
     {
         Visual = plot;
     }

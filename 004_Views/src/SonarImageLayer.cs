@@ -42,7 +42,7 @@ internal sealed class SonarImageLayer : SonarRenderBase
     protected override void BuildGeometry()
     {
         var lowerTime = (int)Math.Round(sonarWindow.SonarViewerViewModel.Position - sonarWindow.Width_ms);
-        var uppperTime = (int)Math.Round(sonarWindow.SonarViewerViewModel.Position);
+        var upperTime = (int)Math.Round(sonarWindow.SonarViewerViewModel.Position);
 
         List<SonarPingBlock> blockList = new List<SonarPingBlock>();
         int index;
@@ -50,7 +50,7 @@ internal sealed class SonarImageLayer : SonarRenderBase
             {
                 // Every entry that overlaps the window is drawn, the one under way at the position
                 // included.
-                return x.end_time >= lowerTime && x.time_offset_ms <= uppperTime;
+                return x.end_time >= lowerTime && x.time_offset_ms <= upperTime;
             }))
         {
             int blockIndex = 0;
@@ -63,10 +63,10 @@ internal sealed class SonarImageLayer : SonarRenderBase
             float depth_ratio = (float)Math.Abs(entry.lower_limit);
             for (index = 0; index < entry.ping_times.Count; index++)
             {
-                var time = entry.ping_times[index].Item1;
-                var time2 = entry.ping_times[index].Item2;
+                var pingIndex = entry.ping_times[index].Item1;
+                var pingTime = entry.ping_times[index].Item2;
 
-                var pings = entry.num_pings;
+                var nextPingIndex = entry.num_pings;
                 var nextPingStart = entry.end_time;
                 // Each segment ends where the next one starts; the last runs to end_time and
                 // num_pings. Example: ping_times (0,1000),(40,1800), num_pings 100, end_time 2500
@@ -74,27 +74,27 @@ internal sealed class SonarImageLayer : SonarRenderBase
                 // times pingTextureScale.
                 if (index < (entry.ping_times.Count - 1))
                 {
-                    pings = entry.ping_times[index + 1].Item1;
+                    nextPingIndex = entry.ping_times[index + 1].Item1;
                     nextPingStart = entry.ping_times[index + 1].Item2;
                 }
 
                 // Times are divided by 1000 for the x values stored with the frames and the block.
-                float leftTopXPos = time2 / 1000f;
+                float leftTopXPos = pingTime / 1000f;
                 float nextPingStartPos = nextPingStart / 1000f;
-                float leftTopTexture = ((float)time / entry.num_pings) * pingTextureScale;
-                float rightBottomTexture = ((float)pings / entry.num_pings) * pingTextureScale;
+                float leftTopTexture = ((float)pingIndex / entry.num_pings) * pingTextureScale;
+                float rightBottomTexture = ((float)nextPingIndex / entry.num_pings) * pingTextureScale;
 
                 // Top corners take 0 and bottom corners bottomTexture in the same texture slot,
                 // while left corners take leftTopTexture and right corners rightBottomTexture.
                 blockList.Add(new SonarPingBlock(blockIndex, leftTopXPos, ePortStarboard.Port,
                     // Left top
-                    new PositionFrame(PositionToWorld(time2), PositionToWorld(entry.upper_limit), 0f, 0f, leftTopTexture, blockIndex, leftTopXPos, (float)entry.upper_limit, depth_ratio),
+                    new PositionFrame(PositionToWorld(pingTime), PositionToWorld(entry.upper_limit), 0f, 0f, leftTopTexture, blockIndex, leftTopXPos, (float)entry.upper_limit, depth_ratio),
                     // Right top
                     new PositionFrame(PositionToWorld(nextPingStart), PositionToWorld(entry.upper_limit), 0f, 0f, rightBottomTexture, blockIndex, nextPingStartPos, (float)entry.upper_limit, depth_ratio),
                     // Right bottom
                     new PositionFrame(PositionToWorld(nextPingStart), PositionToWorld(entry.lower_limit), 0f, bottomTexture, rightBottomTexture, blockIndex, nextPingStartPos, (float)entry.upper_limit, depth_ratio),
                     // Left bottom
-                    new PositionFrame(PositionToWorld(time2), PositionToWorld(entry.lower_limit), 0f, bottomTexture, leftTopTexture, blockIndex, leftTopXPos, (float)entry.upper_limit, depth_ratio)));
+                    new PositionFrame(PositionToWorld(pingTime), PositionToWorld(entry.lower_limit), 0f, bottomTexture, leftTopTexture, blockIndex, leftTopXPos, (float)entry.upper_limit, depth_ratio)));
             }
         }
 

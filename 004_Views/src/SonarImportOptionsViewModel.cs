@@ -16,16 +16,16 @@ public sealed class SonarImportOptionsViewModel : ObservableBase
 
 	public LorroZo.Models.Sonar.sonar_log_import_options Model => importOptions;
 
-	public SonarImportOptionsViewModel(Views.TrackWorkspace x)
+	public SonarImportOptionsViewModel(Views.TrackWorkspace workspace)
 	{
 		importOptions = AppSettings.ImportOptions;
-		workspace = x;
+		this.workspace = workspace;
 		// Directions follow the sign of the stored offsets, with zero counting as Fore and
 		// Starboard. Because these assignments go through the setters, the offsets are rewritten
 		// unchanged and the options are saved.
 		TransducerForwardAft = ((importOptions.TransducerForeAftCM < 0f) ? LorroZo.Models.eForwardAft.Aft : LorroZo.Models.eForwardAft.Forward);
 		TransducerPortStarboard = ((importOptions.TransducerPortStarboardCM < 0f) ? LorroZo.Models.ePortStarboard.Port : LorroZo.Models.ePortStarboard.Starboard);
-		x.PropertyChanged += OnWorkspacePropertyChanged;
+		workspace.PropertyChanged += OnWorkspacePropertyChanged;
 	}
 
 	private void OnWorkspacePropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)

@@ -68,7 +68,7 @@ public abstract partial class SonarPlotBase
 	/// TrackWorkspace.Instance singleton holds this listener weakly rather than the control
 	/// strongly.
 	/// </summary>
-	private readonly WeakEventForwarder<PropertyChangedEventArgs> _weakInpcListener;
+	private readonly WeakEventForwarder<PropertyChangedEventArgs> _workspaceListener;
 	private readonly WeakEventForwarder<EventArgs> _weakSettingsListener;
 	private DoubleTapDetector _doubleTap;
 	private TouchHoldGesture _touchHold;
@@ -85,7 +85,7 @@ public abstract partial class SonarPlotBase
 	/// Selection layer shown during a Zoom-mode drag; it is created together with _beginDrag, its
 	/// fixed corner in data coordinates.
 	/// </summary>
-	private SelectionRectangle _MeasurementLayer;
+	private SelectionRectangle _zoomSelection;
 	private Point? _beginDrag;
 
 	/// <summary>
@@ -96,12 +96,12 @@ public abstract partial class SonarPlotBase
 	/// Wheel zoom factor per notch: scrolling down multiplies the visible width and height by 1.2,
 	/// scrolling up multiplies them by 1/1.2 ≈ 0.833.
 	/// </summary>
-	private double _lastScale = 1.2;
+	private double _wheelZoomFactor = 1.2;
 
 	public SonarPlotBase()
 	{
 		visualChildren = new VisualCollection(this);
-		DataContextChanged += OnSourcePropertyChanged;
+		DataContextChanged += OnDataContextChanged;
 		GetLayers().CollectionChanged += OnLayersChanged;
 		MouseMove += HandleMouseMove;
 		MouseLeftButtonDown += HandleLeftButtonDown;
@@ -115,20 +115,20 @@ public abstract partial class SonarPlotBase
 		// The plot takes the keyboard focus, so that HandleKeyboard receives keys.
 		Focusable = true;
 		KeyDown += HandleKeyboard;
-		_weakInpcListener = new WeakEventForwarder<PropertyChangedEventArgs>(OnDevicePropertyChanged);
-		PropertyChangedEventManager.AddListener(TrackWorkspace.Instance, _weakInpcListener, string.Empty);
+		_workspaceListener = new WeakEventForwarder<PropertyChangedEventArgs>(OnWorkspacePropertyChanged);
+		PropertyChangedEventManager.AddListener(TrackWorkspace.Instance, _workspaceListener, string.Empty);
 		// Without this, WPF raises none of the Manipulation events wired below.
 		IsManipulationEnabled = true;
 		_touchHold = new TouchHoldGesture(this);
-		_touchHold.AddHoldHandler(SonarViewer_BrowseHoldEvent);
-		TouchDown += SonarViewer_TouchDown;
+		_touchHold.AddHoldHandler(OnTouchHold);
+		TouchDown += OnTouchDown;
 		ManipulationStarting += OnManipulationStarting;
 		ManipulationDelta += HandleManipulationDelta;
 		ManipulationInertiaStarting += OnManipulationInertiaStarting;
 		ManipulationCompleted += OnManipulationCompleted;
 		_doubleTap = new DoubleTapDetector(this);
 		_doubleTap.AddTappedHandler(HandleAutoFit);
-		_weakSettingsListener = new WeakEventForwarder<EventArgs>(OnAssetTriggerClick);
+		_weakSettingsListener = new WeakEventForwarder<EventArgs>(OnDisplaySettingsChanged);
 		DisplaySettingsChangedManager.AddListener(_weakSettingsListener);
 	}
 
@@ -267,24 +267,24 @@ public abstract partial class SonarPlotBase
 			ZoomAt(smallZoomSize, new Point(GetTimeAxis().Position - GetViewModel().Width_ms / 2, GetViewModel().UpperLimit + GetViewModel().Height / 2));
 		}
 		verticalStep = horizontalStep = 0;
-		// Pan distance is dayStep multiples of TimePerPixel(Width_ms) horizontally and of
+		// Pan distance is panStep multiples of TimePerPixel(Width_ms) horizontally and of
 		// HeightToValue(Height) vertically; Up and Left give negative steps.
-		var dayStep = 15 * stepSize;
+		var panStep = 15 * stepSize;
 		if (e.KeyboardDevice.IsKeyDown(Key.Left))
 		{
-			horizontalStep = TimePerPixel(GetViewModel().Width_ms) * -dayStep;
+			horizontalStep = TimePerPixel(GetViewModel().Width_ms) * -panStep;
 		}
 		else if (e.KeyboardDevice.IsKeyDown(Key.Right))
 		{
-			horizontalStep = TimePerPixel(GetViewModel().Width_ms) * dayStep;
+			horizontalStep = TimePerPixel(GetViewModel().Width_ms) * panStep;
 		}
 		if (e.KeyboardDevice.IsKeyDown(Key.Up))
 		{
-			verticalStep = HeightToValue(GetViewModel().Height) * -dayStep;
+			verticalStep = HeightToValue(GetViewModel().Height) * -panStep;
 		}
 		else if (e.KeyboardDevice.IsKeyDown(Key.Down))
 		{
-			verticalStep = HeightToValue(GetViewModel().Height) * dayStep;
+			verticalStep = HeightToValue(GetViewModel().Height) * panStep;
 		}
 
 		// Runs for every key, even one that changed nothing, and every key is marked handled, so
@@ -307,7 +307,7 @@ public abstract partial class SonarPlotBase
 		GetViewModel().AutoFit = true;
 	}
 
-	private void OnAssetTriggerClick(object sender, EventArgs e)
+	private void OnDisplaySettingsChanged(object sender, EventArgs e)
 	{
 		InvalidateVisual();
 	}
@@ -362,12 +362,12 @@ public abstract partial class SonarPlotBase
 		// To pan around the screen, use the cursor delta to move the plot.
 		if (e.DeltaManipulation.Translation.Length != 0)
 		{
-			double delta_days = e.DeltaManipulation.Translation.X * (GetViewModel().Width_ms / RenderSize.Width);
+			double delta_ms = e.DeltaManipulation.Translation.X * (GetViewModel().Width_ms / RenderSize.Width);
 			double delta_height = e.DeltaManipulation.Translation.Y * (GetViewModel().Height / RenderSize.Height);
 
 			GetViewModel().VerticalPosition -= delta_height;
 
-			GetTimeAxis().Position -= delta_days;
+			GetTimeAxis().Position -= delta_ms;
 		}
 
 		e.Handled = true;
@@ -393,7 +393,7 @@ public abstract partial class SonarPlotBase
 	/// layer and then the axis; the axis is added later, so it sits higher in the child order and
 	/// is drawn on top.
 	/// </summary>
-	private void OnSourcePropertyChanged(object sender, DependencyPropertyChangedEventArgs e)
+	private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
 	{
 		// Update the view model if the data context has changed
 		if (GetViewModel() != null)
@@ -412,7 +412,7 @@ public abstract partial class SonarPlotBase
 		SetTimeAxis(GetViewModel().SonarViewerViewModel);
 		UpdateCursor();
 
-		GetViewModel().AddHandler(this);
+		GetViewModel().AttachVisual(this);
 		GetViewModel().RenderSize = RenderSize;
 
 		GetViewModel().PropertyChanged += HandleViewModelChanged;
@@ -447,7 +447,7 @@ public abstract partial class SonarPlotBase
 	/// Registered for all workspace properties (empty name), but only "CurrentLog_Changed"
 	/// refreshes the cursor.
 	/// </summary>
-	private void OnDevicePropertyChanged(object sender, PropertyChangedEventArgs e)
+	private void OnWorkspacePropertyChanged(object sender, PropertyChangedEventArgs e)
 	{
 		// Update the cursor when the mouse mode has changed.
 		if (e.PropertyName == "CurrentLog_Changed")
@@ -633,10 +633,10 @@ public abstract partial class SonarPlotBase
 	protected void ZoomToRect(Rect area)
 	{
 		// Capture the values in case we are going to do an animation.
-		var oldSmallest = GetViewModel().UpperLimit;
+		var oldUpperLimit = GetViewModel().UpperLimit;
 		// Old values are saved before the view model is changed, because the view model's change
 		// events update the dependency properties synchronously.
-		var oldLargest = GetViewModel().LowerLimit;
+		var oldLowerLimit = GetViewModel().LowerLimit;
 		var oldLeft = Position;
 		var oldHorizontalScale = GetViewModel().HorizontalScale;
 
@@ -663,11 +663,11 @@ public abstract partial class SonarPlotBase
 		// Each changed property is animated from its old value over 350 ms. FillBehavior.Stop
 		// drops the animation at the end, so the property falls back to the base value already set
 		// through the view model.
-		if (oldLargest != LowerLimit)
+		if (oldLowerLimit != LowerLimit)
 		{
 			var animation = new DoubleAnimation
 			{
-				From = oldLargest,
+				From = oldLowerLimit,
 				To = LowerLimit,
 				Duration = TimeSpan.FromMilliseconds(350),
 				FillBehavior = FillBehavior.Stop
@@ -676,11 +676,11 @@ public abstract partial class SonarPlotBase
 			BeginAnimation(LowerLimitProperty, animation, HandoffBehavior.SnapshotAndReplace);
 		}
 
-		if (oldSmallest != UpperLimit)
+		if (oldUpperLimit != UpperLimit)
 		{
 			var animation = new DoubleAnimation
 			{
-				From = oldSmallest,
+				From = oldUpperLimit,
 				To = UpperLimit,
 				Duration = TimeSpan.FromMilliseconds(350),
 				FillBehavior = FillBehavior.Stop
@@ -721,24 +721,24 @@ public abstract partial class SonarPlotBase
 	/// The factor determines how much the horizontal scale is increased. 
 	/// The vertical scale and time interval horizontal scale are increased accordingly.
 	/// </summary>
-	/// <param name="scal">The increase factor: 1 means no increase, smaller than 1 zooms in, bigger than 1 zooms out.</param>
+	/// <param name="scale">The increase factor: 1 means no increase, smaller than 1 zooms in, bigger than 1 zooms out.</param>
 	/// <param name="center">For zooming in and out in a non-centered way; the Data point that should be centered after the operation.</param>
-	protected virtual void ZoomAt(double scal, Point center)
+	protected virtual void ZoomAt(double scale, Point center)
 	{
 		// AutoFit is turned off first so manual zooming is not undone. Widths and heights are
 		// scaled about the centre's relative offset. For example, Width_ms = 1000, Position =
-		// 5000, center.X = 4500 and scal = 0.8 give addedWidth = -200 and origRatio = -0.5. The
+		// 5000, center.X = 4500 and scale = 0.8 give addedWidth = -200 and origRatio = -0.5. The
 		// new X is then 4900 with width 800, so 4500 stays half a span from the new X. Vertically,
 		// Height 20, UpperLimit 10 and center.Y 20 give Y = 12 and height 16, keeping 20 in the
 		// middle.
 		GetViewModel().AutoFit = false;
-		var addedWidth = GetViewModel().Width_ms * scal - GetViewModel().Width_ms;
+		var addedWidth = GetViewModel().Width_ms * scale - GetViewModel().Width_ms;
 		var origRatio = (center.X - Position) / GetViewModel().Width_ms;
-		var addedHeight = GetViewModel().Height * scal - GetViewModel().Height;
+		var addedHeight = GetViewModel().Height * scale - GetViewModel().Height;
 
 		double max, min;
 		// Only the width of RenderSize is used, to turn the proposed span into a horizontal scale.
-		var listHeight = RenderSize;
+		var renderSize = RenderSize;
 		var heightRatio = (center.Y - GetViewModel().UpperLimit) / GetViewModel().Height;
 		// Calculate preferred zoom region
 		var zoom = new Rect
@@ -756,16 +756,16 @@ public abstract partial class SonarPlotBase
 		GetViewModel().GetScaledBoundaries(out max, out min);
 
 		// Calculate the horizontal scale we would have with the preferred zoom region
-		double check = zoom.Width / listHeight.Width;
+		double proposedScale = zoom.Width / renderSize.Width;
 
 		// Compare with minimum and maximum allowed horizontal scales
-		if (check >= SonarChannelViewModel.MinimumHorizontalScale && check <= SonarChannelViewModel.MaximumHorizontalScale)
+		if (proposedScale >= SonarChannelViewModel.MinimumHorizontalScale && proposedScale <= SonarChannelViewModel.MaximumHorizontalScale)
 		{
 			// Zooming is allowed
 			GetTimeAxis().Position = zoom.Left;
 			// When the proposed scale falls outside the allowed range, the horizontal view is left
 			// unchanged, but the vertical checks below still run.
-			GetViewModel().HorizontalScale = zoom.Width / listHeight.Width;
+			GetViewModel().HorizontalScale = zoom.Width / renderSize.Width;
 		}
 
 		// Check if zooming vertically is needed 
@@ -795,11 +795,11 @@ public abstract partial class SonarPlotBase
 
 	private void OnMouseWheel(object sender, MouseWheelEventArgs e)
 	{
-		// Negative Delta (wheel toward the user) zooms out by _lastScale; positive Delta zooms in,
+		// Negative Delta (wheel toward the user) zooms out by _wheelZoomFactor; positive Delta zooms in,
 		// both around the data point under the pointer.
-		var zoomPercent = e.Delta < 0 ? _lastScale : 1 / _lastScale;
-		var m = new Point(PointToTime(e.GetPosition(this)), PointToValue(e.GetPosition(this)));
-		ZoomAt(zoomPercent, m);
+		var zoomFactor = e.Delta < 0 ? _wheelZoomFactor : 1 / _wheelZoomFactor;
+		var center = new Point(PointToTime(e.GetPosition(this)), PointToValue(e.GetPosition(this)));
+		ZoomAt(zoomFactor, center);
 	}
 
 	/// <summary>
@@ -816,12 +816,12 @@ public abstract partial class SonarPlotBase
 
 		var position = new Point(PointToTime(e.GetPosition(this)), PointToValue(e.GetPosition(this)));
 
-		if (_MeasurementLayer != null && GetLayers().Contains(_MeasurementLayer))
+		if (_zoomSelection != null && GetLayers().Contains(_zoomSelection))
 		{
 			// The selection goes at release. A zoom happens only if the drag moved on both axes.
 			// The two corners are ordered and clamped: time to the time axis range, the top to at
 			// least MinUpperLimit and the bottom to at most MaxLowerLimit.
-			GetLayers().Remove(_MeasurementLayer);
+			GetLayers().Remove(_zoomSelection);
 			if (position.X != _beginDrag.Value.X && position.Y != _beginDrag.Value.Y)
 			{
 				GetViewModel().AutoFit = false;
@@ -833,7 +833,7 @@ public abstract partial class SonarPlotBase
 			}
 		}
 
-		_MeasurementLayer = null;
+		_zoomSelection = null;
 		_beginDrag = null;
 		Mouse.OverrideCursor = null;
 	}
@@ -873,7 +873,7 @@ public abstract partial class SonarPlotBase
 	/// <summary>
 	/// Closes a possibly open context menu when the screen is touched.
 	/// </summary>
-	private void SonarViewer_TouchDown(object sender, TouchEventArgs e)
+	private void OnTouchDown(object sender, TouchEventArgs e)
 	{
 		// Any touch closes an open menu, so a new touch-hold starts with a fresh one.
 		if (ContextMenu != null)
@@ -883,13 +883,13 @@ public abstract partial class SonarPlotBase
 	/// <summary>
 	/// Creates and opens the context menu when the screen is touched and held.
 	/// </summary>
-	private void SonarViewer_BrowseHoldEvent(object sender, EventArgs e)
+	private void OnTouchHold(object sender, EventArgs e)
 	{
-		var eTouch = e as TouchEventArgs;
-		if (eTouch != null)
+		var touch = e as TouchEventArgs;
+		if (touch != null)
 		{
 			// A touch-hold builds the menu for the touched position and opens it explicitly.
-			MakeContextMenu(WorldCoordinatesAt(eTouch.GetTouchPoint(this).Position));
+			MakeContextMenu(WorldCoordinatesAt(touch.GetTouchPoint(this).Position));
 			ContextMenu.IsOpen = true;
 		}
 	}
@@ -983,11 +983,11 @@ public abstract partial class SonarPlotBase
 				GetTimeAxis().PausePlaybackForScroll();
 				// A selection left from an earlier drag is removed before the new one starts at
 				// the pressed data point.
-				if (_MeasurementLayer != null && GetLayers().Contains(_MeasurementLayer))
-					GetLayers().Remove(_MeasurementLayer);
+				if (_zoomSelection != null && GetLayers().Contains(_zoomSelection))
+					GetLayers().Remove(_zoomSelection);
 				_beginDrag = new Point(PointToTime(e.GetPosition(this)), PointToValue(e.GetPosition(this)));
-				_MeasurementLayer = new SelectionRectangle(this, _beginDrag.Value);
-				GetLayers().Add(_MeasurementLayer);
+				_zoomSelection = new SelectionRectangle(this, _beginDrag.Value);
+				GetLayers().Add(_zoomSelection);
 				break;
 		}
 	}
@@ -1002,8 +1002,8 @@ public abstract partial class SonarPlotBase
 		{
 			// Whenever a time axis is set, every mouse move reports the geographic coordinate
 			// under the pointer to the workspace.
-			var mPos = WorldCoordinatesAt(e.GetPosition(this));
-			TrackWorkspace.Instance.SetMouseGpsCoordinate(mPos);
+			var mouseCoordinate = WorldCoordinatesAt(e.GetPosition(this));
+			TrackWorkspace.Instance.SetMouseGpsCoordinate(mouseCoordinate);
 		}
 		// Panning
 		if (this == Mouse.Captured)
@@ -1030,12 +1030,12 @@ public abstract partial class SonarPlotBase
 			}
 
 			// Zoom around using the left mouse button
-			else if (_beginDrag.HasValue && (_MeasurementLayer != null))
+			else if (_beginDrag.HasValue && (_zoomSelection != null))
 			{
 				// Stretches the selection rectangle to the pointer in data coordinates and redraws
 				// just that layer.
-				_MeasurementLayer.SetEndPoint(new Point(PointToTime(e.GetPosition(this)), PointToValue(e.GetPosition(this))));
-				_MeasurementLayer.Refresh();
+				_zoomSelection.SetEndPoint(new Point(PointToTime(e.GetPosition(this)), PointToValue(e.GetPosition(this))));
+				_zoomSelection.Refresh();
 			}
 		}
 	}

@@ -31,9 +31,9 @@ public sealed class SonarViewModel : ObservableBase
     /// readouts.
     /// </summary>
     private Track m_Track;
-    private readonly WeakEventForwarder<PropertyChangedEventArgs> m_channellistlistener;
+    private readonly WeakEventForwarder<PropertyChangedEventArgs> m_channelListener;
     private readonly WeakEventForwarder<EventArgs> m_displaySettingsListener;
-    private SonarChannelViewModel m_SplashForeground;
+    private SonarChannelViewModel m_FirstVisibleChannel;
     private SidescanLayer m_sidescanLayer;
     private SonarChannelDropTarget m_SonarChannelList;
     private List<SonarChannelViewModel> m_SonarChannelViewModels;
@@ -43,7 +43,7 @@ public sealed class SonarViewModel : ObservableBase
     private bool m_LockHorizontalZoom = true;
     private int m_MaxTime;
     private int m_MinTime;
-    private double m_FakeScrollBarValue;
+    private double m_Position;
     /// <summary>
     /// Rounded time of the last readout refresh, in ms; starting at int.MinValue makes the first
     /// refresh always run, since any real position is more than 1000 away.
@@ -52,21 +52,21 @@ public sealed class SonarViewModel : ObservableBase
     private double m_PlaybackSpeed = 1.0;
     /// <summary>
     /// Playback animation; PausePlayback unhooks its Completed handler, so it must have been
-    /// created by AnimationGo first.
+    /// created by StartPlayback first.
     /// </summary>
-    private DoubleAnimation m_doubleAnimation;
+    private DoubleAnimation m_PlaybackAnimation;
     private SonarPlotBase m_VisualRoot;
     /// <summary>
     /// Pending smooth-scroll animation, or null when no scroll is running; ClearScrollAnimation
     /// uses null as its "nothing to do" test.
     /// </summary>
-    private DoubleAnimation m_AnimationOverride;
+    private DoubleAnimation m_ScrollAnimation;
     private bool m_PlaybackInProgress;
     /// <summary>
     /// Set when a scrollbar drag paused playback, so that ResumePlaybackAfterScroll restarts it
     /// only in that case.
     /// </summary>
-    private bool m_PlaybackInterruptedByAnimation;
+    private bool m_PlaybackInterruptedByScroll;
     private string m_LatitudeString;
     private string m_LongitudeString;
     private string m_DepthString;
@@ -74,16 +74,16 @@ public sealed class SonarViewModel : ObservableBase
     private string m_HeadingString;
     private string m_CourseString;
 
-    public SonarViewModel(Track x, SidescanLayer y)
+    public SonarViewModel(Track track, SidescanLayer sidescanLayer)
     {
-        Track = x;
-        m_sidescanLayer = y;
-        m_channellistlistener = new WeakEventForwarder<PropertyChangedEventArgs>(_SonarViewer_PropertyChanged);
-        SonarChannelViewModel tmp;
+        Track = track;
+        m_sidescanLayer = sidescanLayer;
+        m_channelListener = new WeakEventForwarder<PropertyChangedEventArgs>(OnChannelPropertyChanged);
+        SonarChannelViewModel channelViewModel;
         bool hasScan = false;
         bool hasChirp = false;
 
-        List<SonarChannelViewModel> tmpChannel = new List<SonarChannelViewModel>();
+        List<SonarChannelViewModel> listedChannels = new List<SonarChannelViewModel>();
         // ChirpDownward and ChirpScan are never added on their own; each only sets a flag, and the
         // fused channel is built once both have been seen, in either order.
         foreach (KeyValuePair<eSonarChannel, TrackChannel> pair in Track.TrackChannels)
@@ -99,11 +99,11 @@ public sealed class SonarViewModel : ObservableBase
                         hasScan = true;
                         break;
                     default:
-                        tmp = SonarChannelViewModel.Create(pair.Key, pair.Value, this);
-                        if (tmp != null)
+                        channelViewModel = SonarChannelViewModel.Create(pair.Key, pair.Value, this);
+                        if (channelViewModel != null)
                         {
-                            SonarChannelViewModels.Add(tmp);
-                            tmpChannel.Add(tmp);
+                            SonarChannelViewModels.Add(channelViewModel);
+                            listedChannels.Add(channelViewModel);
                         }
                         break;
                 }
@@ -112,26 +112,26 @@ public sealed class SonarViewModel : ObservableBase
                 // cleared afterwards.
                 if (hasScan && hasChirp)
                 {
-                    var up = Track.TrackChannels[eSonarChannel.ChirpDownward];
-                    var seh2 = new List<SonarFileIndexEntry>();
-                    seh2.AddRange(Track.TrackChannels[eSonarChannel.ChirpScan].SonarFileIndexEntries);
+                    var downward = Track.TrackChannels[eSonarChannel.ChirpDownward];
+                    var fusedEntries = new List<SonarFileIndexEntry>();
+                    fusedEntries.AddRange(Track.TrackChannels[eSonarChannel.ChirpScan].SonarFileIndexEntries);
                     // Downward entries are cloned and moved to a negative range; e.g. lower_limit
                     // 30 becomes upper_limit -30 with lower_limit 0, so they sit beside the scan
                     // entries once the list is sorted.
-                    foreach (SonarFileIndexEntry ab in Track.TrackChannels[eSonarChannel.ChirpDownward].SonarFileIndexEntries)
+                    foreach (SonarFileIndexEntry entry in Track.TrackChannels[eSonarChannel.ChirpDownward].SonarFileIndexEntries)
                     {
-                        SonarFileIndexEntry se = ab.Clone();
-                        se.upper_limit = se.lower_limit * -1;
-                        se.lower_limit = 0;
-                        seh2.Add(se);
+                        SonarFileIndexEntry shifted = entry.Clone();
+                        shifted.upper_limit = shifted.lower_limit * -1;
+                        shifted.lower_limit = 0;
+                        fusedEntries.Add(shifted);
                     }
-                    seh2.Sort();
+                    fusedEntries.Sort();
                     // The fused channel borrows track points, headings, gain and import options
                     // from the downward channel; only the index entries are merged.
-                    var trk = new TrackChannel(up.Track_points, seh2, up.Headings, null, up.auto_gain, up.import_options);
-                    tmp = SonarChannelViewModel.Create(eSonarChannel.SocketChirp, trk, this);
-                    SonarChannelViewModels.Add(tmp);
-                    tmpChannel.Add(tmp);
+                    var fusedChannel = new TrackChannel(downward.Track_points, fusedEntries, downward.Headings, null, downward.auto_gain, downward.import_options);
+                    channelViewModel = SonarChannelViewModel.Create(eSonarChannel.SocketChirp, fusedChannel, this);
+                    SonarChannelViewModels.Add(channelViewModel);
+                    listedChannels.Add(channelViewModel);
                     hasScan = false;
                     hasChirp = false;
                 }
@@ -141,7 +141,7 @@ public sealed class SonarViewModel : ObservableBase
             }
         }
         // The first visible channel at construction, or null when none is visible.
-        m_SplashForeground = SonarChannelViewModels.FirstOrDefault(m => m.Visible);
+        m_FirstVisibleChannel = SonarChannelViewModels.FirstOrDefault(m => m.Visible);
         if (SonarChannelViewModels.Count > 0)
         {
             var ordered = SonarChannelViewModels.OrderBy(m => m.Channel).ToList();
@@ -155,17 +155,17 @@ public sealed class SonarViewModel : ObservableBase
                 MinTime = Math.Min(MinTime, v.MinTimeMS);
             }
         }
-        SonarChannelList = new SonarChannelDropTarget(tmpChannel);
-        foreach (ChannelVisibility v1 in SonarChannelList.Channels)
+        SonarChannelList = new SonarChannelDropTarget(listedChannels);
+        foreach (ChannelVisibility slot in SonarChannelList.Channels)
         {
             // Seeds the displayed collection from each channel's stored visibility, which also
             // subscribes to Width_ms changes for the visible ones.
-            SetChannelDisplayed(v1.Channel, v1.Visible);
+            SetChannelDisplayed(slot.Channel, slot.Visible);
         }
-        SonarChannelList.Channels.ItemChanged += new ItemEventHandler(_SonarViewer_CollectionChanged);
+        SonarChannelList.Channels.ItemChanged += new ItemEventHandler(OnChannelListItemChanged);
         // Refreshes the readouts at the current position; the 1000 ms test passes on this
         // first call because of the int.MinValue start.
-        _SonarViewer_PropertyChanged(false);
+        UpdateReadouts(false);
         m_displaySettingsListener = new WeakEventForwarder<EventArgs>(DisplaySettings_Changed);
         DisplaySettingsChangedManager.AddListener(m_displaySettingsListener);
     }
@@ -250,7 +250,7 @@ public sealed class SonarViewModel : ObservableBase
     /// Reacts only to Visible changes of ChannelVisibility items; other property changes are
     /// ignored.
     /// </summary>
-    private void _SonarViewer_CollectionChanged(object sender, ValueChangedEventArgs e)
+    private void OnChannelListItemChanged(object sender, ValueChangedEventArgs e)
     {
         var item = e.GetValue() as ChannelVisibility;
         if (item != null && e.PropertyName == "Visible")
@@ -264,23 +264,23 @@ public sealed class SonarViewModel : ObservableBase
     /// removing unsubscribes. The first lookup in the displayed list keeps a channel from being
     /// added twice or removed when it is absent.
     /// </summary>
-    public void SetChannelDisplayed(eSonarChannel x, bool y)
+    public void SetChannelDisplayed(eSonarChannel channel, bool displayed)
     {
-        SonarChannelViewModel model = DisplayedChannelViewModels.FirstOrDefault(m => m.Channel == x);
-        if (y && model == null)
+        SonarChannelViewModel model = DisplayedChannelViewModels.FirstOrDefault(m => m.Channel == channel);
+        if (displayed && model == null)
         {
-            model = SonarChannelViewModels.FirstOrDefault(m => m.Channel == x);
+            model = SonarChannelViewModels.FirstOrDefault(m => m.Channel == channel);
             if (model != null)
             {
                 DisplayedChannelViewModels.Add(model);
-                PropertyChangedEventManager.AddListener(model, m_channellistlistener, string.Empty);
+                PropertyChangedEventManager.AddListener(model, m_channelListener, string.Empty);
                 return;
             }
         }
-        else if (!y && model != null)
+        else if (!displayed && model != null)
         {
             DisplayedChannelViewModels.Remove(model);
-            PropertyChangedEventManager.RemoveListener(model, m_channellistlistener, string.Empty);
+            PropertyChangedEventManager.RemoveListener(model, m_channelListener, string.Empty);
         }
     }
 
@@ -288,7 +288,7 @@ public sealed class SonarViewModel : ObservableBase
     /// A shown channel's Width_ms change moves MinTimePosition, so dependents are notified and
     /// Position is pushed up to the new lower bound if needed.
     /// </summary>
-    private void _SonarViewer_PropertyChanged(object sender, PropertyChangedEventArgs args)
+    private void OnChannelPropertyChanged(object sender, PropertyChangedEventArgs args)
     {
         if (args.PropertyName != "Width_ms") return;
         RaisePropertyChanged("Width_ms");
@@ -342,7 +342,7 @@ public sealed class SonarViewModel : ObservableBase
                     vm.HorizontalScale = value;
                 }
             }
-            _SonarViewer_PropertyChanged(false);
+            UpdateReadouts(false);
         }
     }
 
@@ -395,17 +395,17 @@ public sealed class SonarViewModel : ObservableBase
         // whole ms.
         get
         {
-            if (m_FakeScrollBarValue == 0)
-                m_FakeScrollBarValue = (int) MinTimePosition;
-            return m_FakeScrollBarValue;
+            if (m_Position == 0)
+                m_Position = (int) MinTimePosition;
+            return m_Position;
         }
         set
         {
-            if (value == m_FakeScrollBarValue) return;
+            if (value == m_Position) return;
             // Clamps to [MinTimePosition, MaxTimePosition]; e.g. 3000 with bounds 6000 and 66000
             // is stored as 6000.
-            m_FakeScrollBarValue = Math.Max(Math.Min((double) MaxTimePosition, value), (double) MinTimePosition);
-            _SonarViewer_PropertyChanged(false);
+            m_Position = Math.Max(Math.Min((double) MaxTimePosition, value), (double) MinTimePosition);
+            UpdateReadouts(false);
             // Tell the GUI that all properties are changed                
             RaisePropertyChanged("Position");
             RaisePropertyChanged("TimeString");
@@ -413,7 +413,7 @@ public sealed class SonarViewModel : ObservableBase
             if (m_sidescanLayer != null)
             {
                 // The sidescan layer receives the clamped value that is stored.
-                m_sidescanLayer.SetSonarTime(m_FakeScrollBarValue);
+                m_sidescanLayer.SetSonarTime(m_Position);
             }
         }
     }
@@ -447,7 +447,7 @@ public sealed class SonarViewModel : ObservableBase
             // Changing the speed restarts playback from the current position at the new rate, even
             // when it was stopped.
             PausePlayback();
-            AnimationGo();
+            StartPlayback();
             RaisePropertyChanged("PlaybackSpeed");
             RaisePropertyChanged("PlaybackSpeedString");
         }
@@ -481,7 +481,7 @@ public sealed class SonarViewModel : ObservableBase
         return m_VisualRoot;
     }
 
-    private void _doubleAnimation_Completed(object sender, EventArgs e)
+    private void OnPlaybackAnimationCompleted(object sender, EventArgs e)
     {
         m_PlaybackInProgress = false;
         // FillBehavior.Stop returns the animated property to its base value at the end, so the end
@@ -489,24 +489,24 @@ public sealed class SonarViewModel : ObservableBase
         Position = MaxTimePosition;
     }
 
-    private void AnimationGo()
+    private void StartPlayback()
     {
         PausePlayback();
-        m_doubleAnimation = new DoubleAnimation();
-        m_doubleAnimation.From = Position;
-        m_doubleAnimation.To = MaxTimePosition;
+        m_PlaybackAnimation = new DoubleAnimation();
+        m_PlaybackAnimation.From = Position;
+        m_PlaybackAnimation.To = MaxTimePosition;
         // Duration is the remaining span divided by the speed; e.g. Position 6000, MaxTimePosition
         // 66000 and speed 2 give 30000 ms.
-        double val = (int) (MaxTimePosition - Position);
-        m_doubleAnimation.Duration = TimeSpan.FromMilliseconds(val/PlaybackSpeed);
-        m_doubleAnimation.FillBehavior = FillBehavior.Stop;
-        SonarPlotBase vr = GetVisualRoot();
-        if (vr != null)
+        double remaining = (int) (MaxTimePosition - Position);
+        m_PlaybackAnimation.Duration = TimeSpan.FromMilliseconds(remaining/PlaybackSpeed);
+        m_PlaybackAnimation.FillBehavior = FillBehavior.Stop;
+        SonarPlotBase visualRoot = GetVisualRoot();
+        if (visualRoot != null)
         {
             // Removes any current animation on Position before the new one starts.
-            vr.BeginAnimation(SonarPlotBase.PositionProperty, null);
-            m_doubleAnimation.Completed += _doubleAnimation_Completed;
-            vr.BeginAnimation(SonarPlotBase.PositionProperty, m_doubleAnimation, HandoffBehavior.SnapshotAndReplace);
+            visualRoot.BeginAnimation(SonarPlotBase.PositionProperty, null);
+            m_PlaybackAnimation.Completed += OnPlaybackAnimationCompleted;
+            visualRoot.BeginAnimation(SonarPlotBase.PositionProperty, m_PlaybackAnimation, HandoffBehavior.SnapshotAndReplace);
             // Playback counts as running only when a visual was found; without one nothing is
             // animated.
             m_PlaybackInProgress = true;
@@ -515,9 +515,9 @@ public sealed class SonarViewModel : ObservableBase
 
     public void ClearScrollAnimation()
     {
-        if (m_AnimationOverride == null) return;
+        if (m_ScrollAnimation == null) return;
         GetVisualRoot().BeginAnimation(SonarPlotBase.PositionProperty, null);
-        m_AnimationOverride = null;
+        m_ScrollAnimation = null;
     }
 
     /// <summary>
@@ -529,23 +529,23 @@ public sealed class SonarViewModel : ObservableBase
     {
         if (m_PlaybackInProgress)
             return;
-        if (m_AnimationOverride != null)
+        if (m_ScrollAnimation != null)
         {
             GetVisualRoot().BeginAnimation(SonarPlotBase.PositionProperty, null);
-            m_AnimationOverride = null;
+            m_ScrollAnimation = null;
         }
-        m_AnimationOverride = new DoubleAnimation();
-        m_AnimationOverride.From = Position;
-        m_AnimationOverride.To = Math.Min(MaxTimePosition, Math.Max(Width_ms, Position + offset));
-        m_AnimationOverride.Duration = new Duration(TimeSpan.FromMilliseconds(750));
-        m_AnimationOverride.EasingFunction = new CubicEase();
-        m_AnimationOverride.Completed += _AnimationOverride_Completed;
+        m_ScrollAnimation = new DoubleAnimation();
+        m_ScrollAnimation.From = Position;
+        m_ScrollAnimation.To = Math.Min(MaxTimePosition, Math.Max(Width_ms, Position + offset));
+        m_ScrollAnimation.Duration = new Duration(TimeSpan.FromMilliseconds(750));
+        m_ScrollAnimation.EasingFunction = new CubicEase();
+        m_ScrollAnimation.Completed += OnScrollAnimationCompleted;
         // Compose hands off from the current animated value, so repeated scrolls continue
         // smoothly; the 750 ms cubic ease sets the feel.
-        GetVisualRoot().BeginAnimation(SonarPlotBase.PositionProperty, m_AnimationOverride, HandoffBehavior.Compose);
+        GetVisualRoot().BeginAnimation(SonarPlotBase.PositionProperty, m_ScrollAnimation, HandoffBehavior.Compose);
     }
 
-    private void _AnimationOverride_Completed(object sender, EventArgs e)
+    private void OnScrollAnimationCompleted(object sender, EventArgs e)
     {
         ClearScrollAnimation();
     }
@@ -557,12 +557,12 @@ public sealed class SonarViewModel : ObservableBase
         {
             m_PlaybackInProgress = false;
             // Unhooked first so the stopped animation cannot later snap Position to the end.
-            m_doubleAnimation.Completed -= _doubleAnimation_Completed;
+            m_PlaybackAnimation.Completed -= OnPlaybackAnimationCompleted;
             // Reads the current Position before the animation is removed, then writes it back so
             // playback halts where it was rather than at the pre-animation value.
-            double tmp = Position;
+            double position = Position;
             GetVisualRoot().BeginAnimation(SonarPlotBase.PositionProperty, null);
-            Position = tmp;
+            Position = position;
         }
     }
 
@@ -570,14 +570,14 @@ public sealed class SonarViewModel : ObservableBase
     {
         if (!m_PlaybackInProgress) return;
         PausePlayback();
-        m_PlaybackInterruptedByAnimation = true;
+        m_PlaybackInterruptedByScroll = true;
     }
 
     public void ResumePlaybackAfterScroll()
     {
-        if (!m_PlaybackInterruptedByAnimation) return;
-        AnimationGo();
-        m_PlaybackInterruptedByAnimation = false;
+        if (!m_PlaybackInterruptedByScroll) return;
+        StartPlayback();
+        m_PlaybackInterruptedByScroll = false;
     }
 
     public string LatitudeString
@@ -616,11 +616,11 @@ public sealed class SonarViewModel : ObservableBase
         set { m_CourseString = value; }
     }
 
-    private void _SonarViewer_PropertyChanged(bool Update)
+    private void UpdateReadouts(bool force)
     {
         // Refreshes only when forced or when the position has moved more than 1000 ms since the
         // last refresh; e.g. from 10000, a move to 10800 is skipped and a move to 11200 refreshes.
-        if (Update || Math.Abs(Position - m_PreviousPositionRounded) > 1000)
+        if (force || Math.Abs(Position - m_PreviousPositionRounded) > 1000)
         {
             m_PreviousPositionRounded = (int)Math.Round(Position);
             var pos = Track.PrimaryTrack.track_metrics.position_at_time((int)m_PreviousPositionRounded, true);
@@ -648,12 +648,12 @@ public sealed class SonarViewModel : ObservableBase
     {
         // Forces a refresh so the readouts use the new GPS, depth and speed unit settings without
         // waiting for the position to move.
-        _SonarViewer_PropertyChanged(true);
+        UpdateReadouts(true);
     }
 
     private void OnPlay(object parameter)
     {
-        AnimationGo();
+        StartPlayback();
     }
 
     private void OnStop(object parameter)

@@ -1,7 +1,7 @@
 /*
  * Lays out up to four sonar channel displays in a two-column grid. Positions 0 and 2 fill the rows
- * of the left column (TopGrid), and positions 1 and 3 fill the rows of the right column
- * (BottomGrid). When the data context becomes a SonarChannelDropTarget, one ChannelView is built
+ * of the left column (LeftGrid), and positions 1 and 3 fill the rows of the right column
+ * (RightGrid). When the data context becomes a SonarChannelDropTarget, one ChannelView is built
  * per available channel and painted back onto that channel through a VisualBrush. After that,
  * every source or channel-item change rebuilds the layout. A rebuild first collapses all rows,
  * columns and splitters to zero, then opens only what the visible channels occupy.
@@ -29,8 +29,8 @@ namespace Views
         /// Recreated on every reset and added only when both rows of its column hold a visible
         /// channel.
         /// </summary>
-        private GridSplitter topSplitter;
-        private GridSplitter bottomSplitter;
+        private GridSplitter leftSplitter;
+        private GridSplitter rightSplitter;
         /// <summary>
         /// Keyed by channel id; read only through GetChannelViews, which creates it on first use.
         /// </summary>
@@ -70,18 +70,18 @@ namespace Views
         /// </summary>
         private void ResetLayout()
         {
-            TopGrid.Children.Clear();
-            BottomGrid.Children.Clear();
+            LeftGrid.Children.Clear();
+            RightGrid.Children.Clear();
             MainGrid.ColumnDefinitions[0].Width = new GridLength(0);
             MainGrid.ColumnDefinitions[1].Width = new GridLength(0);
-            TopGrid.RowDefinitions[0].Height = new GridLength(0);
-            TopGrid.RowDefinitions[1].Height = new GridLength(0);
-            BottomGrid.RowDefinitions[0].Height = new GridLength(0);
-            BottomGrid.RowDefinitions[1].Height = new GridLength(0);
+            LeftGrid.RowDefinitions[0].Height = new GridLength(0);
+            LeftGrid.RowDefinitions[1].Height = new GridLength(0);
+            RightGrid.RowDefinitions[0].Height = new GridLength(0);
+            RightGrid.RowDefinitions[1].Height = new GridLength(0);
             MiddleSplitter.Visibility = Visibility.Collapsed;
             // With no row set it sits at the bottom of row 0, and CurrentAndNext resizes rows 0
             // and 1 against each other.
-            topSplitter = new GridSplitter
+            leftSplitter = new GridSplitter
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch,
                 ResizeBehavior = GridResizeBehavior.CurrentAndNext,
@@ -89,7 +89,7 @@ namespace Views
                 Height = 15,
                 Background = Brushes.Transparent
             };
-            bottomSplitter = new GridSplitter
+            rightSplitter = new GridSplitter
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch,
                 ResizeBehavior = GridResizeBehavior.CurrentAndNext,
@@ -128,9 +128,9 @@ namespace Views
                     PlaceChannel(channel, position);
             }
             if (IsChannelVisible(0) && IsChannelVisible(2))
-                TopGrid.Children.Add(topSplitter);
+                LeftGrid.Children.Add(leftSplitter);
             if (IsChannelVisible(1) && IsChannelVisible(3))
-                BottomGrid.Children.Add(bottomSplitter);
+                RightGrid.Children.Add(rightSplitter);
             // The middle splitter appears only when each column holds at least one visible
             // channel.
             if (IsChannelVisible(1) || IsChannelVisible(3))
@@ -167,22 +167,22 @@ namespace Views
                 case 0:
                     Grid.SetColumn(view, 0);
                     Grid.SetRow(view, 0);
-                    TopGrid.Children.Add(view);
+                    LeftGrid.Children.Add(view);
                     break;
                 case 1:
                     Grid.SetColumn(view, 0);
                     Grid.SetRow(view, 0);
-                    BottomGrid.Children.Add(view);
+                    RightGrid.Children.Add(view);
                     break;
                 case 2:
                     Grid.SetColumn(view, 0);
                     Grid.SetRow(view, 1);
-                    TopGrid.Children.Add(view);
+                    LeftGrid.Children.Add(view);
                     break;
                 case 3:
                     Grid.SetColumn(view, 0);
                     Grid.SetRow(view, 1);
-                    BottomGrid.Children.Add(view);
+                    RightGrid.Children.Add(view);
                     break;
             }
             // Sizes are set after each placement, so later positions see the widths opened by
@@ -207,7 +207,7 @@ namespace Views
                     if (IsAlone(position) || MainGrid.ColumnDefinitions[0].Width.Value == 0)
                     {
                         var row = position == 0 ? 0 : 1;
-                        TopGrid.RowDefinitions[row].Height = new GridLength(1, GridUnitType.Star);
+                        LeftGrid.RowDefinitions[row].Height = new GridLength(1, GridUnitType.Star);
                         MainGrid.ColumnDefinitions[0].Width = new GridLength(1, GridUnitType.Star);
                         // The other column is opened too if anything there is visible, so both
                         // columns share the width equally.
@@ -215,22 +215,22 @@ namespace Views
                             MainGrid.ColumnDefinitions[1].Width = new GridLength(1, GridUnitType.Star);
                         break;
                     }
-                    TopGrid.RowDefinitions[0].Height = new GridLength(1, GridUnitType.Star);
-                    TopGrid.RowDefinitions[1].Height = new GridLength(1, GridUnitType.Star);
+                    LeftGrid.RowDefinitions[0].Height = new GridLength(1, GridUnitType.Star);
+                    LeftGrid.RowDefinitions[1].Height = new GridLength(1, GridUnitType.Star);
                     break;
                 case 1:
                 case 3:
                     if (IsAlone(position) || MainGrid.ColumnDefinitions[1].Width.Value == 0)
                     {
                         var row = position == 1 ? 0 : 1;
-                        BottomGrid.RowDefinitions[row].Height = new GridLength(1, GridUnitType.Star);
+                        RightGrid.RowDefinitions[row].Height = new GridLength(1, GridUnitType.Star);
                         MainGrid.ColumnDefinitions[1].Width = new GridLength(1, GridUnitType.Star);
                         if (IsChannelVisible(0) || IsChannelVisible(2))
                             MainGrid.ColumnDefinitions[0].Width = new GridLength(1, GridUnitType.Star);
                         break;
                     }
-                    BottomGrid.RowDefinitions[0].Height = new GridLength(1, GridUnitType.Star);
-                    BottomGrid.RowDefinitions[1].Height = new GridLength(1, GridUnitType.Star);
+                    RightGrid.RowDefinitions[0].Height = new GridLength(1, GridUnitType.Star);
+                    RightGrid.RowDefinitions[1].Height = new GridLength(1, GridUnitType.Star);
                     break;
             }
         }

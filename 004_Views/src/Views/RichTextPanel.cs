@@ -19,7 +19,7 @@ namespace Views
         public RichTextPanel()
         {
             InitializeComponent();
-            this.Loaded += new RoutedEventHandler(TutorialVideos_Loaded);
+            this.Loaded += new RoutedEventHandler(OnLoaded);
         }
 
         /// <summary>
@@ -82,14 +82,14 @@ namespace Views
                         // handler per load.
                         if(pos.GetPointerContext(LogicalDirection.Forward) == TextPointerContext.ElementEnd && pos.Parent is Hyperlink)
                         {
-                            (pos.Parent as Hyperlink).RequestNavigate += new RequestNavigateEventHandler(TutorialVideos_Link_Click);
+                            (pos.Parent as Hyperlink).RequestNavigate += new RequestNavigateEventHandler(OnHyperlinkRequestNavigate);
                         }
                     }
                 }
             }
         }
 
-        void TutorialVideos_Loaded(object sender, EventArgs e)
+        void OnLoaded(object sender, EventArgs e)
         {
             // Copies the height limit to the inner rich text box only when one was set.
             if(MaxHeight != 0)
@@ -98,7 +98,7 @@ namespace Views
                 
         }
 
-        void TutorialVideos_Link_Click(object sender, RequestNavigateEventArgs e)
+        void OnHyperlinkRequestNavigate(object sender, RequestNavigateEventArgs e)
         {
             // Hands the link's URI to the shell, which opens it with the default program.
             System.Diagnostics.Process.Start(e.Uri.ToString());
