@@ -116,6 +116,6 @@ internal sealed class SonarImageLayer : SonarRenderBase
     {
         // Range maps with a flip, so min_range goes to +1 and the far end to -1: min 0,
         // limits_range 50, x 10 gives (0.4-1)*-1 = 0.6.
-        return (float)((x - sonarIndex.sonar_index_info.min_range) / (double)sonarIndex.sonar_index_info.limits_range * 2d - 1d) * -1f;
+        return (float)((x - sonarIndex.sonar_index_info.min_range) / sonarIndex.sonar_index_info.limits_range * 2d - 1d) * -1f;
     }
 }

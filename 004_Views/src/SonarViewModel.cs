@@ -396,7 +396,7 @@ public sealed class SonarViewModel : ObservableBase
         get
         {
             if (m_Position == 0)
-                m_Position = (int) MinTimePosition;
+                m_Position = MinTimePosition;
             return m_Position;
         }
         set
@@ -623,11 +623,11 @@ public sealed class SonarViewModel : ObservableBase
         if (force || Math.Abs(Position - m_PreviousPositionRounded) > 1000)
         {
             m_PreviousPositionRounded = (int)Math.Round(Position);
-            var pos = Track.PrimaryTrack.track_metrics.position_at_time((int)m_PreviousPositionRounded, true);
-            var heading = Track.PrimaryTrack.track_metrics.heading_at_time((int)m_PreviousPositionRounded);
-            var course = Track.PrimaryTrack.track_metrics.course_over_ground_at_time((int)m_PreviousPositionRounded);
-            var speed = Track.PrimaryTrack.track_metrics.speed_mps_at_time((int)m_PreviousPositionRounded);
-            var depth = Track.PrimaryTrack.track_metrics.depth_at_time((int)m_PreviousPositionRounded);
+            var pos = Track.PrimaryTrack.track_metrics.position_at_time(m_PreviousPositionRounded, true);
+            var heading = Track.PrimaryTrack.track_metrics.heading_at_time(m_PreviousPositionRounded);
+            var course = Track.PrimaryTrack.track_metrics.course_over_ground_at_time(m_PreviousPositionRounded);
+            var speed = Track.PrimaryTrack.track_metrics.speed_mps_at_time(m_PreviousPositionRounded);
+            var depth = Track.PrimaryTrack.track_metrics.depth_at_time(m_PreviousPositionRounded);
             LatitudeString = GPSCoordinateConverter.double_to_gps_string(GPSCoordinateConverter.eLatitudeLongitude.Latitude, pos.Latitude, TrackWorkspace.Instance.GPSDisplaySetting);
             LongitudeString = GPSCoordinateConverter.double_to_gps_string(GPSCoordinateConverter.eLatitudeLongitude.Longitude, pos.Longitude, TrackWorkspace.Instance.GPSDisplaySetting);
             DepthString = UnitsFormatter.FormatDepth(depth, true, TrackWorkspace.Instance.DepthDisplaySetting);
