@@ -87,8 +87,8 @@ namespace Views
         public static string LocalizedText53 { get { return Lookup(535846636); } }
         public static string LocalizedText54() { return Lookup(535846586); }
         public static string LocalizedText55 { get { return Lookup(535846481); } }
-        public static string LocalizedText56() { return Lookup(535846513); }
-        public static string LocalizedText57() { return Lookup(535846419); }
+        public static string RecentSonarLogsHeader() { return Lookup(535846513); }
+        public static string RecentFoldersHeader() { return Lookup(535846419); }
         public static string LocalizedText58 { get { return Lookup(535846451); } }
         public static string LocalizedText59 { get { return Lookup(535846871); } }
         public static string LocalizedText60 { get { return Lookup(535846907); } }

@@ -270,7 +270,7 @@ namespace Views
                 // reopens the file dialog in that folder.
                 if (_recentFolderList == null)
                 {
-                    _recentFolderList = new RecentFilesMenu(StringResources.LocalizedText57(), AppSettings.GetRecentFolders(), new Action<string>(BrowseSonarFile));
+                    _recentFolderList = new RecentFilesMenu(StringResources.RecentFoldersHeader(), AppSettings.GetRecentFolders(), new Action<string>(BrowseSonarFile));
                 }
                 return _recentFolderList;
             }
@@ -284,7 +284,7 @@ namespace Views
                 // file directly through OpenFile, which also accepts waypoint files.
                 if (_recentSonarLogList == null)
                 {
-                    _recentSonarLogList = new RecentFilesMenu(StringResources.LocalizedText56(), AppSettings.GetRecentSonarLogFiles(), new Action<string>(OpenFile));
+                    _recentSonarLogList = new RecentFilesMenu(StringResources.RecentSonarLogsHeader(), AppSettings.GetRecentSonarLogFiles(), new Action<string>(OpenFile));
                 }
                 return _recentSonarLogList;
             }
