@@ -423,11 +423,11 @@ public abstract partial class SonarPlotBase
 		Position = GetTimeAxis().Position;
 		HorizontalScale = GetViewModel().HorizontalScale;
 
-		// A multichannel view model gets a ThreeChannelPlot layer; any other channel gets a single
+		// A multichannel view model gets a MultichannelDepthLayer; any other channel gets a single
 		// SonarImageLayer.
 		if (GetViewModel().Channel == eSonarChannel.multichannel)
 		{
-			GetLayers().Add(_imageLayer = new ThreeChannelPlot(this, GetViewModel()));
+			GetLayers().Add(_imageLayer = new MultichannelDepthLayer(this, GetViewModel()));
 		}
 		else
 		{

@@ -6,18 +6,18 @@ using System.Windows;
 using System.Windows.Media;
 using LorroZo.Models;
 
-internal sealed class ThreeChannelPlot : LayerVisualBase
+internal sealed class MultichannelDepthLayer : LayerVisualBase
 {
     private static readonly Pen DepthPen;
     private readonly SonarChannelViewModel _channel;
 
-    static ThreeChannelPlot()
+    static MultichannelDepthLayer()
     {
         DepthPen = new Pen(Brushes.Orange, 2);
         DepthPen.Freeze();
     }
 
-    public ThreeChannelPlot(SonarPlotBase plot, SonarChannelViewModel channel)
+    public MultichannelDepthLayer(SonarPlotBase plot, SonarChannelViewModel channel)
         : base(plot)
     {
         _channel = channel;
