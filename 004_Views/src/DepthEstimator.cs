@@ -24,14 +24,14 @@ public sealed class DepthEstimator : IDepthReader {
         int startingIndex = ping.index_for_depth_m((ping.lower_limit / 5d));
         int width = (1 + ping.index_for_depth_m(this.maxDepth));
         for (ix = startingIndex; (ix < ping.ping_bytes.Length); ix++) {
-            int gCnt = 0;
+            int count = 0;
             int sum = 0;
             // Near the end of the data the window is cut short, so fewer values are averaged.
             for (jx = ix; (jx < Math.Min(ping.ping_bytes.Length, (ix + width))); jx++) {
                 sum = (sum + ping.ping_bytes[jx]);
-                gCnt = (gCnt + 1);
+                count = (count + 1);
             }
-            colData[ix] = ((byte)((sum / gCnt)));
+            colData[ix] = ((byte)((sum / count)));
         }
         int bestVal = int.MinValue;
         int bestIndex = -1;

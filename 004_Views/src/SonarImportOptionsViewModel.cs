@@ -48,7 +48,7 @@ public sealed class SonarImportOptionsViewModel : ObservableBase
 
 	/// <summary>
 	/// True only when headings come from the heading log file. Setting false selects
-	/// From_Sonar_XTF, and any other source also reads as false.
+	/// Heading, and any other source also reads as false.
 	/// </summary>
 	public bool UseHeadings
 	{
