@@ -5,14 +5,14 @@ using System;
 
 public sealed class MoveWaypointAction : IUndoAction
 {
-    private readonly WaypointLayer2 _layer;
+    private readonly WaypointCollectionViewModel _layer;
     private readonly WaypointViewModel _waypoint;
     private readonly double _fromLongitude, _fromLatitude, _toLongitude, _toLatitude;
 
     /// <summary>
     /// The waypoint has already moved from (longitude, latitude) to where it is now.
     /// </summary>
-    public MoveWaypointAction(WaypointLayer2 layer, WaypointViewModel waypoint, double longitude, double latitude)
+    public MoveWaypointAction(WaypointCollectionViewModel layer, WaypointViewModel waypoint, double longitude, double latitude)
     {
         _layer = layer;
         _waypoint = waypoint;

@@ -6,10 +6,10 @@ using LorroZo.Models.Waypoints;
 
 public sealed class RemoveWaypointAction : IUndoAction
 {
-    private readonly WaypointLayer2 _layer;
+    private readonly WaypointCollectionViewModel _layer;
     private readonly Waypoint _waypoint;
 
-    public RemoveWaypointAction(WaypointLayer2 layer, Waypoint waypoint)
+    public RemoveWaypointAction(WaypointCollectionViewModel layer, Waypoint waypoint)
     {
         _layer = layer;
         _waypoint = waypoint;

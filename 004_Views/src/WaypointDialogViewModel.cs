@@ -5,9 +5,9 @@ using System.Windows.Input;
 
 public sealed class WaypointDialogViewModel : ViewModelBase
 {
-    private readonly WaypointLayer2 _layer;
+    private readonly WaypointCollectionViewModel _layer;
 
-    public WaypointDialogViewModel(WaypointViewModel waypoint, WaypointLayer2 layer)
+    public WaypointDialogViewModel(WaypointViewModel waypoint, WaypointCollectionViewModel layer)
     {
         Waypoint = waypoint;
         _layer = layer;

@@ -11,53 +11,53 @@ using LorroZo.Models;
 /// </summary>
 internal sealed class WaypointLayer : AssetLayerBase
 {
-    WaypointLayer2 _waypoints;
+    WaypointCollectionViewModel _waypointCollectionViewModel;
 
     /// <summary>
     /// Weak event managers hold their listeners only weakly, so each forwarder is stored in a field
     /// to keep it alive for as long as the layer lives.
     /// </summary>
-    readonly WeakEventForwarder<PropertyChangedEventArgs> weaksubscription;
-    readonly WeakEventForwarder<EventArgs> _wChanged;
-    readonly WeakEventForwarder<NotifyCollectionChangedEventArgs> _wcol;
-    readonly WeakEventForwarder<ValueChangedEventArgs> _wAssetChanged;
+    readonly WeakEventForwarder<PropertyChangedEventArgs> _propertyListener;
+    readonly WeakEventForwarder<EventArgs> _resetListener;
+    readonly WeakEventForwarder<NotifyCollectionChangedEventArgs> _collectionListener;
+    readonly WeakEventForwarder<ValueChangedEventArgs> _itemListener;
 
-    public WaypointLayer(WaypointLayer2 viewModel)
+    public WaypointLayer(WaypointCollectionViewModel viewModel)
     {
-        this.WaypointViewModel = viewModel;
+        this.WaypointCollectionViewModel = viewModel;
 
-        weaksubscription = new WeakEventForwarder<PropertyChangedEventArgs>(onWaypointViewModelPropertyChanged);
-        PropertyChangedEventManager.AddListener(this.WaypointViewModel, weaksubscription, string.Empty);
+        _propertyListener = new WeakEventForwarder<PropertyChangedEventArgs>(onCollectionViewModelPropertyChanged);
+        PropertyChangedEventManager.AddListener(this.WaypointCollectionViewModel, _propertyListener, string.Empty);
 
-        _wChanged = new WeakEventForwarder<EventArgs>(onWaypointsReset);
-        CollectionEventHelper<WaypointViewModel>.AddListener(WaypointViewModel.Waypoints, _wChanged);
+        _resetListener = new WeakEventForwarder<EventArgs>(onWaypointsReset);
+        CollectionEventHelper<WaypointViewModel>.AddListener(WaypointCollectionViewModel.Waypoints, _resetListener);
 
-        _wcol = new WeakEventForwarder<NotifyCollectionChangedEventArgs>(onWaypointViewModelWaypointsChanged);
-        CollectionChangedEventManager.AddListener(WaypointViewModel.Waypoints, _wcol);
+        _collectionListener = new WeakEventForwarder<NotifyCollectionChangedEventArgs>(onWaypointsCollectionChanged);
+        CollectionChangedEventManager.AddListener(WaypointCollectionViewModel.Waypoints, _collectionListener);
 
-        _wAssetChanged = new WeakEventForwarder<ValueChangedEventArgs>(onWaypointViewModelAssetChanged);
-        WeakCollectionEventManager<WaypointViewModel>.AddListener(WaypointViewModel.Waypoints, _wAssetChanged);
+        _itemListener = new WeakEventForwarder<ValueChangedEventArgs>(onWaypointChanged);
+        WeakCollectionEventManager<WaypointViewModel>.AddListener(WaypointCollectionViewModel.Waypoints, _itemListener);
 
         // Visuals for waypoints that already exist are created once, after all subscriptions are
         // in place.
-        onWaypointsChanged();
+        createWaypointVisuals();
     }
 
-    public WaypointLayer2 WaypointViewModel { get => _waypoints; private set => _waypoints = value; }
+    public WaypointCollectionViewModel WaypointCollectionViewModel { get => _waypointCollectionViewModel; private set => _waypointCollectionViewModel = value; }
 
-    void onWaypointsChanged()
+    void createWaypointVisuals()
     {
-        foreach (WaypointViewModel item in WaypointViewModel.Waypoints)
+        foreach (WaypointViewModel item in WaypointCollectionViewModel.Waypoints)
             ChangeCenter(new WaypointVisual(item));
     }
 
     /// <summary>
     /// The extent comes straight from the model, so it is never cached here.
     /// </summary>
-    public override GeographicExtent Extent => WaypointViewModel.Model.Extent;
+    public override GeographicExtent Extent => WaypointCollectionViewModel.Model.Extent;
 
 
-    void onWaypointViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+    void onCollectionViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         // The view model's Extent change is raised again under the same name, so anything bound to
         // the layer's extent refreshes.
@@ -77,7 +77,7 @@ internal sealed class WaypointLayer : AssetLayerBase
         VisualAssets.Clear();
     }
 
-    void onWaypointViewModelWaypointsChanged(object sender, NotifyCollectionChangedEventArgs e)
+    void onWaypointsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
         // Removed waypoints are matched to their visuals by reference to the model.
         if (e.OldItems != null)
@@ -95,7 +95,7 @@ internal sealed class WaypointLayer : AssetLayerBase
                 ChangeCenter(new WaypointVisual(item));
     }
 
-    void onWaypointViewModelAssetChanged(object sender, ValueChangedEventArgs e)
+    void onWaypointChanged(object sender, ValueChangedEventArgs e)
     {
         // The visual is found by comparing each model with the changed item; changes from waypoints
         // without a visual, or with no subscriber, are ignored.

@@ -5,12 +5,12 @@ using System.Windows.Input;
 
 public sealed class WaypointManagerViewModel : ViewModelBase
 {
-    public WaypointManagerViewModel(WaypointLayer2 layer)
+    public WaypointManagerViewModel(WaypointCollectionViewModel layer)
     {
         Layer = layer;
     }
 
-    public WaypointLayer2 Layer { get; }
+    public WaypointCollectionViewModel Layer { get; }
 
     public ObservableList<WaypointViewModel> Waypoints => Layer.Waypoints;
 

@@ -12,7 +12,7 @@ public sealed class WaypointViewModel : INotifyPropertyChanged
 {
     private bool _selected;
 
-    public WaypointViewModel(Waypoint model, WaypointLayer2 layer)
+    public WaypointViewModel(Waypoint model, WaypointCollectionViewModel layer)
     {
         Model = model;
         WaypointCollectionViewModel = layer;
@@ -22,7 +22,7 @@ public sealed class WaypointViewModel : INotifyPropertyChanged
 
     public Waypoint Model { get; }
 
-    public WaypointLayer2 WaypointCollectionViewModel { get; }
+    public WaypointCollectionViewModel WaypointCollectionViewModel { get; }
 
     public string Name
     {

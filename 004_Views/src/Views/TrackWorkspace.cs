@@ -31,7 +31,7 @@ namespace Views
     public sealed partial class TrackWorkspace : ObservableBase
     {
         private bool _trackHasPosition;
-        private WaypointLayer2 _waypointCollectionViewModel;
+        private WaypointCollectionViewModel _waypointCollectionViewModel;
         private static TrackWorkspace _instance;
         private Track _track;
         private SidescanLayer _trackDisplay;
@@ -81,7 +81,7 @@ namespace Views
         private TrackWorkspace()
         {
             ImportOptions = new SonarImportOptionsViewModel(this);
-            WaypointCollectionViewModel = new WaypointLayer2(new WaypointCollection());
+            WaypointCollectionViewModel = new WaypointCollectionViewModel(new WaypointCollection());
         }
 
         public bool TrackHasPosition
@@ -120,7 +120,7 @@ namespace Views
         /// Raises no notification on set; in this class only the constructor assigns it, so
         /// bindings see one layer for the life of the workspace.
         /// </summary>
-        public WaypointLayer2 WaypointCollectionViewModel
+        public WaypointCollectionViewModel WaypointCollectionViewModel
         {
             get { return _waypointCollectionViewModel; }
             private set { _waypointCollectionViewModel = value; }

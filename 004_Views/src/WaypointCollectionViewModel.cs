@@ -23,19 +23,19 @@ using Waypoint = LorroZo.Models.Waypoints.Waypoint;
 /// Exposes one WaypointCollection to the map as bindable wrappers, display options and context-menu
 /// entries.
 /// </summary>
-public sealed class WaypointLayer2 : ObservableBase, IMenuItemProvider
+public sealed class WaypointCollectionViewModel : ObservableBase, IMenuItemProvider
 {
     /// <summary>
     /// Stays null until UndoManager is first read.
     /// </summary>
     private UndoRedoManager _undoManager;
     /// <summary>
-    /// Wraps App_GPS_TimeoutChanged, the handler that re-announces the four display options.
+    /// Wraps OnDisplayOptionsChanged, the handler that re-announces the four display options.
     /// </summary>
-    private readonly WeakEventForwarder<EventArgs> _gpsTimeoutChangedWeakEventManager;
+    private readonly WeakEventForwarder<EventArgs> _displayOptionsListener;
 
     private readonly WeakEventForwarder<PropertyChangedEventArgs>
-        _waypointViewModelPropertyChangedWeakEventManager;
+        _waypointPropertyListener;
 
     private WaypointCollection _model;
     private List<WaypointViewModel> _selectedWaypoints;
@@ -53,13 +53,13 @@ public sealed class WaypointLayer2 : ObservableBase, IMenuItemProvider
     /// filled from the model only here; after that the two stay in step only through this class's
     /// add, remove and clear methods.
     /// </summary>
-    public WaypointLayer2(WaypointCollection m)
+    public WaypointCollectionViewModel(WaypointCollection m)
     {
         Model = m;
         InitialiseWpts();
 
-        _gpsTimeoutChangedWeakEventManager =
-            new WeakEventForwarder<EventArgs>(App_GPS_TimeoutChanged);
+        _displayOptionsListener =
+            new WeakEventForwarder<EventArgs>(OnDisplayOptionsChanged);
     }
 
     /// <summary>
@@ -107,9 +107,9 @@ public sealed class WaypointLayer2 : ObservableBase, IMenuItemProvider
     /// Handler for GeoPlotterVisualPinDropped, subscribed in the SidescanLayer constructor; the
     /// sender is ignored and the dropped pin's coordinates open the add-waypoint dialog.
     /// </summary>
-    public void OnMapClicked(object x, PinDroppedEventArgs y)
+    public void OnMapClicked(object sender, PinDroppedEventArgs e)
     {
-        AddWaypointAt(y.Latitude, y.Longitude);
+        AddWaypointAt(e.Latitude, e.Longitude);
     }
 
     public bool LockWaypoints
@@ -126,7 +126,7 @@ public sealed class WaypointLayer2 : ObservableBase, IMenuItemProvider
     /// Changes no values: it raises change notifications so that bindings read these four options
     /// again.
     /// </summary>
-    private void App_GPS_TimeoutChanged(object sender, EventArgs e)
+    private void OnDisplayOptionsChanged(object sender, EventArgs e)
     {
         RaisePropertyChanged("ShowWaypoints");
         RaisePropertyChanged("LockWaypoints");
