@@ -1,7 +1,7 @@
 /*
  * The map: draws the web map tiles of the visible extent, a layer's visuals (the track and its mosaic,
  * the boat), the map elements of the survey items (waypoint pins) and a position pin through one
- * MapProjector. Tiles come through one TileProvider2 for the whole program and a MapTileLoader that keeps them in a tile cache.
+ * MapProjector. Tiles come through one MapTileProvider for the whole program and a MapTileLoader that keeps them in a tile cache.
  * The mouse pans (drag), zooms (wheel), selects, hovers and drags pins, drops pins in the drop-pin tool, measures with the
  * ruler tool (a RulerVisual layer), and opens the
  * context menu that the ContextMenuGenerator builds for the clicked position.
@@ -27,7 +27,7 @@ public sealed class GeoPlotter : FrameworkElement
     private readonly DrawingVisual _tileLayer = new DrawingVisual();
     private readonly Dictionary<string, TileBrush> _tiles = new Dictionary<string, TileBrush>();
     private List<TileBrush> _shownTiles = new List<TileBrush>();
-    private static TileProvider2 _tileProvider;
+    private static MapTileProvider _tileProvider;
     private readonly RulerVisual _ruler = new RulerVisual();
     private Point? _rulerFrom;
     private Rect _tilesFor;
@@ -154,7 +154,7 @@ public sealed class GeoPlotter : FrameworkElement
         if (_tileProvider == null)
         {
             string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GalteZo");
-            _tileProvider = new TileProvider2(new MapTileLoader(new MapQuestOsmTileSource(), new FileDbObjectCache("tiles", folder)));
+            _tileProvider = new MapTileProvider(new MapTileLoader(new MapQuestOsmTileSource(), new FileDbObjectCache("tiles", folder)));
         }
         var extent = _projector.GetVisibleExtent();
         var view = new Rect(extent.MinLongitude, extent.MinLatitude, extent.Width, extent.Height);

@@ -83,9 +83,9 @@ public abstract class MapTile : ObservableBase
     /// </summary>
     public virtual bool IsSameTile(MapTile other)
     {
-        bool flag = true;
-        if (Uri != (Uri)null && other.Uri != (Uri)null)
-            flag = Uri.ToString() == other.Uri.ToString();
-        return ZoomLevel == other.ZoomLevel && TileX == other.TileX && TileY == other.TileY && flag;
+        bool sameUri = true;
+        if (Uri != null && other.Uri != null)
+            sameUri = Uri.ToString() == other.Uri.ToString();
+        return ZoomLevel == other.ZoomLevel && TileX == other.TileX && TileY == other.TileY && sameUri;
     }
 }

@@ -29,7 +29,7 @@ public sealed class TileBrush : ObservableBase
     // Only a tile without an image yet is listened to, so AnimateOpacity has an effect only if it
     // is set before the image arrives.
     if (tile.ImageSource != null)
-      this.GetBrush().ImageSource = (ImageSource)tile.ImageSource;
+      this.GetBrush().ImageSource = tile.ImageSource;
     else
       tile.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(tile_PropertyChanged);
   }
@@ -69,7 +69,7 @@ public sealed class TileBrush : ObservableBase
       // The fade uses FillBehavior.Stop, so when the 0.5 s animation ends the brush falls back to
       // this base value; setting it here leaves the brush at Opacity rather than 0.
       this.GetBrush().Opacity = this.Opacity;
-      this.GetBrush().ImageSource = (ImageSource)this.Tile.ImageSource;
+      this.GetBrush().ImageSource = this.Tile.ImageSource;
       this.Tile.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(tile_PropertyChanged);
     }
   }

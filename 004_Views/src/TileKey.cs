@@ -11,8 +11,8 @@ public sealed class TileKey : MapTile
 {
     public readonly eMapTileSource Source;
 
-    public TileKey(eMapTileSource source, int x, int y, int zoom)
-        : base(x, y, zoom)
+    public TileKey(eMapTileSource source, int zoom, int x, int y)
+        : base(zoom, x, y)
     {
         Source = source;
     }

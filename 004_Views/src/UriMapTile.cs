@@ -7,7 +7,7 @@ using System;
 
 public sealed class UriMapTile : MapTile
 {
-    public UriMapTile(string url, int tileX, int tileY, int zoomLevel) : base(tileX, tileY, zoomLevel)
+    public UriMapTile(string url, int zoomLevel, int tileX, int tileY) : base(zoomLevel, tileX, tileY)
     {
         Uri = new Uri(url);
     }

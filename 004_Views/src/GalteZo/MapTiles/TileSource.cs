@@ -35,7 +35,7 @@ namespace GalteZo.MapTiles
         {
             return new List<MapTile>()
                        {
-                           (MapTile)new TileKey(Source,zoomLevel,x,y) {Uri = URI(x, y, zoomLevel)}
+                           new TileKey(Source,zoomLevel,x,y) {Uri = URI(x, y, zoomLevel)}
                        };
         }
     }

@@ -9,10 +9,10 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 
-public sealed class TileProvider2 : TileProvider
+public sealed class MapTileProvider : TileProvider
 {
     private readonly MapTileLoader tileLoader;
-    public TileProvider2(MapTileLoader loader) : base(loader)
+    public MapTileProvider(MapTileLoader loader) : base(loader)
     {
         tileLoader = loader;
     }
@@ -36,8 +36,8 @@ public sealed class TileProvider2 : TileProvider
             int maxY;
             // The corners are converted to tile indices at this zoom, and both loops include their
             // end indices.
-            Point topLeft = LatLonToPixel(extent.MinLongitude, extent.MaxLatitude, zoom);
-            Point bottomRight = LatLonToPixel(extent.MaxLongitude, extent.MinLatitude, zoom);
+            Point topLeft = LonLatToTile(extent.MinLongitude, extent.MaxLatitude, zoom);
+            Point bottomRight = LonLatToTile(extent.MaxLongitude, extent.MinLatitude, zoom);
             minX = (int)topLeft.X;
             maxX = (int)bottomRight.X;
             int minY = (int)topLeft.Y;
