@@ -22,7 +22,7 @@ public abstract class AssetLayerBase : ObservableBase
     /// <summary>
     /// Adds an asset to the layer.
     /// </summary>
-    public void ChangeCenter(Asset asset)
+    public void AddVisualAsset(Asset asset)
     {
         asset.VisualAssetChanged += OnAssetChanged;
         VisualAssets.Add(asset);

@@ -22,7 +22,7 @@ public sealed class GeoPlotter : FrameworkElement
     private readonly MapProjector _projector = new MapProjector();
     private readonly VisualCollection _children;
     private readonly List<MercatorVisualBase> _components = new List<MercatorVisualBase>();
-    private readonly List<SidescanVisual> _surveyItems = new List<SidescanVisual>();
+    private readonly List<SurveyItemPlottable> _surveyItems = new List<SurveyItemPlottable>();
     private readonly DrawingVisual _pin = new DrawingVisual();
     private readonly DrawingVisual _tileLayer = new DrawingVisual();
     private readonly Dictionary<string, TileBrush> _tiles = new Dictionary<string, TileBrush>();
@@ -66,10 +66,10 @@ public sealed class GeoPlotter : FrameworkElement
     /// <summary>
     /// Adds the map elements of a survey item, drawn above the layer's visuals, lower priorities first.
     /// </summary>
-    public void AddSurveyItemPlottable(int priority, SidescanVisual visual)
+    public void AddSurveyItemPlottable(int priority, SurveyItemPlottable surveyItem)
     {
-        _surveyItems.Add(visual);
-        visual.Changed += (sender, e) => Redraw();
+        _surveyItems.Add(surveyItem);
+        surveyItem.Changed += (sender, e) => Redraw();
         Redraw();
     }
 

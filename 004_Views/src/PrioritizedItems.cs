@@ -1,7 +1,7 @@
 /*
  * Stores map elements in lists keyed by an integer priority inside a SortedDictionary, so
  * enumeration runs from the lowest key upward and, within one key, in insertion order. A separate
- * counter gives the total without walking the groups; Add2, Remove and Clear keep it in step.
+ * counter gives the total without walking the groups; Add, Remove and Clear keep it in step.
  * GetAt, ToList and FindFirst all flatten the groups in that same order, so positions and search
  * results follow priority first and insertion second.
  */
@@ -36,7 +36,7 @@ public sealed class PrioritizedItems
     /// <summary>
     /// Adds an element with the given priority.
     /// </summary>
-    public void Add2(MapElement item, int priority)
+    public void Add(MapElement item, int priority)
     {
         // The group list is created on first use of a priority.
         if (!this.itemsByPriority.ContainsKey(priority))

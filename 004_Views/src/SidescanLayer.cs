@@ -25,9 +25,9 @@ public sealed class SidescanLayer : ObservableBase, IVisualComponentNotifier, IG
 {
     private TrackViewModel _trackViewModel;
     /// <summary>
-    /// Holds the SidescanVisual that carries the waypoint plotter, added to VisualProvider at 100.
+    /// Holds the SurveyItemPlottable that carries the waypoint layer's pins, added to VisualProvider at 100.
     /// </summary>
-    private SidescanVisual _waypointManager;
+    private SurveyItemPlottable _waypointPlottable;
     /// <summary>
     /// Kept for as long as the map lives: the waypoint collection holds its pin layer only weakly.
     /// </summary>
@@ -56,11 +56,11 @@ public sealed class SidescanLayer : ObservableBase, IVisualComponentNotifier, IG
     {
         TrackViewModel = trackViewModel;
         VisualProvider = new GeoPlotter(this);
-        VisualProvider.ContextMenuGenerator = new SealedForwarder(this, VisualProvider.SelectionManager);
-        _waypointManager = new SidescanVisual();
+        VisualProvider.ContextMenuGenerator = new MapContextMenuBuilder(this, VisualProvider.SelectionManager);
+        _waypointPlottable = new SurveyItemPlottable();
         _waypointLayer = new WaypointLayer(TrackWorkspace.Instance.WaypointCollectionViewModel);
-        _waypointManager.AddWaypointCollectionPlotter(100, _waypointLayer);
-        VisualProvider.AddSurveyItemPlottable(100, _waypointManager);
+        _waypointPlottable.AddWaypointCollectionPlotter(100, _waypointLayer);
+        VisualProvider.AddSurveyItemPlottable(100, _waypointPlottable);
 
         VisualProvider.GeoPlotterVisualPinDropped += TrackWorkspace.Instance.WaypointCollectionViewModel.OnMapClicked;
     }

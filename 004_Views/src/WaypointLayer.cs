@@ -48,7 +48,7 @@ internal sealed class WaypointLayer : AssetLayerBase
     void createWaypointVisuals()
     {
         foreach (WaypointViewModel item in WaypointCollectionViewModel.Waypoints)
-            ChangeCenter(new WaypointVisual(item));
+            AddVisualAsset(new WaypointAsset(item));
     }
 
     /// <summary>
@@ -92,7 +92,7 @@ internal sealed class WaypointLayer : AssetLayerBase
         // following add.
         if (e.NewItems != null)
             foreach (WaypointViewModel item in e.NewItems)
-                ChangeCenter(new WaypointVisual(item));
+                AddVisualAsset(new WaypointAsset(item));
     }
 
     void onWaypointChanged(object sender, ValueChangedEventArgs e)

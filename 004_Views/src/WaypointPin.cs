@@ -83,10 +83,10 @@ public sealed class WaypointPin : MapElement {
     
     /// \brief Initializes a new waypoint visual element.
     /// Sets up the visual representation and configures interaction capabilities.
-    public WaypointPin(WaypointVisual x) : 
-            base(x) {
+    public WaypointPin(WaypointAsset asset) : 
+            base(asset) {
         SetDraggable(true);
-        Waypoint(x.Waypoint);
+        Waypoint(asset.Waypoint);
         // Created here so it is non-null before the first render; OnRender recreates it each time.
         symbol = PinSymbolFactory.Create(Waypoint().WaypointCollectionViewModel.Model.ColourID, Waypoint().Model.Symbol);
     }

@@ -9,13 +9,13 @@ using System.ComponentModel;
 using System.Windows.Controls;
 using LorroZo.Models;
 
-public sealed class WaypointVisual : Asset
+public sealed class WaypointAsset : Asset
 {
   private WaypointViewModel waypointViewModel;
   private readonly WeakEventForwarder<PropertyChangedEventArgs> waypointListener;
   private readonly WeakEventForwarder<PropertyChangedEventArgs> collectionListener;
 
-  public WaypointVisual(WaypointViewModel wpt)
+  public WaypointAsset(WaypointViewModel wpt)
   {
     this.Waypoint = wpt;
     this.Waypoint.PropertyChanged += new PropertyChangedEventHandler(waypoint_PropertyChanged);

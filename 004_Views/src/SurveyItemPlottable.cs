@@ -7,11 +7,11 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 
-public sealed class SidescanVisual
+public sealed class SurveyItemPlottable
 {
     private readonly Dictionary<Asset, MapElement> _byAsset = new Dictionary<Asset, MapElement>();
 
-    public SidescanVisual()
+    public SurveyItemPlottable()
     {
     }
 
@@ -54,11 +54,11 @@ public sealed class SidescanVisual
 
     private void Add(Asset asset, int priority)
     {
-        MapElement element = SonarAdapterFactory.CreateSonarAdapter(asset, this);
+        MapElement element = MapElementFactory.CreateMapElement(asset, this);
         if (element != null)
         {
             _byAsset[asset] = element;
-            Elements.Add2(element, priority);
+            Elements.Add(element, priority);
         }
     }
 
