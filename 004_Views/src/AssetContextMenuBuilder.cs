@@ -16,10 +16,10 @@ public class AssetContextMenuBuilder
 
     protected AssetSelectionManager selection;
 
-    public AssetContextMenuBuilder(IMenuItemProvider plotCtrl, AssetSelectionManager asManager)
+    public AssetContextMenuBuilder(IMenuItemProvider itemProvider, AssetSelectionManager selectionManager)
     {
-        this.itemProvider = plotCtrl;
-        this.selection = asManager;
+        this.itemProvider = itemProvider;
+        this.selection = selectionManager;
     }
 
     /// <summary>
@@ -64,24 +64,24 @@ public class AssetContextMenuBuilder
             FontWeight = FontWeights.Bold,
             FontFamily = new FontFamily(ResourceStringLoader.GetString(535849890))
         };
-        IEnumerable<object> enumerable = this.GetSelectedAssetItems(contextMenu);
-        if (enumerable != null)
+        IEnumerable<object> assetItems = this.GetSelectedAssetItems(contextMenu);
+        if (assetItems != null)
         {
-            foreach (object value in enumerable)
+            foreach (object item in assetItems)
             {
-                contextMenu.Items.Add(value);
+                contextMenu.Items.Add(item);
             }
         }
         // Coordinate items are a fallback. If the selected asset supplies even one item, the menu
         // has that single entry even when three map items lie at the clicked point.
         if (contextMenu.Items.Count == 0)
         {
-            IEnumerable<object> enumerable2 = this.GetItemsAt(contextMenu, coordinate);
-            if (enumerable2 != null)
+            IEnumerable<object> positionItems = this.GetItemsAt(contextMenu, coordinate);
+            if (positionItems != null)
             {
-                foreach (object value2 in enumerable2)
+                foreach (object item in positionItems)
                 {
-                    contextMenu.Items.Add(value2);
+                    contextMenu.Items.Add(item);
                 }
             }
         }

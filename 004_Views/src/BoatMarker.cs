@@ -95,16 +95,16 @@ public sealed class BoatMarker : MercatorVisualBase
 
     public override void Draw(MapProjector p)
     {
-        GPSCoordinate input = Layer.BoatPosition;
+        GPSCoordinate position = Layer.BoatPosition;
 
         // The angle is in degrees, and WPF rotates clockwise for positive angles; it is updated
         // even when the position is missing.
         BoatTransform.Angle = Layer.BoatHeading;
 
         // Without a position nothing new is rendered.
-        if (input != null)
+        if (position != null)
         {
-            var tp = p.TransformToCanvas(input.Longitude, input.Latitude);
+            var tp = p.TransformToCanvas(position.Longitude, position.Latitude);
             // A projection that yields no point stops Draw before RenderOpen, so the visual's
             // content is only replaced once a valid point exists.
             if (tp == null)

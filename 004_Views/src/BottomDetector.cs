@@ -27,29 +27,29 @@ public sealed class BottomDetector : IDepthReader
 
         // The window length in samples; for example, if the configured depth maps to index 3, each
         // window covers 4 samples.
-        var averageRange = 1 + pingData.index_for_depth_m(m_depth);
+        var windowLength = 1 + pingData.index_for_depth_m(m_depth);
 
         // Entries below the start index stay zero and are never compared.
-        var avgRangeBytes = new int[pingData.ping_bytes.Length];
+        var windowSums = new int[pingData.ping_bytes.Length];
 
         // Forward sweep
         for (var i = minPingDepthIndex; i < pingData.ping_bytes.Length; i++)
         {
-            var avg = 0;
+            var sum = 0;
             var populationSize = 0;
 
             // Near the end of the ping the window is cut short by the array length, so the last
             // sums cover fewer samples and tend to fall. Each sum costs one pass over the window,
             // so the sweep takes samples times window length steps.
-            for (var j = i; j < Math.Min(pingData.ping_bytes.Length, i+averageRange); j++)
+            for (var j = i; j < Math.Min(pingData.ping_bytes.Length, i+windowLength); j++)
             {
-                avg += pingData.ping_bytes[j];
+                sum += pingData.ping_bytes[j];
                 populationSize++;
             }
 
             // The raw sum is stored, not an average; since all full windows have the same length,
             // comparing sums ranks them the same way.
-            avgRangeBytes[i] = avg;
+            windowSums[i] = sum;
         }
 
         var maxIndex = -1;
@@ -59,14 +59,14 @@ public sealed class BottomDetector : IDepthReader
         // the window minus the sample leaving it. For example, with window 2 and bytes
         // 0,0,10,50,50 the sums are 0,10,60,100,50 and the differences are 10,50,40,-50, so index
         // 1 wins.
-        for (var i = minPingDepthIndex; i < avgRangeBytes.Length - 1; i++)
+        for (var i = minPingDepthIndex; i < windowSums.Length - 1; i++)
         {
             // A strict comparison keeps the first of equal rises, which is the shallowest
             // candidate.
-            if (avgRangeBytes[i + 1] - avgRangeBytes[i] > maxDelta)
+            if (windowSums[i + 1] - windowSums[i] > maxDelta)
             {
                 maxIndex = i;
-                maxDelta = avgRangeBytes[i + 1] - avgRangeBytes[i];
+                maxDelta = windowSums[i + 1] - windowSums[i];
             }
         }
 

@@ -71,10 +71,10 @@ public sealed partial class ExtentVisualProvider : ObservableBase, IVisualCompon
             // old visual.
             if (value == null && _extent != null)
             {
-                var evntItems = new List<MercatorVisualBase>();
-                evntItems.Add(_boundary);
+                var removed = new List<MercatorVisualBase>();
+                removed.Add(_boundary);
 
-                VisualComponentsChangedEvent?.Invoke(this, new ComponentInfo(null, evntItems));
+                VisualComponentsChangedEvent?.Invoke(this, new ComponentInfo(null, removed));
 
                 _boundary = null;
                 _extent = null;
@@ -86,10 +86,10 @@ public sealed partial class ExtentVisualProvider : ObservableBase, IVisualCompon
                 this._extent = value;
                 _boundary = new ExtentVisual(_extent);
 
-                var evntItems = new List<MercatorVisualBase>();
-                evntItems.Add(_boundary);
+                var added = new List<MercatorVisualBase>();
+                added.Add(_boundary);
 
-                VisualComponentsChangedEvent?.Invoke(this, new ComponentInfo(evntItems, null));
+                VisualComponentsChangedEvent?.Invoke(this, new ComponentInfo(added, null));
             }
             else if (_extent != null)
             {

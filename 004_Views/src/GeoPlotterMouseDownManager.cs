@@ -53,17 +53,17 @@ internal sealed class GeoPlotterMouseDownManager : WeakEventManager
 
   protected override void StartListening(object source)
   {
-    (source as GeoPlotter).GeoPlotterVisualMouseDown += this.source_EventName;
+    (source as GeoPlotter).GeoPlotterVisualMouseDown += this.OnGeoPlotterVisualMouseDown;
   }
 
   protected override void StopListening(object source)
   {
-    (source as GeoPlotter).GeoPlotterVisualMouseDown -= this.source_EventName;
+    (source as GeoPlotter).GeoPlotterVisualMouseDown -= this.OnGeoPlotterVisualMouseDown;
   }
 
   #endregion overrides
 
-  private void source_EventName(object sender, SampleEventArgs e)
+  private void OnGeoPlotterVisualMouseDown(object sender, SampleEventArgs e)
   {
     // Hands the event to every listener registered for this sender through their ReceiveWeakEvent.
     DeliverEvent(sender, e);

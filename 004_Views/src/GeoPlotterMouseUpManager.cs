@@ -14,12 +14,12 @@ internal sealed class GeoPlotterMouseUpManager : WeakEventManager
 
     private static GeoPlotterMouseUpManager GetManager()
     {
-        Type typeFromHandle = typeof(GeoPlotterMouseUpManager);
-        GeoPlotterMouseUpManager manager = (GeoPlotterMouseUpManager)WeakEventManager.GetCurrentManager(typeFromHandle);
+        Type managerType = typeof(GeoPlotterMouseUpManager);
+        GeoPlotterMouseUpManager manager = (GeoPlotterMouseUpManager)WeakEventManager.GetCurrentManager(managerType);
         if (manager == null)
         {
             manager = new GeoPlotterMouseUpManager();
-            WeakEventManager.SetCurrentManager(typeFromHandle, manager);
+            WeakEventManager.SetCurrentManager(managerType, manager);
         }
         return manager;
     }

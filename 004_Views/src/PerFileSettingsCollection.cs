@@ -28,13 +28,13 @@ public sealed class PerFileSettingsCollection
     /// </summary>
     PerFileSettings GetDefaultSettings()
     {
-        var theContainer = FileSettings.FirstOrDefault(i => i.FileName == "<Default Containing Folder>");
-        if (theContainer == null)
+        var defaultSettings = FileSettings.FirstOrDefault(i => i.FileName == "<Default Containing Folder>");
+        if (defaultSettings == null)
         {
-            theContainer = new PerFileSettings() { FileName = "<Default Containing Folder>" };
-            FileSettings.Add(theContainer);
+            defaultSettings = new PerFileSettings() { FileName = "<Default Containing Folder>" };
+            FileSettings.Add(defaultSettings);
         }
-        return theContainer;
+        return defaultSettings;
     }
 
     public PerFileSettings GetFileSettings(string file)

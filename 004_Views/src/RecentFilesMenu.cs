@@ -19,13 +19,13 @@ public sealed class RecentFilesMenu : ObservableBase
 
     ObservableCollection<RecentFileItem> _recentFileDetails;
 
-    RecentFileItem _rfc;
+    RecentFileItem _loadingItem;
 
-    public RecentFilesMenu(string header, RecentFileList items, Action<string> loadfileinworkspace)
+    public RecentFilesMenu(string header, RecentFileList items, Action<string> loadFileAction)
     {
         this.Header = header;
         _recentFileList = items;
-        this.loadFileAction = loadfileinworkspace;
+        this.loadFileAction = loadFileAction;
         RecentFileDetails = new ObservableCollection<RecentFileItem>();
 
         // Only entries whose file or folder still exists are shown; missing ones stay in the
@@ -57,11 +57,11 @@ public sealed class RecentFilesMenu : ObservableBase
             if (value != null)
             {
                 // The item is remembered only while it loads, so choosing it again loads it again.
-                if (value != this._rfc)
+                if (value != this._loadingItem)
                 {
-                    _rfc = value;
+                    _loadingItem = value;
                     loadFileAction(value.FilePath);
-                    _rfc = null;
+                    _loadingItem = null;
                 }
             }
 

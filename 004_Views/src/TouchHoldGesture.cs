@@ -14,8 +14,8 @@ internal sealed class TouchHoldGesture
 {
   private FrameworkElement monitored_element;
   private DispatcherTimer timer;
-  private TouchEventArgs invoker;
-  private EventHandler mouseHovering;
+  private TouchEventArgs touchDownArgs;
+  private EventHandler holdHandlers;
 
   public TouchHoldGesture(FrameworkElement monitored_element)
   {
@@ -50,17 +50,17 @@ internal sealed class TouchHoldGesture
       this.timer.Stop();
       this.timer = null;
     }
-    this.invoker = e;
+    this.touchDownArgs = e;
     // The timer starts on construction and keeps ticking every 750 ms until touch up or a
     // manipulation stops it, so a long hold calls the handlers repeatedly.
-    this.timer = new DispatcherTimer(TimeSpan.FromMilliseconds(750), DispatcherPriority.Normal, this.timerTick1, monitored_element.Dispatcher);
+    this.timer = new DispatcherTimer(TimeSpan.FromMilliseconds(750), DispatcherPriority.Normal, this.timer_Tick, monitored_element.Dispatcher);
   }
 
-  private void timerTick1(object sender, EventArgs e)
+  private void timer_Tick(object sender, EventArgs e)
   {
-    if (this.invoker != null && this.mouseHovering != null)
+    if (this.touchDownArgs != null && this.holdHandlers != null)
     {
-      this.mouseHovering(this, this.invoker);
+      this.holdHandlers(this, this.touchDownArgs);
     }
   }
 
@@ -72,10 +72,10 @@ internal sealed class TouchHoldGesture
     // and the combine is retried on the new value.
     do
     {
-      original = this.mouseHovering;
+      original = this.holdHandlers;
       transformed = (EventHandler)System.Delegate.Combine(original, value);
     }
-    while (original != System.Threading.Interlocked.CompareExchange(ref this.mouseHovering, transformed, original));
+    while (original != System.Threading.Interlocked.CompareExchange(ref this.holdHandlers, transformed, original));
   }
 
   public void RemoveHoldHandler(EventHandler value)
@@ -84,9 +84,9 @@ internal sealed class TouchHoldGesture
     EventHandler transformed;
     do
     {
-      original = this.mouseHovering;
+      original = this.holdHandlers;
       transformed = (EventHandler)System.Delegate.Remove(original, value);
     }
-    while (original != System.Threading.Interlocked.CompareExchange(ref this.mouseHovering, transformed, original));
+    while (original != System.Threading.Interlocked.CompareExchange(ref this.holdHandlers, transformed, original));
   }
 }

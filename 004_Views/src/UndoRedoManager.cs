@@ -90,9 +90,9 @@ public sealed class UndoRedoManager : ObservableBase
     /// </summary>
     public IEnumerable<Object> CreateMenuItems()
     {
-        var item = new List<Object>();
+        var items = new List<Object>();
 
-        item.Add(new MenuItem()
+        items.Add(new MenuItem()
         {
             Header = CanUndo ? $"{StringResources.LocalizedText68()} {UndoString}" : StringResources.LocalizedText66(),
             Command = new RelayCommand(ExecuteUndo),
@@ -106,7 +106,7 @@ public sealed class UndoRedoManager : ObservableBase
             }
         });
 
-        item.Add(new MenuItem()
+        items.Add(new MenuItem()
         {
             Header = CanRedo ? $"{StringResources.LocalizedText67()} {RedoString}" : StringResources.LocalizedText65(),
             Command = new RelayCommand(ExecuteRedo),
@@ -121,7 +121,7 @@ public sealed class UndoRedoManager : ObservableBase
         });
 
 
-        return item;
+        return items;
     }
 
     void ExecuteUndo(object parameter)

@@ -97,18 +97,18 @@ public sealed class WaypointPin : MapElement {
     }
     
     /// \brief Sets the waypoint view model for this visual element.
-    public void Waypoint(WaypointViewModel x) {
-        waypoint = x;
+    public void Waypoint(WaypointViewModel value) {
+        waypoint = value;
     }
     
     /// \brief Moves the waypoint by the given offset from the position where dragging started.
-    public override void OnDragMoved(Point x) {
+    public override void OnDragMoved(Point offset) {
         if (dragOrigin.HasValue) {
             // Each call expects the total offset since the drag began, in geographic units,
             // applied to the origin rather than to the last position. Example: origin longitude
             // 10, latitude 50 and offset (0.2, -0.1) give longitude 10.2 and latitude 49.9.
-            Waypoint().Latitude = dragOrigin.Value.Y + x.Y;
-            Waypoint().Longitude = dragOrigin.Value.X + x.X;
+            Waypoint().Latitude = dragOrigin.Value.Y + offset.Y;
+            Waypoint().Longitude = dragOrigin.Value.X + offset.X;
         }
     }
     
@@ -135,12 +135,12 @@ public sealed class WaypointPin : MapElement {
     }
     
     /// \brief Hit test against the geographic area covered by the last rendered pin.
-    public override Asset HitTest(System.Windows.Point x) {
+    public override Asset HitTest(System.Windows.Point location) {
         // Reads the point as geographic, with X as longitude and Y as latitude. Only points inside
         // the last drawn icon reach the base test; everything else, including any point before the
         // first render, returns null.
-        if (hitExtent != null && hitExtent.Contains(new LorroZo.Core.Geo.GPSCoordinate(x.Y, x.X))) {
-            return base.HitTest(x);
+        if (hitExtent != null && hitExtent.Contains(new LorroZo.Core.Geo.GPSCoordinate(location.Y, location.X))) {
+            return base.HitTest(location);
         }
         return null;
     }
@@ -186,27 +186,27 @@ public sealed class WaypointPin : MapElement {
                     && (Waypoint().Name.Length > 0)))) {
             System.Windows.Media.Typeface typeface = new System.Windows.Media.Typeface(new System.Windows.Media.FontFamily(ResourceStringLoader.GetString(535849890)), System.Windows.FontStyles.Normal, System.Windows.FontWeights.Bold, System.Windows.FontStretches.Normal);
             int i;
-            string text1;
+            string name;
             System.Windows.Media.GlyphTypeface glyphTypeface;
             // Character-to-glyph mapping needs a glyph typeface, so without one the label cannot
             // be built and the method throws.
             if ((typeface.TryGetGlyphTypeface(out glyphTypeface) == false)) {
                 throw new System.InvalidOperationException(ResourceStringLoader.GetString(535849010));
             }
-            text1 = Waypoint().Name;
+            name = Waypoint().Name;
             ushort glyphIndex;
             double fontSize = 14;
-            ushort[] glyphIndices = new ushort[text1.Length];
-            double[] advanceWidths = new double[text1.Length];
-            double width1 = 0;
+            ushort[] glyphIndices = new ushort[name.Length];
+            double[] advanceWidths = new double[name.Length];
+            double totalWidth = 0;
             double calc;
-            for (i = 0; (i < text1.Length); i = (i + 1)) {
+            for (i = 0; (i < name.Length); i = (i + 1)) {
                 // Each character starts as the '?' glyph. If the font has no entry for the
                 // character, the dictionary lookup throws and the catch keeps '?' as the
                 // substitute.
                 glyphIndex = glyphTypeface.CharacterToGlyphMap[(int)'?'];
                 try {
-                    glyphIndex = glyphTypeface.CharacterToGlyphMap[((int)(text1[i]))];
+                    glyphIndex = glyphTypeface.CharacterToGlyphMap[((int)(name[i]))];
                 }
                 catch (System.Exception ) {
                 }
@@ -215,7 +215,7 @@ public sealed class WaypointPin : MapElement {
                 // device-independent pixels; for example, an advance of 0.6 becomes 8.4.
                 calc = (glyphTypeface.AdvanceWidths[glyphIndex] * fontSize);
                 advanceWidths[i] = calc;
-                width1 = (width1 + calc);
+                totalWidth = (totalWidth + calc);
             }
             // The baseline sits at the origin because DrawLabel positions the run with pushed
             // transforms.
@@ -266,11 +266,11 @@ public sealed class WaypointPin : MapElement {
         // rectangle at (100, 170), so its bottom-left corner sits on the waypoint pixel. A Center
         // offset of (-15, 15) moves it to (85, 185), centred on that pixel. The -0.5 removes the
         // half pixel that OnRender added.
-        double num1 = (pinSize == PinSize.Small ? 16 : 30);
+        double iconSize = (pinSize == PinSize.Small ? 16 : 30);
         return new System.Windows.Rect(new System.Windows.Point(((position.X + (anchorOffset.X - 0.5)) 
                                 + 0),
-                                (((position.Y - num1) + (anchorOffset.Y - 0.5)) 
-                                + 0)), new System.Windows.Size(num1, num1));
+                                (((position.Y - iconSize) + (anchorOffset.Y - 0.5)) 
+                                + 0)), new System.Windows.Size(iconSize, iconSize));
     }
     
     /// \brief Creates the outer pin rectangle with border padding.
@@ -304,11 +304,11 @@ public sealed class WaypointPin : MapElement {
                         : PinSize.Small);
             // The layout is padding, icon, padding, label, padding. A Large icon with label width
             // 80 gives 3+30+3+80+3 = 119 wide and 3+30+3 = 36 tall.
-            double width1 = (3 
+            double width = (3 
                         + (this.GetIconSize(iconSize) 
                         + (3 + (labelWidth + 3))));
             double left;
-            double height1 = (3 
+            double height = (3 
                         + (this.GetIconSize(iconSize) + 3));
             // A left-side label starts the rectangle label width plus 6 before the pin point,
             // which puts the icon at its right end. A right-side label starts it 3 before the pin.
@@ -324,7 +324,7 @@ public sealed class WaypointPin : MapElement {
             double top = ((position.Y - (3 + this.GetIconSize(iconSize))) 
                         + offset.Y);
             return new System.Windows.Rect(new System.Windows.Point(left, 
-                            top), new System.Windows.Size(width1, height1));
+                            top), new System.Windows.Size(width, height));
         }
         // Without a label, only the padded frame around the icon is returned.
         return this.GetFrameRect(position, pinSize, offset);
@@ -333,17 +333,17 @@ public sealed class WaypointPin : MapElement {
     /// \brief Draws the waypoint name in bold on a rounded background beside the pin icon.
     private void DrawLabel(System.Windows.Point position, bool labelOnLeft, System.Windows.Media.DrawingContext context) {
         // Calculate label dimensions based on text content
-        double num1 = this.GetBoldNameText().Width;
+        double nameWidth = this.GetBoldNameText().Width;
         // The bar always uses the Small icon height, 16+3+3 = 22, whatever the pin size. Its width
         // is 3 + 16 + 3 + name width + 6, plus 4 for Large pins. Example: a name width of 50 gives
         // 78, or 82 with Large pins.
-        double num3 = (3 
+        double barWidth = (3 
                     + (this.GetIconSize(PinSize.Small) 
-                    + (3 + (num1 + (3 + 3)))));
+                    + (3 + (nameWidth + (3 + 3)))));
         if ((Waypoint().WaypointCollectionViewModel.PinSize == PinSize.Large)) {
-            num3 = (num3 + 4);
+            barWidth = (barWidth + 4);
         }
-        double num4 = (this.GetIconSize(PinSize.Small) 
+        double barHeight = (this.GetIconSize(PinSize.Small) 
                     + (3 + 3));
         System.Windows.Media.Brush background;
         if ((this.DisplayMode == Asset.WaypointDisplayState.Normal)) {
@@ -359,16 +359,16 @@ public sealed class WaypointPin : MapElement {
         else {
             border = HighlightBorder;
         }
-        System.Windows.Point offset1 = new System.Windows.Point(0, 0);
+        System.Windows.Point anchorOffset = new System.Windows.Point(0, 0);
         // For centre-anchored symbols the whole label moves half a small icon left and down; this
         // is the outermost of three pushed transforms.
         if ((this.symbol.GetAnchorMode() == PinSymbol.AnchorMode.Center)) {
-            offset1 = new System.Windows.Point();
-            offset1.X = (-this.GetIconSize(PinSize.Small) / 2);
-            offset1.Y = this.GetIconSize(PinSize.Small) / 2;
+            anchorOffset = new System.Windows.Point();
+            anchorOffset.X = (-this.GetIconSize(PinSize.Small) / 2);
+            anchorOffset.Y = this.GetIconSize(PinSize.Small) / 2;
         }
-        context.PushTransform(new System.Windows.Media.TranslateTransform(offset1.X, 
-                        offset1.Y));
+        context.PushTransform(new System.Windows.Media.TranslateTransform(anchorOffset.X, 
+                        anchorOffset.Y));
         double offset;
         offset = 0;
         // With Large pins and the label on the left, the bar shifts 4 pixels further left so its
@@ -379,13 +379,13 @@ public sealed class WaypointPin : MapElement {
             }
         }
         // Sets the bar's top-left corner. Left-side labels start name width plus 6 before the pin
-        // point, right-side labels 3 before it, and the top is 19 above the point (num4 - 3).
+        // point, right-side labels 3 before it, and the top is 19 above the point (barHeight - 3).
         // Example: point (100.5, 200.5), name width 50, right side gives (97.5, 181.5).
-        context.PushTransform(new System.Windows.Media.TranslateTransform(((double)((offset + (labelOnLeft ? ((position.X - (3 
-                                    + (num1 + 3))) 
+        context.PushTransform(new System.Windows.Media.TranslateTransform(((offset + (labelOnLeft ? ((position.X - (3 
+                                    + (nameWidth + 3))) 
                                     + 0) : (position.X - (3 + 0)))) 
-                                    + 0)), 
-                    ((double)(position.Y - (num4 - 3)))));
+                                    + 0), 
+                    (position.Y - (barHeight - 3))));
         // The variable is reused for the text inset: Large pins with a right-side label move the
         // text 4 pixels right, matching the bar's extra 4 pixels.
         if (((this.Waypoint().WaypointCollectionViewModel.PinSize == PinSize.Large) 
@@ -395,15 +395,15 @@ public sealed class WaypointPin : MapElement {
         else {
             offset = (0 + 0);
         }
-        context.DrawRoundedRectangle(background, border, new System.Windows.Rect(new System.Windows.Size(num3, 
-                            num4)), 1, 1);
+        context.DrawRoundedRectangle(background, border, new System.Windows.Rect(new System.Windows.Size(barWidth, 
+                            barHeight)), 1, 1);
         // Sets the text inset inside the bar. It is 3 pixels for left-side labels, or 22 (past the
         // small icon) for right-side ones, plus half a pixel. The y value of 16.5 is the text
         // baseline, because the glyph run's baseline is at its origin.
-        context.PushTransform(new System.Windows.Media.TranslateTransform(((double)((offset + (labelOnLeft ? (3 + 0) : (3 
+        context.PushTransform(new System.Windows.Media.TranslateTransform(((offset + (labelOnLeft ? (3 + 0) : (3 
                             + (this.GetIconSize(PinSize.Small) 
                             + (3 + 0))))) 
-                    + 0.5)), ((num4 - (3 + 3)) 
+                    + 0.5), ((barHeight - (3 + 3)) 
                     + 0.5)));
         if ((this.GetNameGlyphRun() != null)) {
             context.DrawGlyphRun(System.Windows.Media.Brushes.Black, this.GetNameGlyphRun());
@@ -417,7 +417,7 @@ public sealed class WaypointPin : MapElement {
     
     /// \brief Main rendering method for waypoint pin display and labeling.
     /// Handles pin rendering, text labels, selection states, and lock indicators.
-    public override void OnRender(Views.MapProjector x) {
+    public override void OnRender(Views.MapProjector projector) {
         // A name change invalidates all three cached text objects, so labels and measurements use
         // the new name.
         if ((Waypoint().Name != this.renderedName)) {
@@ -426,65 +426,64 @@ public sealed class WaypointPin : MapElement {
             this.boldNameText = null;
             this.nameGlyphRun = null;
         }
-        Nullable<System.Windows.Point> screenPosition = x.GeoToScreen(Waypoint().Model.Longitude, Waypoint().Model.Latitude);
+        Nullable<System.Windows.Point> screenPosition = projector.GeoToScreen(Waypoint().Model.Longitude, Waypoint().Model.Latitude);
         // A position the projector cannot map returns before any drawing is opened.
         if ((screenPosition.HasValue == false)) {
             return;
         }
-        Nullable<System.Windows.Point> source;
+        Nullable<System.Windows.Point> pixelCentre;
         System.Windows.Point point = screenPosition.Value;
         // Rounding and then adding half a pixel puts the point on a pixel centre, so 1-pixel
         // borders draw crisply; for example, (100.3, 200.7) becomes (100.5, 201.5).
-        double x1 = (System.Math.Round(point.X) + 0.5);
+        double pixelX = (System.Math.Round(point.X) + 0.5);
         point = screenPosition.Value;
-        source = new Nullable<System.Windows.Point>(new System.Windows.Point(x1, (System.Math.Round(point.Y) + 0.5)));
-        System.Windows.Media.DrawingContext drawingContext1 = this.RenderOpen();
+        pixelCentre = new Nullable<System.Windows.Point>(new System.Windows.Point(pixelX, (System.Math.Round(point.Y) + 0.5)));
+        System.Windows.Media.DrawingContext drawingContext = this.RenderOpen();
         try {
             // Out-of-view waypoints, and all waypoints when they are hidden, close the opened
             // context with nothing drawn, leaving this element empty.
-            if ((x.GetVisibleExtent().Contains(new LorroZo.Core.Geo.GPSCoordinate(Waypoint().Model.Latitude, Waypoint().Model.Longitude)) == false)) {
-                drawingContext1.Close();
+            if ((projector.GetVisibleExtent().Contains(new LorroZo.Core.Geo.GPSCoordinate(Waypoint().Model.Latitude, Waypoint().Model.Longitude)) == false)) {
+                drawingContext.Close();
                 return ;
             }
             if ((Waypoint().WaypointCollectionViewModel.ShowWaypoints == false)) {
-                drawingContext1.Close();
+                drawingContext.Close();
                 return ;
             }
             // Recreated on each render so a changed colour or symbol is picked up.
             symbol = PinSymbolFactory.Create(Waypoint().WaypointCollectionViewModel.Model.ColourID, Waypoint().Model.Symbol);
-            PinSize parameter1 = Waypoint().WaypointCollectionViewModel.PinSize;
-            System.Windows.Point point1 = new System.Windows.Point(0, 0);
+            PinSize pinSize = Waypoint().WaypointCollectionViewModel.PinSize;
+            System.Windows.Point anchorOffset = new System.Windows.Point(0, 0);
             if ((symbol.GetAnchorMode() == PinSymbol.AnchorMode.Center)) {
                 point = default(System.Windows.Point);
-                point.X = (-this.GetIconSize(parameter1) / 2);
-                point.Y = (this.GetIconSize(parameter1) / 2);
-                point1 = point;
+                point.X = (-this.GetIconSize(pinSize) / 2);
+                point.Y = (this.GetIconSize(pinSize) / 2);
+                anchorOffset = point;
             }
             // Waypoints east of the view's middle longitude get their label on the left, so the
             // label extends toward the centre of the view.
-            double num1 = ((x.GetVisibleExtent().MinLongitude 
-                        + x.GetVisibleExtent().MaxLongitude) / 2);
-            bool flag1 = (Waypoint().Model.Longitude > num1);
-            Nullable<System.Windows.Point> temp1;
-            System.Windows.Rect rectangle1 = this.GetIconRect(source.Value, parameter1, point1);
-            WaypointPin pin1 = this;
-            LorroZo.Models.GeographicExtent extent1 = new LorroZo.Models.GeographicExtent();
+            double middleLongitude = ((projector.GetVisibleExtent().MinLongitude 
+                        + projector.GetVisibleExtent().MaxLongitude) / 2);
+            bool labelOnLeft = (Waypoint().Model.Longitude > middleLongitude);
+            Nullable<System.Windows.Point> geo;
+            System.Windows.Rect iconRect = this.GetIconRect(pixelCentre.Value, pinSize, anchorOffset);
+            LorroZo.Models.GeographicExtent iconExtent = new LorroZo.Models.GeographicExtent();
             // The icon's screen corners are converted back to geographic coordinates. Bottom-left
             // is stored as the minimum longitude and latitude and top-right as the maximums,
             // giving the extent HitTest checks.
-            temp1 = x.ScreenToGeo(rectangle1.BottomLeft);
-            point = temp1.Value;
-            extent1.MinLongitude = point.X;
-            temp1 = x.ScreenToGeo(rectangle1.BottomLeft);
-            point = temp1.Value;
-            extent1.MinLatitude = point.Y;
-            temp1 = x.ScreenToGeo(rectangle1.TopRight);
-            point = temp1.Value;
-            extent1.MaxLongitude = point.X;
-            temp1 = x.ScreenToGeo(rectangle1.TopRight);
-            point = temp1.Value;
-            extent1.MaxLatitude = point.Y;
-            pin1.hitExtent = extent1;
+            geo = projector.ScreenToGeo(iconRect.BottomLeft);
+            point = geo.Value;
+            iconExtent.MinLongitude = point.X;
+            geo = projector.ScreenToGeo(iconRect.BottomLeft);
+            point = geo.Value;
+            iconExtent.MinLatitude = point.Y;
+            geo = projector.ScreenToGeo(iconRect.TopRight);
+            point = geo.Value;
+            iconExtent.MaxLongitude = point.X;
+            geo = projector.ScreenToGeo(iconRect.TopRight);
+            point = geo.Value;
+            iconExtent.MaxLatitude = point.Y;
+            this.hitExtent = iconExtent;
             Asset.WaypointDisplayState state = this.DisplayMode;
             if ((state == Asset.WaypointDisplayState.Normal)
                         || ((state == Asset.WaypointDisplayState.Hover)
@@ -495,83 +494,82 @@ public sealed class WaypointPin : MapElement {
                             || ((this.DisplayMode == Asset.WaypointDisplayState.Hover) 
                             || (this.DisplayMode == Asset.WaypointDisplayState.Highlighted)))) {
                     // Draw the name label beside the pin
-                    this.DrawLabel(source.Value, flag1, drawingContext1);
+                    this.DrawLabel(pixelCentre.Value, labelOnLeft, drawingContext);
                 }
                 // Without a label, centre-anchored symbols get a white disc 1 pixel smaller than
                 // the icon, drawn first so the symbol image lands on top.
                 if (((this.Waypoint().ShowLabels == false) 
                             && (this.symbol.GetAnchorMode() == PinSymbol.AnchorMode.Center))) {
-                    drawingContext1.DrawEllipse(System.Windows.Media.Brushes.White, HighlightBorder, new System.Windows.Point((rectangle1.Left 
-                                    + (rectangle1.Width / 2)), (rectangle1.Top 
-                                    + (rectangle1.Height / 2))), (rectangle1.Width / 2) - 1, (rectangle1.Width / 2) - 1);
+                    drawingContext.DrawEllipse(System.Windows.Media.Brushes.White, HighlightBorder, new System.Windows.Point((iconRect.Left 
+                                    + (iconRect.Width / 2)), (iconRect.Top 
+                                    + (iconRect.Height / 2))), (iconRect.Width / 2) - 1, (iconRect.Width / 2) - 1);
                 }
                 // The icon is drawn last so it sits above the label bar and the disc.
-                drawingContext1.DrawImage(((System.Windows.Media.ImageSource)((parameter1 == PinSize.Large) 
+                drawingContext.DrawImage(((pinSize == PinSize.Large) 
                                 ? this.symbol.GetLargeImage() 
-                                : this.symbol.GetSmallImage())), rectangle1);
+                                : this.symbol.GetSmallImage()), iconRect);
                 return ;
             }
             else if ((state == Asset.WaypointDisplayState.Selected)
                         || (state == Asset.WaypointDisplayState.Dragging)) {
                 // Selected and dragged pins always use the Large icon, so the hit extent is
                 // recomputed from that rectangle and replaces the one stored above.
-                rectangle1 = this.GetIconRect(source.Value, PinSize.Large, point1);
-                WaypointPin pin2 = this;
-                LorroZo.Models.GeographicExtent extent2 = new LorroZo.Models.GeographicExtent();
-                temp1 = x.ScreenToGeo(rectangle1.BottomLeft);
-                point = temp1.Value;
-                extent2.MinLongitude = point.X;
-                temp1 = x.ScreenToGeo(rectangle1.BottomLeft);
-                point = temp1.Value;
-                extent2.MinLatitude = point.Y;
-                temp1 = x.ScreenToGeo(rectangle1.TopRight);
-                point = temp1.Value;
-                extent2.MaxLongitude = point.X;
-                temp1 = x.ScreenToGeo(rectangle1.TopRight);
-                point = temp1.Value;
-                extent2.MaxLatitude = point.Y;
-                pin2.hitExtent = extent2;
+                iconRect = this.GetIconRect(pixelCentre.Value, PinSize.Large, anchorOffset);
+                LorroZo.Models.GeographicExtent largeIconExtent = new LorroZo.Models.GeographicExtent();
+                geo = projector.ScreenToGeo(iconRect.BottomLeft);
+                point = geo.Value;
+                largeIconExtent.MinLongitude = point.X;
+                geo = projector.ScreenToGeo(iconRect.BottomLeft);
+                point = geo.Value;
+                largeIconExtent.MinLatitude = point.Y;
+                geo = projector.ScreenToGeo(iconRect.TopRight);
+                point = geo.Value;
+                largeIconExtent.MaxLongitude = point.X;
+                geo = projector.ScreenToGeo(iconRect.TopRight);
+                point = geo.Value;
+                largeIconExtent.MaxLatitude = point.Y;
+                this.hitExtent = largeIconExtent;
                 if ((this.symbol.GetAnchorMode() == PinSymbol.AnchorMode.Center)) {
                     point = default(System.Windows.Point);
                     point.X = (-this.GetIconSize(PinSize.Large) / 2);
                     point.Y = (this.GetIconSize(PinSize.Large) / 2);
-                    point1 = point;
+                    anchorOffset = point;
                 }
                 // The card's label width is the wider of the name and the coordinate text.
-                System.Windows.Rect rectangle2 = this.GetBackgroundRect(source.Value, 
-                        flag1, true, PinSize.Large, 
+                System.Windows.Rect cardRect = this.GetBackgroundRect(pixelCentre.Value, 
+                        labelOnLeft, true, PinSize.Large, 
                         true, this.GetLabelWidth(), this.symbol.GetAnchorMode());
-                drawingContext1.DrawRoundedRectangle(NormalBackground, HighlightBorder, rectangle2, 1, 1);
-                drawingContext1.DrawImage(((System.Windows.Media.ImageSource)(this.symbol.GetLargeImage())), this.GetIconRect(source.Value, PinSize.Large, point1));
+                drawingContext.DrawRoundedRectangle(NormalBackground, HighlightBorder, cardRect, 1, 1);
+                drawingContext.DrawImage(this.symbol.GetLargeImage(), this.GetIconRect(pixelCentre.Value, PinSize.Large, anchorOffset));
                 // Text starts 3 pixels inside the card for left-side labels, or after the icon
                 // (3+30+3 = 36) for right-side ones.
-                double num2 = (rectangle2.X 
-                            + (flag1 ? (3 + 0) : (3 + (this.GetIconSize(PinSize.Large) 
+                double textLeft = (cardRect.X 
+                            + (labelOnLeft ? (3 + 0) : (3 + (this.GetIconSize(PinSize.Large) 
                             + (3 + 0)))));
                 point = default(System.Windows.Point);
-                point.X = num2;
+                point.X = textLeft;
                 // Centres the two text lines vertically in the 36-pixel card; a label height of 30
                 // starts them 3 pixels below the card top.
-                point.Y = (rectangle2.Y 
-                            + ((rectangle2.Height - this.GetLabelHeight()) 
+                point.Y = (cardRect.Y 
+                            + ((cardRect.Height - this.GetLabelHeight()) 
                             / 2));
-                System.Windows.Point point2 = point;
-                drawingContext1.DrawText(this.GetBoldNameText(), point2);
+                System.Windows.Point textOrigin = point;
+                drawingContext.DrawText(this.GetBoldNameText(), textOrigin);
                 // The coordinate line sits below the name, offset by the name extent plus the same
                 // 3-pixel gap.
-                drawingContext1.DrawText(this.CreateCoordinateText(), new System.Windows.Point(num2, 
-                            (point2.Y + (this.GetNameText().Extent + 3))));
+                drawingContext.DrawText(this.CreateCoordinateText(), new System.Windows.Point(textLeft, 
+                            (textOrigin.Y + (this.GetNameText().Extent + 3))));
                 // Dragging while waypoints are locked shows a 150×150 image at 40% opacity,
                 // centred on the projector's render area. The waypoint does not move, because no
                 // drag origin was recorded.
                 if (((this.DisplayMode == Asset.WaypointDisplayState.Dragging) 
                             && Waypoint().WaypointCollectionViewModel.LockWaypoints)) {
-                    ImageBrush imageBrush1 = new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new System.Uri(ResourceStringLoader.GetString(535849431))));
-                    imageBrush1.Opacity = 0.4;
-                    imageBrush1.Freeze();
-                    System.Windows.Rect rectangle3 = new System.Windows.Rect(new System.Windows.Point((x.RenderSize.Width / 2) - 75, 
-                                    (x.RenderSize.Height / 2) - 75), new System.Windows.Size(150, 150));
-                    drawingContext1.DrawRectangle(imageBrush1, null, rectangle3);
+                    ImageBrush lockedBrush = new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new System.Uri(ResourceStringLoader.GetString(535849431))));
+                    lockedBrush.Opacity = 0.4;
+                    lockedBrush.Freeze();
+                    System.Windows.Rect lockedRect = new System.Windows.Rect(new System.Windows.Point((projector.RenderSize.Width / 2) - 75, 
+                                    (projector.RenderSize.Height / 2) - 75), new System.Windows.Size(150, 150));
+                    drawingContext.DrawRectangle(lockedBrush, null, lockedRect);
                 }
                 return ;
             }
@@ -580,8 +578,8 @@ public sealed class WaypointPin : MapElement {
         }
         finally {
             // Disposing ends the drawing on every path, including the early returns above.
-            if ((drawingContext1 != null)) {
-                ((System.IDisposable)(drawingContext1)).Dispose();
+            if ((drawingContext != null)) {
+                ((System.IDisposable)(drawingContext)).Dispose();
             }
         }
     }
