@@ -10,7 +10,7 @@ public delegate void CollectionChangedHandler(AssetLayerBase layer, NotifyCollec
 public delegate void ItemChangedHandler(object sender, AssetsChangedEventArgs e);
 public delegate void ComponentsChangedHandler(object sender, ComponentInfo e);
 public delegate void ItemEventHandler(object sender, ValueChangedEventArgs e);
-public delegate void SettingChangedHandler(object sender, FrameChangedEventArgs e);
+public delegate void SettingChangedHandler(object sender, SettingChangedEventArgs e);
 /// <summary>
 /// SelectionChangedHandler and ValueChangedHandler have the same signature, so one method can serve
 /// both, though the two delegate types can't be assigned to each other.
@@ -23,7 +23,7 @@ public delegate void FlagChangedHandler(object sender, bool value);
 public delegate void RefreshHandler(object sender);
 public delegate void NotifyHandler(object sender, EventArgs e);
 public delegate void ProgressHandler(object sender, ProgressInfo e);
-public delegate void ErrorHandler(object sender, DragDeltaEventArgs e);
+public delegate void DragDeltaHandler(object sender, DragDeltaEventArgs e);
 public delegate void ClickHandler(object sender, ClickInfo e);
 public delegate void ItemSelectedHandler(object sender, SampleEventArgs e);
 public delegate void HoverHandler(object sender, SampleEventArgs e);

@@ -11,24 +11,24 @@ public sealed class RulerComponent : MercatorVisualBase
 {
     private readonly bool _alternateStyle;
 
-    public RulerComponent(Point topLeft, Point? bottomRight, bool alternateStyle)
+    public RulerComponent(Point start, Point? end, bool alternateStyle)
     {
-        TopLeft = topLeft;
-        BottomRight = bottomRight ?? topLeft;
+        Start = start;
+        End = end ?? start;
         _alternateStyle = alternateStyle;
     }
 
-    public Point TopLeft { get; set; }
+    public Point Start { get; set; }
 
-    public Point BottomRight { get; set; }
+    public Point End { get; set; }
 
     public override void Draw(MapProjector projector)
     {
-        Point? from = projector.GeoToScreen(TopLeft.X, TopLeft.Y);
-        Point? to = projector.GeoToScreen(BottomRight.X, BottomRight.Y);
+        Point? from = projector.GeoToScreen(Start.X, Start.Y);
+        Point? to = projector.GeoToScreen(End.X, End.Y);
         if (from == null || to == null)
             return;
-        double metres = GPSCoordinate.distance_point_to_point_metres(TopLeft.Y, TopLeft.X, BottomRight.Y, BottomRight.X);
+        double metres = GPSCoordinate.distance_point_to_point_metres(Start.Y, Start.X, End.Y, End.X);
         var pen = new Pen(_alternateStyle ? Brushes.Cyan : Brushes.White, 2);
         var text = new FormattedText(metres.ToString("F1", CultureInfo.CurrentCulture) + " m", CultureInfo.CurrentCulture,
                                      FlowDirection.LeftToRight, new Typeface("Segoe UI"), 12, pen.Brush, 1.0);

@@ -10,8 +10,8 @@ using System.Windows;
 
 public sealed class RulerVisual : ObservableBase, IVisualComponentNotifier, IGeoVisualLayer, INotifyPropertyChanged
 {
-  private Point? topLeft;
-  private Point? bottomRight;
+  private Point? start;
+  private Point? end;
   private bool alternateStyle;
   private RulerComponent ruler;
   private ItemChangedHandler visualComponentItemChangedEvent;
@@ -45,9 +45,9 @@ public sealed class RulerVisual : ObservableBase, IVisualComponentNotifier, IGeo
   /// </summary>
   public void ClearVisualComponents()
   {
-    if (this.topLeft.HasValue)
+    if (this.start.HasValue)
     {
-      this.ruler = new RulerComponent(this.topLeft.Value, this.bottomRight, this.alternateStyle);
+      this.ruler = new RulerComponent(this.start.Value, this.end, this.alternateStyle);
       if (VisualComponentsChangedEvent != null)
       {
         VisualComponentsChangedEvent(this, new ComponentInfo(this.ruler, null));
@@ -86,21 +86,21 @@ public sealed class RulerVisual : ObservableBase, IVisualComponentNotifier, IGeo
 
   }
 
-  public void UpdateEndpoints(Point? topLeft, Point? bottomRight)
+  public void UpdateEndpoints(Point? start, Point? end)
   {
-    this.topLeft = topLeft;
-    this.bottomRight = bottomRight;
+    this.start = start;
+    this.end = end;
 
     // The removal notice passes the old ruler as the second argument, the slot that holds null
     // when a ruler is added.
-    if (!topLeft.HasValue && this.ruler != null)
+    if (!start.HasValue && this.ruler != null)
     {
       VisualComponentsChangedEvent(this, new ComponentInfo(null, this.ruler));
       this.ruler = null;
-      this.topLeft = null;
+      this.start = null;
       return;
     }
-    else if (topLeft.HasValue && this.ruler == null)
+    else if (start.HasValue && this.ruler == null)
     {
       this.ClearVisualComponents();
       return;
@@ -109,15 +109,15 @@ public sealed class RulerVisual : ObservableBase, IVisualComponentNotifier, IGeo
     {
       if (this.ruler != null)
       {
-        this.ruler.TopLeft = this.topLeft.Value;
-        if (this.bottomRight.HasValue)
+        this.ruler.Start = this.start.Value;
+        if (this.end.HasValue)
         {
-          this.ruler.BottomRight = this.bottomRight.Value;
+          this.ruler.End = this.end.Value;
         }
         else
         {
           // With no end point the ruler collapses onto its start and has zero length.
-          this.ruler.BottomRight = this.ruler.TopLeft;
+          this.ruler.End = this.ruler.Start;
         }
         VisualComponentItemChangedEvent(this, new AssetsChangedEventArgs(this.ruler));
       }

@@ -30,7 +30,7 @@ internal sealed class WaypointLayer : AssetLayerBase
         PropertyChangedEventManager.AddListener(this.WaypointCollectionViewModel, _propertyListener, string.Empty);
 
         _resetListener = new WeakEventForwarder<EventArgs>(onWaypointsReset);
-        CollectionEventHelper<WaypointViewModel>.AddListener(WaypointCollectionViewModel.Waypoints, _resetListener);
+        CollectionResetEventManager<WaypointViewModel>.AddListener(WaypointCollectionViewModel.Waypoints, _resetListener);
 
         _collectionListener = new WeakEventForwarder<NotifyCollectionChangedEventArgs>(onWaypointsCollectionChanged);
         CollectionChangedEventManager.AddListener(WaypointCollectionViewModel.Waypoints, _collectionListener);

@@ -812,10 +812,10 @@ namespace Views
         private void RaiseDisplaySettingsChanged()
         {
             // Nothing happens when no handler is set; otherwise the handler is invoked with a null
-            // sender and fresh FrameChangedEventArgs.
+            // sender and fresh SettingChangedEventArgs.
             if (DisplaySettingsChanged != null)
             {
-                DisplaySettingsChanged.Invoke(null, new FrameChangedEventArgs());
+                DisplaySettingsChanged.Invoke(null, new SettingChangedEventArgs());
             }
         }
 

@@ -5,15 +5,15 @@
 using System.Collections.Specialized;
 using System.Windows;
 
-public sealed class CollectionEventHelper<T> : WeakEventManager
+public sealed class CollectionResetEventManager<T> : WeakEventManager
 {
-    private static CollectionEventHelper<T> GetManager()
+    private static CollectionResetEventManager<T> GetManager()
     {
-        var manager = (CollectionEventHelper<T>)GetCurrentManager(typeof(CollectionEventHelper<T>));
+        var manager = (CollectionResetEventManager<T>)GetCurrentManager(typeof(CollectionResetEventManager<T>));
         if (manager == null)
         {
-            manager = new CollectionEventHelper<T>();
-            SetCurrentManager(typeof(CollectionEventHelper<T>), manager);
+            manager = new CollectionResetEventManager<T>();
+            SetCurrentManager(typeof(CollectionResetEventManager<T>), manager);
         }
         return manager;
     }
