@@ -28,7 +28,7 @@ public delegate void ClickHandler(object sender, ClickInfo e);
 public delegate void ItemSelectedHandler(object sender, SampleEventArgs e);
 public delegate void HoverHandler(object sender, SampleEventArgs e);
 public delegate void DragHandler(object sender, SampleEventArgs e);
-public delegate void LoadHandler(object sender, PinDroppedEventArgs e);
+public delegate void PinDroppedHandler(object sender, PinDroppedEventArgs e);
 public delegate void CompletedHandler(object sender, GeographicExtentEventArgs e);
 public delegate void RenderHandler(object sender, GeographicExtentArgs e);
 /// <summary>

@@ -57,7 +57,7 @@ public sealed class GeoPlotter : FrameworkElement
     /// <summary>
     /// A pin was dropped at a position (drop-pin tool).
     /// </summary>
-    public event LoadHandler GeoPlotterVisualPinDropped;
+    public event PinDroppedHandler GeoPlotterVisualPinDropped;
 
     public event DragHandler GeoPlotterVisualMouseDown;
 
