@@ -46,7 +46,7 @@ public sealed partial class FileDbObjectCache : ObjectCache
             Trace.TraceInformation(ResourceStringLoader.GetString(535847424), _fileDb.NumRecords, _path);
 
             // Deletes every record whose expiry, the DateTime field CreateDatabase defines, is at
-            // or before the current UTC time. No other shown code filters on expiry.
+            // or before the current UTC time. Nothing else filters on expiry.
             _fileDb.DeleteRecords(new FilterExpression(ResourceStringLoader.GetString(535847872), DateTime.UtcNow, EqualityEnum.LessThanOrEqual));
 
             if (_fileDb.NumDeleted > 0)
