@@ -94,7 +94,7 @@ public sealed class UndoRedoManager : ObservableBase
 
         items.Add(new MenuItem()
         {
-            Header = CanUndo ? $"{StringResources.LocalizedText68()} {UndoString}" : StringResources.LocalizedText66(),
+            Header = CanUndo ? $"{StringResources.UndoHeader()} {UndoString}" : StringResources.NothingToUndoHeader(),
             Command = new RelayCommand(ExecuteUndo),
             IsEnabled = CanUndo,
             Icon = new Image()
@@ -108,7 +108,7 @@ public sealed class UndoRedoManager : ObservableBase
 
         items.Add(new MenuItem()
         {
-            Header = CanRedo ? $"{StringResources.LocalizedText67()} {RedoString}" : StringResources.LocalizedText65(),
+            Header = CanRedo ? $"{StringResources.RedoHeader()} {RedoString}" : StringResources.NothingToRedoHeader(),
             Command = new RelayCommand(ExecuteRedo),
             IsEnabled = CanRedo,
             Icon = new Image()

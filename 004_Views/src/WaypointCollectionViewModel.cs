@@ -95,7 +95,7 @@ public sealed class WaypointCollectionViewModel : ObservableBase, IMenuItemProvi
             WaypointCollection = TrackWorkspace.Instance.WaypointCollectionViewModel.Model
         }, this), this)
         {
-            Title = StringResources.LocalizedText93()
+            Title = StringResources.AddWaypointTitle()
         };
         view.DataContext = vm;
         view.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -381,7 +381,7 @@ public sealed class WaypointCollectionViewModel : ObservableBase, IMenuItemProvi
         {
             new MenuItem
             {
-                Header = StringResources.LocalizedText54(),
+                Header = StringResources.WaypointManagerHeader(),
                 Command =
                     new RelayCommand(
                         (x) => TrackWorkspace.Instance.WaypointCollectionViewModel.ShowWaypointManager()),
@@ -409,7 +409,7 @@ public sealed class WaypointCollectionViewModel : ObservableBase, IMenuItemProvi
         items.Add(new Separator());
         items.Add(new MenuItem()
         {
-            Header = StringResources.LocalizedText11(),
+            Header = StringResources.AddWaypointHeader(),
             Command = new RelayCommand(
                 (x) => TrackWorkspace.Instance.WaypointCollectionViewModel.AddWaypointAt(coord.Latitude, coord.Longitude)),
             Icon = new Image()
@@ -420,11 +420,11 @@ public sealed class WaypointCollectionViewModel : ObservableBase, IMenuItemProvi
             }
         });
         // Binding with Source set to this lets the check mark follow this layer's LockWaypoints.
-        var lockWaypoints = new MenuItem() {Header = StringResources.LocalizedText98, IsCheckable = true};
+        var lockWaypoints = new MenuItem() {Header = StringResources.LockWaypointsHeader, IsCheckable = true};
         lockWaypoints.SetBinding(MenuItem.IsCheckedProperty,
             new Binding("LockWaypoints") {Source = this});
         items.Add(lockWaypoints);
-        var showLabels = new MenuItem() {Header = StringResources.LocalizedText97, IsCheckable = true};
+        var showLabels = new MenuItem() {Header = StringResources.ShowLabelsHeader, IsCheckable = true};
         showLabels.SetBinding(MenuItem.IsCheckedProperty,
             new Binding("ShowLabels") {Source = this});
         items.Add(showLabels);

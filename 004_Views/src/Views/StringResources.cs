@@ -42,7 +42,7 @@ namespace Views
         public static string LocalizedText08 { get { return Lookup(535848322); } }
         public static string LocalizedText09 { get { return Lookup(535848359); } }
         public static string LocalizedText10 { get { return Lookup(535848281); } }
-        public static string LocalizedText11() { return Lookup(535848313); }
+        public static string AddWaypointHeader() { return Lookup(535848313); }
         public static string LocalizedText12() { return Lookup(535848199); }
         public static string LocalizedText13() { return Lookup(535848229); }
         public static string LocalizedText14 { get { return Lookup(535845573); } }
@@ -85,7 +85,7 @@ namespace Views
         public static string LocalizedText51 { get { return Lookup(535845166); } }
         public static string LocalizedText52 { get { return Lookup(535846604); } }
         public static string LocalizedText53 { get { return Lookup(535846636); } }
-        public static string LocalizedText54() { return Lookup(535846586); }
+        public static string WaypointManagerHeader() { return Lookup(535846586); }
         public static string LocalizedText55 { get { return Lookup(535846481); } }
         public static string RecentSonarLogsHeader() { return Lookup(535846513); }
         public static string RecentFoldersHeader() { return Lookup(535846419); }
@@ -96,10 +96,10 @@ namespace Views
         public static string LocalizedText62 { get { return Lookup(535846839); } }
         public static string LocalizedText63 { get { return Lookup(535846736); } }
         public static string LocalizedText64 { get { return Lookup(535846770); } }
-        public static string LocalizedText65() { return Lookup(535846678); }
-        public static string LocalizedText66() { return Lookup(535846669); }
-        public static string LocalizedText67() { return Lookup(535846688); }
-        public static string LocalizedText68() { return Lookup(535846096); }
+        public static string NothingToRedoHeader() { return Lookup(535846678); }
+        public static string NothingToUndoHeader() { return Lookup(535846669); }
+        public static string RedoHeader() { return Lookup(535846688); }
+        public static string UndoHeader() { return Lookup(535846096); }
         public static string LocalizedText69() { return Lookup(535846080); }
         public static string LocalizedText70 { get { return Lookup(535846113); } }
         public static string LocalizedText71 { get { return Lookup(535846022); } }
@@ -124,12 +124,12 @@ namespace Views
         public static string LocalizedText90 { get { return Lookup(535843510); } }
         public static string LocalizedText91 { get { return Lookup(535843412); } }
         public static string LocalizedText92 { get { return Lookup(535843446); } }
-        public static string LocalizedText93() { return Lookup(535843433); }
+        public static string AddWaypointTitle() { return Lookup(535843433); }
         public static string LocalizedText94 { get { return Lookup(535843383); } }
         public static string LocalizedText95 { get { return Lookup(535843373); } }
         public static string LocalizedText96 { get { return Lookup(535843829); } }
-        public static string LocalizedText97 { get { return Lookup(535843742); } }
-        public static string LocalizedText98 { get { return Lookup(535843765); } }
+        public static string ShowLabelsHeader { get { return Lookup(535843742); } }
+        public static string LockWaypointsHeader { get { return Lookup(535843765); } }
         public static string LocalizedText99 { get { return Lookup(535843664); } }
         public static string LocalizedText100() { return Lookup(535843711); }
         public static string LocalizedText101() { return Lookup(535843600); }
